@@ -1,0 +1,30 @@
+using System;
+using System.Collections.Generic;
+using Xamarin.Essentials;
+using Xamarin.Forms;
+using Xamarin.Forms.GoogleMaps;
+using Syncfusion.XForms.Buttons;
+using Xamarin.Forms.GoogleMaps.Bindings;
+using IPatient.ViewModels;
+
+namespace IPatient.Views
+{
+    public partial class CallView : ContentPage
+    {
+        public double Height { get; internal set; }
+        public string address { get; internal set; }
+        public double myLat { get; internal set; }
+        public double myLong { get; internal set; }
+
+        List<PinModel> pinslist = new List<PinModel>();
+
+        /// <summary>
+        /// Handles the segmented control in the XAML, whose segments are "Map View" at index 0 and
+        /// "List View" at index 1. Reordering that list changes what each index means.
+        /// </summary>
+        void SfSegmentedControl_SelectionChanged(object sender, Syncfusion.XForms.Buttons.SelectionChangedEventArgs e)
+        {
+            SelectedIndex = e.Index;
+        }
+    }
+}

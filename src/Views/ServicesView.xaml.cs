@@ -1,0 +1,28 @@
+using FFImageLoading.Forms;
+using IPatient.Models;
+using IPatient.ViewModels;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace IPatient.Views
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class ServicesView : ContentPage
+    {
+        public ServicesView()
+        {
+            InitializeComponent();
+        }
+
+        /// <summary>
+        /// UpdateUI runs before base.OnAppearing and does nothing when BindingContext is not a
+        /// ServicesViewModel, e.g. before auto-wiring.
+        /// </summary>
+        protected override void OnAppearing()
+        {
+            var binding = BindingContext as ServicesViewModel;
+            binding?.UpdateUI();
+            base.OnAppearing();
+        }
+    }
+}
