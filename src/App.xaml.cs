@@ -11,7 +11,6 @@ using IPatient.Services.Web;
 using IPatient.Services.Settings;
 using Plugin.Media;
 using Acr.UserDialogs;
-using IPatient.Services.Gps;
 using System.Net;
 using TinyIoC;
 

@@ -1,15 +1,8 @@
 using System;
 
-namespace IPatient.Models
+// Holds the enums only; refer to them as Enums.Name, or by name under using IPatient.Models.Enums.
+namespace IPatient.Models.Enums
 {
-    /// <summary>
-    /// Holds the enums only; refer to them as Enums.Name.
-    /// </summary>
-    public class Enums
-    {
-        public Enums()
-        {
-        }
         /// <summary>
         /// Values are explicit, so renumbering a member changes what any stored or exchanged
         /// integer means.
@@ -97,6 +90,22 @@ namespace IPatient.Models
             HomeCare = 5,
             Ambulance = 6,
             AppointmentAtMedicalCenter = 7
+        }
+
+        /// <summary>
+        /// UNKNOWN is sent when a patient has no marital status (0).
+        /// </summary>
+        public enum MaritalStatus
+        {
+            UNKNOWN = 1
+        }
+
+        /// <summary>
+        /// UNKNOWN is sent when a patient has no sex (0); it is the "Not Specified" gender.
+        /// </summary>
+        public enum Gender
+        {
+            UNKNOWN = 3
         }
 
         public enum NotificationType
@@ -205,5 +214,4 @@ namespace IPatient.Models
             DateTime = 4,
             Encrypted = 5,
         }
-    }
 }

@@ -8,10 +8,7 @@ using System.Windows.Input;
 using Acr.UserDialogs;
 using IPatient.Helpers;
 using IPatient.Models.Arguments;
-using IPatient.Models.Cities;
-using IPatient.Models.Dashboard;
 using IPatient.Models.Location;
-using IPatient.Models.WebRequestBody;
 using IPatient.Services.Settings;
 using IPatient.Services.Web;
 using IPatient.ViewModels.Base;
@@ -35,7 +32,7 @@ namespace IPatient.ViewModels
         /// <summary>
         /// Placeholder camera at 0,0 used until pins are drawn.
         /// </summary>
-        CameraUpdate initialCameraUpdate = CameraUpdateFactory.NewPositionZoom(new Position(0, 0), System.Convert.ToDouble(20));
+        CameraUpdate initialCameraUpdate = CameraUpdateFactory.NewPositionZoom(new Xamarin.Forms.GoogleMaps.Position(0, 0), System.Convert.ToDouble(20));
 
 
         public MoveToRegionRequest MoveToRegionRequest { get; } = new MoveToRegionRequest();
@@ -258,13 +255,13 @@ namespace IPatient.ViewModels
         /// </summary>
         public void DrawPins()
         {
-            Position positionToMove;
+            Xamarin.Forms.GoogleMaps.Position positionToMove;
             try
             {
 
                 // Stays at 0,0, so the InitialCameraUpdate set below always points there; the
                 // actual move comes from MoveToPositionCommand.
-                positionToMove = new Position();
+                positionToMove = new Xamarin.Forms.GoogleMaps.Position();
 
                 Device.BeginInvokeOnMainThread(() =>
                 {
@@ -279,7 +276,7 @@ namespace IPatient.ViewModels
                             var pin1 = new Xamarin.Forms.GoogleMaps.Pin
                             {
                                 Label = "BralefenLab - " + lab.CityName,
-                                Position = new Position(ConvertDegreeAngleToDouble(lab.Latitude), ConvertDegreeAngleToDouble(lab.Longitude)),
+                                Position = new Xamarin.Forms.GoogleMaps.Position(ConvertDegreeAngleToDouble(lab.Latitude), ConvertDegreeAngleToDouble(lab.Longitude)),
                                 Tag = lab.Longitude,
                                 Address = lab.Address1,
                                 Type = PinType.Place
@@ -366,7 +363,7 @@ namespace IPatient.ViewModels
                             var pin1 = new Xamarin.Forms.GoogleMaps.Pin
                             {
                                 Label = "BralefenLab - " + loc.CityName,
-                                Position = new Position(ConvertDegreeAngleToDouble(loc.Latitude), ConvertDegreeAngleToDouble(loc.Longitude)),
+                                Position = new Xamarin.Forms.GoogleMaps.Position(ConvertDegreeAngleToDouble(loc.Latitude), ConvertDegreeAngleToDouble(loc.Longitude)),
                                 Tag = loc.Longitude,
                                 Address = loc.Address1,
                                 Type = PinType.Place
@@ -381,7 +378,7 @@ namespace IPatient.ViewModels
                     {
                         MoveToPositionCommand.Execute(new MoveToLocation
                         {
-                            Position = new Position(CurrentLocation.Latitude, CurrentLocation.Longitude),
+                            Position = new Xamarin.Forms.GoogleMaps.Position(CurrentLocation.Latitude, CurrentLocation.Longitude),
                             Radius = 5
                         });
                         // Clears the picker before assigning the nearby list, so the city filter

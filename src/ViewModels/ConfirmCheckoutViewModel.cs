@@ -137,7 +137,7 @@ namespace IPatient.ViewModels
         private string notes;
         private List<PatientFleetAddress> addressCollection;
         private PatientFleetAddress selectedAddress;
-        private Location currentLocation;
+        private Xamarin.Essentials.Location currentLocation;
         private bool mapVisibility;
         private GooglePlaceAutoCompletePrediction placeSelected;
         private bool autoCompleteResultsVisible;
@@ -386,7 +386,7 @@ namespace IPatient.ViewModels
                                     MaritalStatus = currentPatient.MaritalStatus == 0 ? (int)MaritalStatus.UNKNOWN : currentPatient.MaritalStatus,
                                     MaritalStatusDescription = currentPatient.MaritalStatusDescription,
                                     NexusId = Convert.ToInt32(currentPatient.ID),
-                                    Sex = currentPatient.Sex == 0 ? (int)Gender.UNKNOWN : (int)currentPatient.Sex,
+                                    Sex = currentPatient.Sex == 0 ? (int)Models.Enums.Gender.UNKNOWN : (int)currentPatient.Sex,
                                     Phone = currentPatient.Mobile,
                                     Mobile = "",
                                     Email = "",
@@ -640,7 +640,7 @@ namespace IPatient.ViewModels
                  });
             }
         }
-        public Location CurrentLocation
+        public Xamarin.Essentials.Location CurrentLocation
         {
             get { return currentLocation; }
             set

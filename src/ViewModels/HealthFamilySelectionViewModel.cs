@@ -1,10 +1,8 @@
 using IPatient.Models.Enums;
 using IPatient.Models.Patient;
-using IPatient.Navigation.Route;
 using IPatient.Services.BO;
 using IPatient.Services.Web;
 using IPatient.ViewModels.Base;
-using IPatient.Views.Health;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;

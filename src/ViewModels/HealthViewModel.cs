@@ -1,6 +1,5 @@
 using IPatient.Services.BO;
 using IPatient.ViewModels.Base;
-using IPatient.Views.Health;
 using System.Threading.Tasks;
 using System.Windows.Input;
 using IPatient.Services;

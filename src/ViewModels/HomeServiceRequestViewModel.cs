@@ -3,7 +3,6 @@ using IPatient.Models.Arguments;
 using IPatient.Models.Enums;
 using IPatient.Models.LookUps;
 using IPatient.Models.Maps;
-using IPatient.Models.Response;
 using IPatient.Models.Tests;
 using IPatient.Services.BO;
 using IPatient.Services.Web;

@@ -15,7 +15,6 @@ using Xamarin.Essentials;
 using IPatient.Models.Enums;
 using IPatient.Resources;
 using IPatient.Services.WhatsApp;
-using IPatient.Services.Media;
 using IPatient.Services.BO;
 using IPatient.Models.Tests;
 using IPatient.Views.PopUps;

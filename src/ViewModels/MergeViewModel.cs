@@ -1,9 +1,7 @@
 using Acr.UserDialogs;
-using IPatient.Models.Base;
 using IPatient.Models.Enums;
 using IPatient.Models.Patient;
 using IPatient.Services.BO;
-using IPatient.Services.BO.Impl;
 using IPatient.Services.Web;
 using IPatient.ViewModels.Base;
 using IPatient.Views.PopUps;

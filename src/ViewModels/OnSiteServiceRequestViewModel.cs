@@ -1,7 +1,5 @@
 using Acr.UserDialogs;
 using IPatient.ViewModels.Base;
-using IPatient.ViewModels.Services;
-using IPatient.Models.MailBox;
 using IPatient.Services.Web;
 using Plugin.Media;
 using Plugin.Media.Abstractions;
@@ -14,20 +12,16 @@ using System.Linq;
 using System.Threading.Tasks;
 using System.Windows.Input;
 using IPatient.Models.Patient;
-using IPatient.ViewModels.Base.ViewStates;
 using IPatient.Models.Arguments;
 using IPatient.Models.Enums;
 using IPatient.Views.PopUps;
-using IPatient.Models.Networks;
 using IPatient.Models.Tests;
-using IPatient.Models.Migration;
 using MvvmHelpers;
 
 using MvvmHelpers.Commands;
 using MvvmHelpers.Interfaces;
 
 
-using IPatient.PopUps;
 using Syncfusion.SfAutoComplete.XForms;
 
 namespace IPatient.ViewModels
@@ -75,7 +69,7 @@ namespace IPatient.ViewModels
             SearchTestText = string.Empty;
             // Rebuilds the family list whenever a UserAdded message is sent; the subscription is
             // made on each initialisation with this instance as subscriber.
-            Xamarin.Forms.MessagingCenter.Subscribe<ViewModelBase>(this, nameof(VisitRequestViewModel.UserAdded), a =>
+            Xamarin.Forms.MessagingCenter.Subscribe<ViewModelBase>(this, nameof(MessageKeys.UserAdded), a =>
               {
                   FamilMembers = Root.Instance.Currentuser.Patients.Where(t=>!t.IsToMerge).ToList();
                   // This raises a change for the lowercase field name, which no property here

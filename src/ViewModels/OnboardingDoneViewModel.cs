@@ -2,7 +2,6 @@ using System;
 using IPatient.Services.Web;
 using Xamarin.Essentials;
 using Xamarin.Forms;
-using IPatient.Models.Web;
 using System.Threading.Tasks;
 using System.Windows.Input;
 using IPatient.ViewModels.Base;
@@ -13,7 +12,6 @@ using Acr.UserDialogs;
 using System.Net.Http;
 using Newtonsoft.Json;
 using MvvmHelpers;
-using IPatient.ViewModels.MyFiles;
 
 namespace IPatient.ViewModels
 {

@@ -2,7 +2,6 @@ using System;
 using IPatient.Services.Web;
 using Xamarin.Essentials;
 using Xamarin.Forms;
-using IPatient.Models.Web;
 using System.Threading.Tasks;
 using System.Windows.Input;
 using IPatient.ViewModels.Base;
@@ -12,8 +11,6 @@ using Acr.UserDialogs;
 using System.Net.Http;
 using Newtonsoft.Json;
 using MvvmHelpers;
-using IPatient.ViewModels.MyFiles;
-using IPatient.Contracts;
 
 namespace IPatient.ViewModels
 {

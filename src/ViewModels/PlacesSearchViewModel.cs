@@ -13,9 +13,6 @@ using Xamarin.Forms.GoogleMaps;
 using static Xamarin.Forms.GoogleMaps.MapSpan;
 using IPatient.Models.Arguments;
 using IPatient.Models.Enums;
-using IPatient.Services.Navigations;
-using IPatient.Views.Popups;
-using IPatient.ViewModels.Base.ViewStates;
 using Xamarin.Forms.GoogleMaps.Bindings;
 using IPatient.Models.Maps;
 
@@ -108,7 +105,7 @@ namespace IPatient.ViewModels
         /// <summary>
         /// The starting camera is at 0,0 with zoom 20 until a place is pinned.
         /// </summary>
-        CameraUpdate initialCameraUpdate = CameraUpdateFactory.NewPositionZoom(new Position(0, 0), Convert.ToDouble(20));
+        CameraUpdate initialCameraUpdate = CameraUpdateFactory.NewPositionZoom(new Xamarin.Forms.GoogleMaps.Position(0, 0), Convert.ToDouble(20));
 
         public PlacesSearchViewModel(IWebServices webServices)
         {
@@ -156,7 +153,7 @@ namespace IPatient.ViewModels
         {
             // This stays at its default 0,0, so the InitialCameraUpdate set below points at 0,0
             // with zoom 10 rather than at the pin.
-            Position positionToMove = new Position();
+            Xamarin.Forms.GoogleMaps.Position positionToMove = new Xamarin.Forms.GoogleMaps.Position();
             try
             {
                 // The work is queued to the main thread, so the try/catch around it does not see
@@ -176,7 +173,7 @@ namespace IPatient.ViewModels
                        Pin marker = new Pin
                        {
                            Label = place.Name ?? "",
-                           Position = new Position(place.Latitude, place.Longitude),
+                           Position = new Xamarin.Forms.GoogleMaps.Position(place.Latitude, place.Longitude),
                            Tag = place.Longitude,
                            Address = place.Name,
                            Type=PinType.Place,
@@ -239,7 +236,7 @@ namespace IPatient.ViewModels
             }
         }
 
-        public async Task<string> GetLocationName(Position position)
+        public async Task<string> GetLocationName(Xamarin.Forms.GoogleMaps.Position position)
         {
             try
             {

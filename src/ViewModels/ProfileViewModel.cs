@@ -17,7 +17,6 @@ using Acr.UserDialogs;
 using Xamarin.CommunityToolkit.Extensions;
 using IPatient.Models.Patient;
 using System.Windows.Input;
-using IPatient.Models.ViewsArgument;
 using IPatient.Services.WhatsApp;
 
 namespace IPatient.ViewModels

@@ -14,8 +14,6 @@ using IPatient.Services.Settings;
 using IPatient.Services.Web;
 using IPatient.ViewModels.Base;
 using IPatient.Views.PopUps;
-using IPatient.Views.PopUps.Adds;
-using IPatient.Views.PopUps.Cases;
 using MvvmHelpers;
 using MvvmHelpers.Commands;
 using MvvmHelpers.Interfaces;

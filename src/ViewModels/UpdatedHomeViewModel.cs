@@ -12,7 +12,6 @@ using IPatient.Services.WhatsApp;
 using IPatient.Services.Web;
 using IPatient.ViewModels.Base;
 using IPatient.Views;
-using IPatient.Views.Dialogs;
 using IPatient.Views.PopUps;
 using MvvmHelpers;
 using MvvmHelpers.Commands;
@@ -71,7 +70,7 @@ namespace IPatient.ViewModels
         });
 
         public List<Test> Tests { get; set; } = new();
-        public List<Location> Locations { get; set; } = new();
+        public List<Models.Location.Location> Locations { get; set; } = new();
 
         List<Promo> sliderCollection = new();
 

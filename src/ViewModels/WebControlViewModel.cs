@@ -1,10 +1,7 @@
 using System.Threading.Tasks;
 using IPatient.Models;
-using IPatient.Models.Offers;
-using IPatient.Models.Surveys;
 using IPatient.Services;
 using IPatient.Views;
-using IPatient.Views.Surveys;
 using IPatient.ViewModels.Base;
 using IPatient.Views.PopUps;
 using IPatient.Models.LookUps;

@@ -17,14 +17,5 @@ namespace IPatient.Views
         public double myLong { get; internal set; }
 
         List<PinModel> pinslist = new List<PinModel>();
-
-        /// <summary>
-        /// Handles the segmented control in the XAML, whose segments are "Map View" at index 0 and
-        /// "List View" at index 1. Reordering that list changes what each index means.
-        /// </summary>
-        void SfSegmentedControl_SelectionChanged(object sender, Syncfusion.XForms.Buttons.SelectionChangedEventArgs e)
-        {
-            SelectedIndex = e.Index;
-        }
     }
 }

@@ -31,14 +31,14 @@ namespace IPatient.Views {
                 }
 
                 frame.SetValue(View.MarginProperty, new Thickness(3));
-                frame.SetValue(Layout.PaddingProperty, new Thickness(0));
+                frame.SetValue(Xamarin.Forms.Layout.PaddingProperty, new Thickness(0));
                 // CornerRadius is a float property, so the value must be 0f. A double would fail
                 // the bindable property's type check.
                 frame.SetValue(Frame.CornerRadiusProperty, 0f);
                 frame.SetValue(Frame.HasShadowProperty, false);
                 frame.SetValue(VisualElement.HeightRequestProperty, 180d);
 
-                grid.SetValue(Layout.PaddingProperty, new Thickness(15));
+                grid.SetValue(Xamarin.Forms.Layout.PaddingProperty, new Thickness(15));
                 grid.HorizontalOptions = LayoutOptions.FillAndExpand;
                 grid.RowSpacing = 5;
                 // Row 0 holds the title and map shortcut, row 1 the header separator, and row 2 a

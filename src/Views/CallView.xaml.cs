@@ -14,6 +14,7 @@ namespace IPatient.Views
         public CallView()
         {            
             InitializeComponent();
+            listView.ItemTemplate = new DataTemplate(new aj { root = this, parentValues = new object[] { listView, this } }.LoadDataTemplate);
         }
 
         protected override void OnAppearing()
@@ -64,6 +65,12 @@ namespace IPatient.Views
             }
            
 
+        }
+
+        private sealed partial class aj
+        {
+            internal object[] parentValues;
+            internal CallView root;
         }
     }
 }

@@ -1,5 +1,3 @@
-using IPatient.Utils.Interfaces;
-using IPatient.Utils.Models;
 using IPatient.ViewModels.Base;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

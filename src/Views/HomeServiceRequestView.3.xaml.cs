@@ -3,7 +3,6 @@ using Xamarin.Forms.Xaml;
 
 namespace IPatient.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class HomeServiceRequestView : ContentPage
     {
         /// <summary>

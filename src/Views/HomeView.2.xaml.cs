@@ -174,7 +174,7 @@ namespace IPatient.Views
 
             Resources = new ResourceDictionary
             {
-                { "itemTemplate", new DataTemplate(LoadItemTemplate) }
+                { "itemTemplate", new DataTemplate(LoadCategoryItem) }
             };
 
             SetValue(ViewModelLocator.AutoWireViewModelProperty, true);
@@ -215,7 +215,7 @@ namespace IPatient.Views
                 NavigationDelay = 3000,
                 NavigationDirection = NavigationDirection.Horizontal,
                 VerticalOptions = LayoutOptions.FillAndExpand,
-                ItemTemplate = new DataTemplate(LoadRotatorItemTemplate)
+                ItemTemplate = new DataTemplate(LoadImageItem)
             };
             rotator.SetBinding(SfRotator.ItemsSourceProperty, "SliderCollection");
             Grid.SetRow(rotator, 0);
@@ -251,7 +251,7 @@ namespace IPatient.Views
                 HorizontalScrollBarVisibility = ScrollBarVisibility.Never,
                 VerticalOptions = LayoutOptions.FillAndExpand,
                 ItemsLayout = new LinearItemsLayout(ItemsLayoutOrientation.Horizontal) { ItemSpacing = 2 },
-                ItemTemplate = new DataTemplate(LoadCategoryItemTemplate)
+                ItemTemplate = new DataTemplate(new az { parentValues = new object[] { this } }.LoadDataTemplate)
             };
             categories.SetBinding(ItemsView.ItemsSourceProperty, "PopularCategories");
             Grid.SetRow(categories, 1);

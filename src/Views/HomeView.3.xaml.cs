@@ -7,15 +7,8 @@ using Xamarin.Forms.Xaml;
 
 namespace IPatient.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class HomeView : ContentPage
     {
-        public HomeView()
-        {
-            InitializeComponent();
-
-        }
-
         private sealed partial class az
         {
             /// <summary>

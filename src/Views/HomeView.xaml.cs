@@ -8,6 +8,10 @@ namespace IPatient.Views
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class HomeView : ContentPage
     {
+        private HomeView homeView;
+        private Controls.Header navBar;
+        private Syncfusion.SfRotator.XForms.SfRotator rotator;
+
         public HomeView()
         {
             InitializeComponent();
@@ -23,6 +27,11 @@ namespace IPatient.Views
         {
             (BindingContext as ViewModelBase).CartCount = Root.Instance.Cart.Count;
             base.OnAppearing();
+        }
+
+        private sealed partial class az
+        {
+            internal object[] parentValues;
         }
     }
 }

@@ -8,7 +8,6 @@ using IPatient.Services;
 using System.Net.Http;
 using System.Net.Http.Headers;
 using IPatient.Resources;
-using IPatient.Helper;
 using Newtonsoft.Json;
 using Acr.UserDialogs;
 

@@ -2,8 +2,6 @@ using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
 using IPatient.ViewModels.Base;
-using IPatient.Services.ServiceConsumer;
-using IPatient.Services.ServiceCaller;
 using IPatient.Resources;
 using IPatient.ViewModels;
 

@@ -9,16 +9,8 @@ using Xamarin.Forms.Xaml;
 
 namespace IPatient.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class UpdatedHomeView : ContentPage
     {
-        public UpdatedHomeView()
-        {
-            // Builds the whole page in code; the bindings rely on the view model wired up by
-            // AutoWireViewModelProperty.
-            InitializeComponent();
-        }
-
         private object FindResource(string key)
         {
             if (Resources != null && Resources.TryGetValue(key, out var value))
@@ -112,10 +104,7 @@ namespace IPatient.Views
                 VerticalOptions = LayoutOptions.FillAndExpand
             };
             rotator.SetBinding(SfRotator.ItemsSourceProperty, "SliderCollection");
-            var sliderLoader = new SliderItemTemplate { root = this };
-            var sliderTemplate = new DataTemplate(sliderLoader.LoadDataTemplate);
-            sliderLoader.parentValues = new object[] { sliderTemplate, rotator, sliderGrid, pageGrid, this };
-            rotator.ItemTemplate = sliderTemplate;
+            rotator.ItemTemplate = BannerItemTemplate;
             sliderGrid.Children.Add(rotator);
             pageGrid.Children.Add(sliderGrid);
 
@@ -413,10 +402,7 @@ namespace IPatient.Views
             };
             Grid.SetRow(otherServicesView, 5);
             otherServicesView.SetBinding(ItemsView.ItemsSourceProperty, "OtherServices");
-            var otherServiceLoader = new OtherServiceItemTemplate { root = this };
-            var otherServiceTemplate = new DataTemplate(otherServiceLoader.LoadDataTemplate);
-            otherServiceLoader.parentValues = new object[] { otherServiceTemplate, otherServicesView, contentGrid, scrollView, pageGrid, this };
-            otherServicesView.ItemTemplate = otherServiceTemplate;
+            otherServicesView.ItemTemplate = ServiceItemTemplate;
             contentGrid.Children.Add(otherServicesView);
 
             scrollView.Content = contentGrid;

@@ -5,7 +5,6 @@ using Xamarin.Forms.Xaml;
 
 namespace IPatient.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class UpdatedHomeView : ContentPage
     {
         /// <summary>
@@ -97,17 +96,6 @@ namespace IPatient.Views
             card.Content = content;
             container.Children.Add(card);
             return container;
-        }
-
-        /// <summary>
-        /// A key on the page overrides the application-wide one; if neither has it, the application
-        /// indexer throws.
-        /// </summary>
-        private object FindResource(string key)
-        {
-            if (Resources != null && Resources.TryGetValue(key, out var value))
-                return value;
-            return Application.Current.Resources[key];
         }
     }
 }

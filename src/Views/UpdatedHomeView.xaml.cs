@@ -7,6 +7,9 @@ namespace IPatient.Views
 	[XamlCompilation(XamlCompilationOptions.Compile)]
 	public partial class UpdatedHomeView : ContentPage
 	{
+        private UpdatedHomeView homeView;
+        private Syncfusion.SfRotator.XForms.SfRotator rotator;
+
 		public UpdatedHomeView()
 		{
 			InitializeComponent();

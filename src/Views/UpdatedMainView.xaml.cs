@@ -13,7 +13,7 @@ using Xamarin.Forms.Xaml;
 namespace IPatient.Views
 {
     [XamlCompilation(XamlCompilationOptions.Compile)]
-    public partial class UpdatedMainView : TabbedPage
+    public partial class UpdatedMainView : Xamarin.Forms.TabbedPage
     {
         public UpdatedMainView()
         {

@@ -1,4 +1,3 @@
-using IPatient.Enums;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;

@@ -1,9 +1,13 @@
+using System.Collections.Generic;
+
 namespace IPatient.Models.Report
 {
     /// <summary>
-    /// Internal, unlike the public report models beside it.
+    /// A patient's cases as the reports call returns them.
     /// </summary>
-    class Patient
+    public class Patient
     {
+        public string FirstName { get; set; }
+        public List<Case> Cases { get; set; }
     }
 }

@@ -7,14 +7,9 @@ using IPatient.Models.AppInfo;
 using IPatient.Models.Enums;
 using IPatient.Models.LookUps;
 using IPatient.Models.Location;
-using IPatient.Models.Offers;
 using IPatient.Models.Patient;
 using IPatient.Models.Tests;
-using IPatient.Models.SliderOffers.Sliders;
-using IPatient.Models.Specialty;
-using IPatient.Models.States;
 using MvvmHelpers;
-using IPatient.Models.Packages;
 using IPatient.Models.Promos;
 using Xamarin.Forms;
 

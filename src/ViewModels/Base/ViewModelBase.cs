@@ -41,14 +41,14 @@ namespace IPatient.ViewModels.Base
 
         public IAsyncCommand CancelLoginCommand => new AsyncCommand(ClosePrompt);
         public IAsyncCommand LoginCommand => new AsyncCommand(Login);
-        public ICommand OpenSignupCommand => new Command(ShowSignupDialog);
+        public ICommand OpenSignupCommand => new Xamarin.Forms.Command(ShowSignupDialog);
         public IAsyncCommand SignupCommand => new AsyncCommand(PatientSignup);
         public IAsyncCommand AuthOTPCommand => new AsyncCommand(AuthenticateUser);
         public IAsyncCommand CancelOTPCommand => new AsyncCommand(CancelOTP);
         public IAsyncCommand ResendOTPCommand => new AsyncCommand(() => ResendCallOTP(false));
         public IAsyncCommand CallOTPCommand => new AsyncCommand(() => ResendCallOTP(true));
         public IAsyncCommand<string> PromptOkCommand => new AsyncCommand<string>(c => ClosePrompt(c));
-        public ICommand AddToCartCommand => new Command(param =>
+        public ICommand AddToCartCommand => new Xamarin.Forms.Command(param =>
         {
             if (Root.Instance.Currentuser != null && Root.Instance.Currentuser.Patients.Any())
             {
@@ -89,8 +89,8 @@ namespace IPatient.ViewModels.Base
             }
         });
 
-        public ICommand ViewCartCommand => new Command(async () => await NavigationService.NavigateToAsync<CartViewModel>());
-        public ICommand RemoveCartCommand => new Command(async a =>
+        public ICommand ViewCartCommand => new Xamarin.Forms.Command(async () => await NavigationService.NavigateToAsync<CartViewModel>());
+        public ICommand RemoveCartCommand => new Xamarin.Forms.Command(async a =>
        {
            Device.BeginInvokeOnMainThread(() =>
            {
@@ -119,10 +119,10 @@ namespace IPatient.ViewModels.Base
            });
        });
 
-        public ICommand SearchCommand => new Command(async c => await SearchTest(c));
+        public ICommand SearchCommand => new Xamarin.Forms.Command(async c => await SearchTest(c));
         public string UserMobileNumber { get => userMobileNumber; set => SetProperty(ref userMobileNumber, value); }
         public string UserMobileOTP { get => userMobileOTP; set => SetProperty(ref userMobileOTP, value); }
-        public Login login { get; set; }
+        public Models.Patient.Login login { get; set; }
 
         public ViewModelBase()
         {
@@ -437,7 +437,7 @@ namespace IPatient.ViewModels.Base
                 var user = Root.Instance.Currentuser;
                 if (user != null && user.Patients.Any())
                 {
-                    var patient = user.Patients.FirstOrDefault(t => t.FamilyRelation == string.Format("{0}", (int)FamilyRelation.Self));
+                    var patient = user.Patients.FirstOrDefault(t => t.FamilyRelation == string.Format("{0}", (int)Relations.Self));
                     if (patient != null)
                     {
                         return patient.FirstName + " " + patient.LastName;

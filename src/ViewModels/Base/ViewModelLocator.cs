@@ -51,7 +51,7 @@ namespace IPatient.ViewModels.Base
             tinyIOCContaine.Register<HealthDetailViewModel>();
             tinyIOCContaine.Register<INavigationService, NavigationService>();
             tinyIOCContaine.Register<IDialogService, DialogService>();
-            tinyIOCContaine.Register<IDependencyService, DependencyService>();
+            tinyIOCContaine.Register<IDependencyService, Services.Dependency.DependencyService>();
             tinyIOCContaine.Register<ISettingsService, SettingsService>();
             tinyIOCContaine.Register<IRequestProvider, RequestProvider>();
             tinyIOCContaine.Register<IWebServices, WebServices>();

@@ -1,7 +1,5 @@
-using IPatient.Interfaces.IRepository.IRemote;
 using IPatient.Models;
 using IPatient.Models.Tests;
-using IPatient.Repository;
 using IPatient.ViewModels.Base;
 using Rg.Plugins.Popup.Pages;
 using Rg.Plugins.Popup.Services;
@@ -73,7 +71,7 @@ namespace IPatient.Views.PopUps
                 // stacked over the list.
                 await PopupNavigation.Instance.PopAsync(true);
 
-                await PopupNavigation.Instance.PushAsync(new PromptMessage(Resources.Messages.CartUpdated, Models.Enums.PropmptType.Prompt) { BindingContext = vm }, true);
+                await PopupNavigation.Instance.PushAsync(new PromptMessage(IPatient.Resources.Messages.CartUpdated, Models.Enums.PropmptType.Prompt) { BindingContext = vm }, true);
             }
             
         }

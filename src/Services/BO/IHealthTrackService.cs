@@ -1,0 +1,6 @@
+namespace IPatient.Services.BO
+{
+    public interface IHealthTrackService
+    {
+    }
+}

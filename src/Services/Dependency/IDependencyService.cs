@@ -1,0 +1,7 @@
+namespace IPatient.Services.Dependency
+{
+    public interface IDependencyService
+    {
+        T Get<T>() where T : class;
+    }
+}

@@ -1,0 +1,9 @@
+using System.Threading.Tasks;
+
+namespace IPatient.Services.Dialog
+{
+    public interface IDialogService
+    {
+        Task ShowAlertAsync(string message, string title, string buttonLabel);
+    }
+}

@@ -1,0 +1,7 @@
+namespace IPatient.Services.Settings
+{
+    public interface ISettingsService
+    {
+        bool UseMocks { get; set; }
+    }
+}

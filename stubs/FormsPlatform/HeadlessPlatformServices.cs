@@ -1,0 +1,170 @@
+// Stand-in for the phone platform (what Forms.Init and the renderers do), without pixels:
+// Device.PlatformServices (runtime platform, timers, main-thread work, assemblies) and Device.Info.
+using System;
+using System.Collections.Concurrent;
+using System.IO;
+using System.Linq;
+using System.Net.Http;
+using System.Reflection;
+using System.Security.Cryptography;
+using System.Text;
+using System.Threading;
+using System.Threading.Tasks;
+using Xamarin.Forms;
+using Xamarin.Forms.Internals;
+
+namespace FormsPlatform
+{
+    /// <summary>IPlatformServices with no UI: main-thread work runs inline, or queued (HeadlessPlatform.QueueMainThreadWork).</summary>
+    sealed class HeadlessPlatformServices : IPlatformServices
+    {
+        static readonly ConcurrentQueue<Action> Pending = new ConcurrentQueue<Action>();
+        static readonly HttpClient Http = new HttpClient();
+
+        public HeadlessPlatformServices(string runtimePlatform)
+        {
+            RuntimePlatform = runtimePlatform;
+        }
+
+        public string RuntimePlatform { get; }
+
+        public bool IsInvokeRequired => false;
+
+        public OSAppTheme RequestedTheme => OSAppTheme.Light;
+
+        public void BeginInvokeOnMainThread(Action action) => Post(action);
+
+        public Ticker CreateTicker() => new HeadlessTicker();
+
+        // DependencyService scans these once, at its first Get. Xamarin.Forms.Xaml must be among them:
+        // its [assembly: Dependency(typeof(ResourcesLoader))] serves <ResourceDictionary Source="..."/>.
+        public Assembly[] GetAssemblies()
+        {
+            var xaml = typeof(Xamarin.Forms.Xaml.Extensions).Assembly;
+            var all = AppDomain.CurrentDomain.GetAssemblies();
+            return all.Contains(xaml) ? all : all.Concat(new[] { xaml }).ToArray();
+        }
+
+        public string GetHash(string input) => GetMD5Hash(input);
+
+        public string GetMD5Hash(string input)
+        {
+            using (var md5 = MD5.Create())
+            {
+                return string.Concat(md5.ComputeHash(Encoding.UTF8.GetBytes(input)).Select(b => b.ToString("x2")));
+            }
+        }
+
+        public double GetNamedSize(NamedSize size, Type targetElementType, bool useOldSizes)
+        {
+            switch (size)
+            {
+                case NamedSize.Micro: return 10;
+                case NamedSize.Small: return 12;
+                case NamedSize.Medium: return 16;
+                case NamedSize.Large: return 20;
+                case NamedSize.Body: return 16;
+                case NamedSize.Caption: return 12;
+                case NamedSize.Header: return 14;
+                case NamedSize.Title: return 24;
+                case NamedSize.Subtitle: return 18;
+                default: return 14;
+            }
+        }
+
+        public Color GetNamedColor(string name) => Color.Default;
+
+        public async Task<Stream> GetStreamAsync(Uri uri, CancellationToken cancellationToken)
+        {
+            if (uri.IsFile)
+            {
+                return File.OpenRead(uri.LocalPath);
+            }
+            var response = await Http.GetAsync(uri, cancellationToken).ConfigureAwait(false);
+            response.EnsureSuccessStatusCode();
+            return await response.Content.ReadAsStreamAsync().ConfigureAwait(false);
+        }
+
+        public IIsolatedStorageFile GetUserStoreForApplication() =>
+            throw new NotSupportedException("The stand-in platform has no isolated storage.");
+
+        public void OpenUriAction(Uri uri) => HeadlessPlatform.RecordUri(uri);
+
+        public void StartTimer(TimeSpan interval, Func<bool> callback)
+        {
+            Timer timer = null;
+            timer = new Timer(_ => Post(() =>
+            {
+                if (callback())
+                {
+                    timer.Change(interval, Timeout.InfiniteTimeSpan);
+                }
+                else
+                {
+                    timer.Dispose();
+                }
+            }), null, interval, Timeout.InfiniteTimeSpan);
+        }
+
+        public void QuitApplication() => HeadlessPlatform.QuitRequested = true;
+
+        // Only called when something measures platform-enabled views; no layout is done here.
+        public SizeRequest GetNativeSize(VisualElement view, double widthConstraint, double heightConstraint) =>
+            new SizeRequest(new Size(100, 20));
+
+        internal static void Post(Action action)
+        {
+            if (HeadlessPlatform.QueueMainThreadWork)
+            {
+                Pending.Enqueue(action);
+            }
+            else
+            {
+                action();
+            }
+        }
+
+        internal static int RunPending()
+        {
+            var n = 0;
+            while (Pending.TryDequeue(out var action))
+            {
+                action();
+                n++;
+            }
+            return n;
+        }
+
+        internal static void ClearPending()
+        {
+            while (Pending.TryDequeue(out _))
+            {
+            }
+        }
+    }
+
+    /// <summary>Animation ticks every 16 ms, delivered as main-thread work.</summary>
+    sealed class HeadlessTicker : Ticker
+    {
+        Timer _timer;
+
+        protected override void EnableTimer() =>
+            _timer = new Timer(_ => HeadlessPlatformServices.Post(() => SendSignals()), null, 16, 16);
+
+        protected override void DisableTimer()
+        {
+            _timer?.Dispose();
+            _timer = null;
+        }
+    }
+
+    /// <summary>A 360x640 phone screen at scale 3.</summary>
+    sealed class HeadlessDeviceInfo : DeviceInfo
+    {
+        public override Size PixelScreenSize => new Size(1080, 1920);
+
+        public override Size ScaledScreenSize => new Size(360, 640);
+
+        public override double ScalingFactor => 3;
+    }
+}
