@@ -11,15 +11,18 @@ namespace IPatient.Views
         public static void SetAcrylic(bool isAcrylic)
         {
             var resources = Application.Current.Resources;
+            // TryGetValue also looks in the merged dictionaries, which the indexer skips.
+            object Find(string key) => resources.TryGetValue(key, out var value) ? value : null;
+
             resources["DynamicMaterialTheme"] = isAcrylic ? MaterialFrame.Theme.Acrylic : MaterialFrame.Theme.Light;
             resources["DynamicBlurStyle"] = MaterialFrame.BlurStyle.Light;
             resources["DynamicElevation"] = isAcrylic ? 0 : 4;
-            resources["DynamicBackgroundColor"] = resources[isAcrylic ? "AcrylicSurface" : "Secondary"];
-            resources["DynamicTextPrimaryColor"] = resources["TextPrimaryColor"];
-            resources["DynamicTextSecondaryColor"] = resources["TextSecondaryColor"];
-            resources["DynamicTextTernaryColor"] = resources["TextTernaryColor"];
-            resources["DynamicPrimaryColor"] = resources["PrimaryColor"];
-            resources["DynamicPrimaryOnBackgroundColor"] = resources["Primary"];
+            resources["DynamicBackgroundColor"] = Find(isAcrylic ? "AcrylicSurface" : "Secondary");
+            resources["DynamicTextPrimaryColor"] = Find("TextPrimaryColor");
+            resources["DynamicTextSecondaryColor"] = Find("TextSecondaryColor");
+            resources["DynamicTextTernaryColor"] = Find("TextTernaryColor");
+            resources["DynamicPrimaryColor"] = Find("PrimaryColor");
+            resources["DynamicPrimaryOnBackgroundColor"] = Find("Primary");
         }
     }
 }

@@ -16,8 +16,9 @@ namespace IPatient.Views
             if (Resources != null && Resources.TryGetValue(key, out var value))
                 return value;
             // Falls back to application-wide resources when the page has none or lacks the key;
-            // the indexer throws KeyNotFoundException if the key is missing there too.
-            return Application.Current.Resources[key];
+            // TryGetValue also looks in the merged dictionaries, which the indexer skips.
+            Application.Current.Resources.TryGetValue(key, out value);
+            return value;
         }
 
         private void InitializeComponent()
