@@ -11,7 +11,6 @@ namespace IPatient.Views
     /// Class ConfirmCheckoutView.
     /// </summary>
     [XamlCompilation(XamlCompilationOptions.Compile)]
-    [XamlFilePath("Views\\ConfirmCheckoutView.xaml")]
     public partial class ConfirmCheckoutView : ContentPage
     {
         /// <summary>
@@ -25,6 +24,8 @@ namespace IPatient.Views
         public ConfirmCheckoutView()
         {
             InitializeComponent();
+            BindableLayout.SetItemTemplate(testSummary, CreateTestSummaryTemplate());
+            placesList.ItemTemplate = CreatePlaceSuggestionTemplate();
             // BindingContext is read right after InitializeComponent, so it must be set by the
             // XAML; if it is unset or another type, Context is null and the camera handlers below
             // throw.

@@ -22,6 +22,8 @@ namespace IPatient.Views
         public HomeServiceRequestView()
         {
             InitializeComponent();
+            testList.ItemTemplate = new DataTemplate(new TestRowTemplate().LoadDataTemplate);
+            placesList.ItemTemplate = LoadDataTemplate();
             Context = BindingContext as HomeServiceRequestViewModel;
         }
 
