@@ -137,6 +137,13 @@ namespace IPatient.Host
                     return toggle.IsToggled ? "[on]" : "[off]";
                 case CheckBox check:
                     return check.IsChecked ? "[x]" : "[ ]";
+                case Syncfusion.XForms.Buttons.SfSegmentedControl segments:
+                    return string.Join(" | ", Segments(segments).Select((s, i) => i == segments.SelectedIndex ? $"[{s}]" : s));
+                case Xamarin.Forms.GoogleMaps.Map map:
+                    return $"[map{(map.VisibleRegion == null ? "" : $" {map.VisibleRegion.Center.Latitude:0.0000},{map.VisibleRegion.Center.Longitude:0.0000} {map.VisibleRegion.Radius.Kilometers:0.#} km")}] "
+                        + string.Join("; ", map.Pins.Select(p => $"{p.Label} ({p.Address})"));
+                case Image image when image.GestureRecognizers.Any() && image.Source is FileImageSource file:
+                    return file.File;
                 default:
                     return null;
             }
@@ -174,7 +181,17 @@ namespace IPatient.Host
         /// </summary>
         public static void Tap(string text, int nth = 1)
         {
+            if (Find(text, nth) is Syncfusion.XForms.Buttons.SfSegmentedControl segments)
+            {
+                segments.SelectedIndex = Segments(segments).FindIndex(s => string.Equals(s, text, StringComparison.OrdinalIgnoreCase));
+                return;
+            }
             Tap(Find(text, nth));
+        }
+
+        static List<string> Segments(Syncfusion.XForms.Buttons.SfSegmentedControl segments)
+        {
+            return ((segments.ItemsSource as IEnumerable)?.Cast<object>() ?? Enumerable.Empty<object>()).Select(s => $"{s}").ToList();
         }
 
         public static void Tap(Element element)
