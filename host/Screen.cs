@@ -137,6 +137,8 @@ namespace IPatient.Host
                     return toggle.IsToggled ? "[on]" : "[off]";
                 case CheckBox check:
                     return check.IsChecked ? "[x]" : "[ ]";
+                case Image image when image.GestureRecognizers.Any() && image.Source is FileImageSource file:
+                    return file.File;
                 default:
                     return null;
             }

@@ -112,8 +112,28 @@ namespace Backend
                 p.FamilyRelation,
                 RelationDescription = relation < 0 ? null : Relations[relation],
                 LatestCaseDate = cases.Count == 0 ? DateTime.MinValue : cases.Max(c => c.RegistrationDate),
-                CaseCount = cases.Count
+                CaseCount = cases.Count,
+                IsToMergePatients = MergePartners(p.ID)
             };
+        }
+
+        /// <summary>
+        /// The other patients of the merge requests that take this one in (as the record kept or
+        /// as one merged into it): not empty while a merge of the patient is in process.
+        /// </summary>
+        public List<long> MergePartners(long id)
+        {
+            var partners = new List<long>();
+            foreach (var m in MergeRequests)
+            {
+                var ids = $"{m["PatientId"]},{m["ToMerged"]}".Split(',', StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries)
+                    .Select(s => long.TryParse(s, out long x) ? x : 0).ToList();
+                if (ids.Contains(id))
+                {
+                    partners.AddRange(ids.Where(x => x != id));
+                }
+            }
+            return partners;
         }
 
         public static int Age(DateTime birth, DateTime on)
