@@ -14,7 +14,7 @@ namespace IPatient.Host
     {
         const string Help = @"Commands (one per line):
   screen                 print what the page on top shows
-  tap TEXT [N]           tap the (N-th) control that shows TEXT
+  tap TEXT [N]           tap the (N-th) control that shows TEXT (or the image file TEXT)
   type FIELD = TEXT      type TEXT into the entry that shows FIELD (its placeholder or text)
   pick FIELD = ITEM      pick ITEM in the picker that shows FIELD, or a date (yyyy-MM-dd)
   toggle [N]             flip the (N-th) switch or check box

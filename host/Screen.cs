@@ -152,7 +152,7 @@ namespace IPatient.Host
 
         /// <summary>
         /// The n-th (from 1) shown element whose text is the given one, or failing that contains
-        /// it, ignoring case.
+        /// it, or failing that an image of that file name, ignoring case.
         /// </summary>
         public static Element Find(string text, int nth = 1, Page page = null)
         {
@@ -161,6 +161,12 @@ namespace IPatient.Host
             if (found.Count < nth)
             {
                 found = shown.Where(e => TextOf(e).IndexOf(text, StringComparison.OrdinalIgnoreCase) >= 0).ToList();
+            }
+            if (found.Count < nth)
+            {
+                // An image that shows no text is found by its file name, e.g. "delete.png".
+                found = Elements(page ?? Current).Where(e => e is Image image && image.Source is FileImageSource file
+                    && string.Equals(file.File, text, StringComparison.OrdinalIgnoreCase)).ToList();
             }
             if (found.Count < nth)
             {

@@ -54,7 +54,7 @@ namespace IPatient.Views
                 if (Context.Pins.Any())
                 {
                     var currentPin = Context.Pins.FirstOrDefault();
-                    currentPin.Label = await Context.GetLocationName(currentPin.Position);
+                    currentPin.Label = await Context.GetLocationName(e.Position.Target);
                     if (!string.IsNullOrEmpty(currentPin.Label))
                     {
                         Context.SelectedPosition = new IPatient.Models.Arguments.Position()

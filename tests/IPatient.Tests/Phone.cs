@@ -48,7 +48,7 @@ namespace IPatient.Tests
             Screen.Tab("Account");
             Screen.Tap("Login");
             Screen.Type("Mobile number", mobile);
-            Screen.Tap("LOGIN");
+            Screen.Tap("LOGIN", 2);
             Assert.True(Screen.WaitFor(() => Screen.Current is Views.PopUps.OTPAuthenticate), "the OTP popup did not open");
             Screen.Type("OTP", $"{backend.Otp(mobile)}");
             Screen.Tap("CONFIRM");
