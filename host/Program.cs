@@ -17,6 +17,7 @@ namespace IPatient.Host
   tap TEXT [N]           tap the (N-th) control that shows TEXT
   type FIELD = TEXT      type TEXT into the entry that shows FIELD (its placeholder or text)
   pick FIELD = ITEM      pick ITEM in the picker that shows FIELD, or a date (yyyy-MM-dd)
+  pick ITEM              pick ITEM in the list a tap opened
   toggle [N]             flip the (N-th) switch or check box
   tab TITLE              bring a main tab to the front
   back                   close the popup on top, or go back a page
@@ -90,6 +91,9 @@ namespace IPatient.Host
                     break;
                 case "type":
                     Screen.Type(pair[0], pair.Length > 1 ? pair[1] : "");
+                    break;
+                case "pick" when pair.Length == 1:
+                    Screen.Pick(rest);
                     break;
                 case "pick":
                     Screen.Pick(pair[0], pair.Length > 1 ? pair[1] : "");

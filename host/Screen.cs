@@ -61,6 +61,10 @@ namespace IPatient.Host
                 : root is Page page && NavigationPage.GetTitleView(page) != null
                     ? new Element[] { NavigationPage.GetTitleView(page) }.Concat(LogicalChildren(root))
                 : LogicalChildren(root);
+            if (root is Page withToolbar)
+            {
+                children = children.Concat(withToolbar.ToolbarItems);
+            }
             foreach (var child in children.Where(c => c != null).ToList())
             {
                 foreach (var element in Elements(child))
@@ -87,16 +91,33 @@ namespace IPatient.Host
         }
 
         /// <summary>
-        /// One view per item of a list, kept while the item stays in the list.
+        /// One view per item of a list, kept while the item stays in the list (a reset or a
+        /// removal of the list makes its views anew, as a renderer rebinds its cells).
         /// </summary>
         sealed class ConditionalWeakTableOfRows
         {
             readonly System.Runtime.CompilerServices.ConditionalWeakTable<ItemsView, Dictionary<object, View>> rows =
                 new System.Runtime.CompilerServices.ConditionalWeakTable<ItemsView, Dictionary<object, View>>();
+            readonly System.Runtime.CompilerServices.ConditionalWeakTable<object, object> watched =
+                new System.Runtime.CompilerServices.ConditionalWeakTable<object, object>();
 
             public View Get(ItemsView items, object item)
             {
                 var views = rows.GetOrCreateValue(items);
+                if (items.ItemsSource is System.Collections.Specialized.INotifyCollectionChanged source && !watched.TryGetValue(source, out _))
+                {
+                    watched.Add(source, null);
+                    source.CollectionChanged += (s, e) =>
+                    {
+                        lock (views)
+                        {
+                            foreach (var old in e.Action == System.Collections.Specialized.NotifyCollectionChangedAction.Reset ? views.Keys.ToList() : e.OldItems?.Cast<object>() ?? Enumerable.Empty<object>())
+                            {
+                                views.Remove(old);
+                            }
+                        }
+                    };
+                }
                 lock (views)
                 {
                     if (!views.TryGetValue(item, out var view))
@@ -137,6 +158,8 @@ namespace IPatient.Host
                     return toggle.IsToggled ? "[on]" : "[off]";
                 case CheckBox check:
                     return check.IsChecked ? "[x]" : "[ ]";
+                case ToolbarItem item:
+                    return item.Text ?? (item.IconImageSource as FileImageSource)?.File;
                 default:
                     return null;
             }
@@ -151,13 +174,17 @@ namespace IPatient.Host
         }
 
         /// <summary>
-        /// The n-th (from 1) shown element whose text is the given one, or failing that contains
-        /// it, ignoring case.
+        /// The n-th (from 1) shown element whose text is the given one (in its case first), or
+        /// failing that contains it, ignoring case.
         /// </summary>
         public static Element Find(string text, int nth = 1, Page page = null)
         {
             var shown = Elements(page ?? Current).Where(e => TextOf(e) != null).ToList();
-            var found = shown.Where(e => string.Equals(TextOf(e).Trim(), text, StringComparison.OrdinalIgnoreCase)).ToList();
+            var found = shown.Where(e => string.Equals(TextOf(e).Trim(), text, StringComparison.Ordinal)).ToList();
+            if (found.Count < nth)
+            {
+                found = shown.Where(e => string.Equals(TextOf(e).Trim(), text, StringComparison.OrdinalIgnoreCase)).ToList();
+            }
             if (found.Count < nth)
             {
                 found = shown.Where(e => TextOf(e).IndexOf(text, StringComparison.OrdinalIgnoreCase) >= 0).ToList();
@@ -184,6 +211,12 @@ namespace IPatient.Host
                 button.SendClicked();
                 return;
             }
+            if (element is MenuItem menuItem)
+            {
+                ((IMenuItemController)menuItem).Activate();
+                return;
+            }
+            HookPickers();
             for (var e = element; e != null; e = e.Parent)
             {
                 if (e is View view && view.GestureRecognizers.OfType<TapGestureRecognizer>().Any())
@@ -214,12 +247,56 @@ namespace IPatient.Host
         }
 
         /// <summary>
-        /// Types into the entry, editor or search bar that shows the text or placeholder; a search
-        /// bar then searches.
+        /// A picker the app opens by focusing it (a tap on something else), as a renderer opens
+        /// its list; the user then picks in it.
+        /// </summary>
+        public static Picker Opened { get; private set; }
+
+        static readonly System.Runtime.CompilerServices.ConditionalWeakTable<Picker, object> Openable =
+            new System.Runtime.CompilerServices.ConditionalWeakTable<Picker, object>();
+
+        static void HookPickers()
+        {
+            foreach (var picker in Elements(Current).SelectMany(LogicalChildren).OfType<Picker>().ToList())
+            {
+                if (!Openable.TryGetValue(picker, out _))
+                {
+                    Openable.Add(picker, null);
+                    picker.FocusChangeRequested += (s, e) =>
+                    {
+                        Opened = e.Focus ? picker : null;
+                        e.Result = true;
+                    };
+                }
+            }
+        }
+
+        /// <summary>
+        /// Picks ITEM in the list a tap opened.
+        /// </summary>
+        public static void Pick(string item)
+        {
+            var picker = Opened ?? throw new InvalidOperationException("no list is open");
+            Opened = null;
+            Choose(picker, item);
+        }
+
+        /// <summary>
+        /// The field that shows the text, or the field that follows a label that shows it.
+        /// </summary>
+        static Element Field(string text)
+        {
+            var found = Find(text);
+            return found is Label ? Elements(Current).SkipWhile(e => e != found).FirstOrDefault(e => e is InputView || e is Picker || e is DatePicker) ?? found : found;
+        }
+
+        /// <summary>
+        /// Types into the entry, editor or search bar that shows the text or placeholder (or
+        /// follows a label that shows it); a search bar then searches.
         /// </summary>
         public static void Type(string field, string text)
         {
-            switch (Find(field))
+            switch (Field(field))
             {
                 case Entry entry:
                     entry.Text = text;
@@ -238,16 +315,15 @@ namespace IPatient.Host
         }
 
         /// <summary>
-        /// Picks an item in the picker that shows the text, or sets the date picker's date.
+        /// Picks an item in the picker that shows the text (or follows a label that shows it), or
+        /// sets the date picker's date.
         /// </summary>
         public static void Pick(string field, string item)
         {
-            switch (Find(field))
+            switch (Field(field))
             {
                 case Picker picker:
-                    var index = Enumerable.Range(0, picker.Items.Count)
-                        .FirstOrDefault(i => string.Equals(picker.Items[i], item, StringComparison.OrdinalIgnoreCase), -1);
-                    picker.SelectedIndex = index >= 0 ? index : throw new InvalidOperationException($"\"{item}\" is not in the list ({string.Join(", ", picker.Items)})");
+                    Choose(picker, item);
                     break;
                 case DatePicker date:
                     date.Date = DateTime.Parse(item, System.Globalization.CultureInfo.InvariantCulture);
@@ -255,6 +331,13 @@ namespace IPatient.Host
                 case var other:
                     throw new InvalidOperationException($"\"{TextOf(other)}\" is not a list");
             }
+        }
+
+        static void Choose(Picker picker, string item)
+        {
+            var index = Enumerable.Range(0, picker.Items.Count)
+                .FirstOrDefault(i => string.Equals(picker.Items[i], item, StringComparison.OrdinalIgnoreCase), -1);
+            picker.SelectedIndex = index >= 0 ? index : throw new InvalidOperationException($"\"{item}\" is not in the list ({string.Join(", ", picker.Items)})");
         }
 
         /// <summary>
