@@ -61,14 +61,15 @@ namespace IPatient.Services.Web
         }
 
         /// <summary>
-        /// Sends the signed-in user's first mobile with this device's push token; false without a
-        /// user or a token.
+        /// Sends the signed-in user's first mobile (the stored one while signed in and none is
+        /// loaded yet) with this device's push token; false without a user or a token.
         /// </summary>
         private Task<bool> SendDevice(string path, bool isLogin)
         {
             return Try(async () =>
             {
-                var patient = Root.Instance.Currentuser?.Patients?.FirstOrDefault(p => !string.IsNullOrWhiteSpace(p.Mobile));
+                var user = Root.Instance.Currentuser ?? (App.IsLogin == "True" ? await ViewModelLocator.Resolve<BO.IUserService>().GetUser().ConfigureAwait(false) : null);
+                var patient = user?.Patients?.FirstOrDefault(p => !string.IsNullOrWhiteSpace(p.Mobile));
                 string token = App.NotificationToken;
                 if (patient == null || string.IsNullOrWhiteSpace(token))
                 {
