@@ -70,11 +70,17 @@ namespace Backend
         }
 
         /// <summary>
-        /// Issues a fresh OTP for the mobile (the old one stops counting) and "sends" it.
+        /// Issues a fresh OTP for the mobile, never the one it replaces (the old one stops
+        /// counting), and "sends" it.
         /// </summary>
         public int IssueOtp(string mobile, string channel)
         {
-            int otp = Random.Shared.Next(1000, 10000);
+            int otp;
+            do
+            {
+                otp = Random.Shared.Next(1000, 10000);
+            }
+            while (Otps.TryGetValue(mobile, out int old) && old == otp);
             Otps[mobile] = otp;
             string message = $"{channel} to {mobile}: your i-Patients OTP is {otp}";
             Messages.Add(message);
