@@ -13,8 +13,8 @@ namespace IPatient.Host
     public static class Program
     {
         const string Help = @"Commands (one per line):
-  screen                 print what the page on top shows
-  tap TEXT [N]           tap the (N-th) control that shows TEXT
+  screen                 print what the page on top shows (texts, and images by source)
+  tap TEXT [N]           tap the (N-th) control that shows TEXT (or an image of that file name)
   type FIELD = TEXT      type TEXT into the entry that shows FIELD (its placeholder or text)
   pick FIELD = ITEM      pick ITEM in the picker that shows FIELD, or a date (yyyy-MM-dd)
   toggle [N]             flip the (N-th) switch or check box
@@ -72,9 +72,14 @@ namespace IPatient.Host
             {
                 case "screen":
                     Console.WriteLine($"[{Screen.Current.GetType().Name}]");
-                    foreach (var text in Screen.Texts())
+                    foreach (var element in Screen.Elements(Screen.Current))
                     {
-                        Console.WriteLine("  " + text.Replace("\n", " "));
+                        // Images show their source: "tap" takes a file name.
+                        var text = Screen.TextOf(element) ?? (element.GetType().GetProperty("Source")?.GetValue(element) is ImageSource image ? $"[image {image}]" : null);
+                        if (!string.IsNullOrWhiteSpace(text))
+                        {
+                            Console.WriteLine("  " + text.Replace("\n", " "));
+                        }
                     }
                     break;
                 case "tap":

@@ -46,7 +46,7 @@ namespace IPatient.Host
 
         /// <summary>
         /// The visible elements of a page in order, with the rows of its lists made from their
-        /// templates as a renderer makes them.
+        /// templates as a renderer makes them (a list view's header and footer around its rows).
         /// </summary>
         public static IEnumerable<Element> Elements(Element root)
         {
@@ -56,7 +56,7 @@ namespace IPatient.Host
             }
             yield return root;
             IEnumerable<Element> children = root is ItemsView items ? Rows(items)
-                : root is ListView list ? list.TemplatedItems.Cast<Element>()
+                : root is ListView list ? new[] { list.HeaderElement }.Concat(list.TemplatedItems).Concat(new[] { list.FooterElement })
                 : root is ViewCell cell ? new Element[] { cell.View }
                 : root is Page page && NavigationPage.GetTitleView(page) != null
                     ? new Element[] { NavigationPage.GetTitleView(page) }.Concat(LogicalChildren(root))
@@ -151,16 +151,25 @@ namespace IPatient.Host
         }
 
         /// <summary>
-        /// The n-th (from 1) shown element whose text is the given one, or failing that contains
-        /// it, ignoring case.
+        /// The n-th (from 1) shown element whose text is the given one (same case first, then any
+        /// case), or failing that contains it, ignoring case; or an image with that file name.
         /// </summary>
         public static Element Find(string text, int nth = 1, Page page = null)
         {
             var shown = Elements(page ?? Current).Where(e => TextOf(e) != null).ToList();
-            var found = shown.Where(e => string.Equals(TextOf(e).Trim(), text, StringComparison.OrdinalIgnoreCase)).ToList();
+            var found = shown.Where(e => string.Equals(TextOf(e).Trim(), text, StringComparison.Ordinal)).ToList();
+            if (found.Count < nth)
+            {
+                found = shown.Where(e => string.Equals(TextOf(e).Trim(), text, StringComparison.OrdinalIgnoreCase)).ToList();
+            }
             if (found.Count < nth)
             {
                 found = shown.Where(e => TextOf(e).IndexOf(text, StringComparison.OrdinalIgnoreCase) >= 0).ToList();
+            }
+            if (found.Count < nth)
+            {
+                // An image that shows no text: its file name.
+                found = Elements(page ?? Current).Where(e => e is Image image && image.Source is FileImageSource file && string.Equals(file.File, text, StringComparison.OrdinalIgnoreCase)).ToList();
             }
             if (found.Count < nth)
             {

@@ -44,11 +44,13 @@ namespace FormsPlatform
         /// <summary>Set when the app asks to quit.</summary>
         public static bool QuitRequested { get; internal set; }
 
-        /// <summary>Forms.Init: Device services, system resources, Application.Properties saved to propertiesFile.
+        /// <summary>Forms.Init: Device services, system resources, Application.Properties saved to propertiesFile
+        /// (isolated storage in a folder beside it).
         /// May be called again (a new app start); it resets the records and the answerers.</summary>
         public static void Init(string propertiesFile, string runtimePlatform = Device.Android)
         {
-            Device.PlatformServices = new HeadlessPlatformServices(runtimePlatform);
+            Device.PlatformServices = new HeadlessPlatformServices(runtimePlatform,
+                System.IO.Path.Combine(System.IO.Path.GetDirectoryName(System.IO.Path.GetFullPath(propertiesFile)), "IsolatedStorage"));
             Device.Info = new HeadlessDeviceInfo();
             Device.SetIdiom(TargetIdiom.Phone);
             DependencyService.RegisterSingleton<ISystemResourcesProvider>(new SystemResourcesProvider());

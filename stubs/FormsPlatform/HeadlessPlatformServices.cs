@@ -21,9 +21,12 @@ namespace FormsPlatform
         static readonly ConcurrentQueue<Action> Pending = new ConcurrentQueue<Action>();
         static readonly HttpClient Http = new HttpClient();
 
-        public HeadlessPlatformServices(string runtimePlatform)
+        readonly string _storage;
+
+        public HeadlessPlatformServices(string runtimePlatform, string storage)
         {
             RuntimePlatform = runtimePlatform;
+            _storage = storage;
         }
 
         public string RuntimePlatform { get; }
@@ -85,8 +88,8 @@ namespace FormsPlatform
             return await response.Content.ReadAsStreamAsync().ConfigureAwait(false);
         }
 
-        public IIsolatedStorageFile GetUserStoreForApplication() =>
-            throw new NotSupportedException("The stand-in platform has no isolated storage.");
+        // UriImageSource keeps its download cache here (asked once, when the first one is made).
+        public IIsolatedStorageFile GetUserStoreForApplication() => new FolderStorage(_storage);
 
         public void OpenUriAction(Uri uri) => HeadlessPlatform.RecordUri(uri);
 
@@ -141,6 +144,28 @@ namespace FormsPlatform
             {
             }
         }
+    }
+
+    /// <summary>The app's isolated storage: a folder.</summary>
+    sealed class FolderStorage : IIsolatedStorageFile
+    {
+        readonly string _root;
+
+        public FolderStorage(string root) => _root = root;
+
+        string Full(string path) => Path.Combine(_root, path);
+
+        public Task CreateDirectoryAsync(string path) => Task.FromResult(Directory.CreateDirectory(Full(path)));
+
+        public Task<bool> GetDirectoryExistsAsync(string path) => Task.FromResult(Directory.Exists(Full(path)));
+
+        public Task<bool> GetFileExistsAsync(string path) => Task.FromResult(File.Exists(Full(path)));
+
+        public Task<DateTimeOffset> GetLastWriteTimeAsync(string path) => Task.FromResult(new DateTimeOffset(File.GetLastWriteTimeUtc(Full(path))));
+
+        public Task<Stream> OpenFileAsync(string path, FileMode mode, FileAccess access) => Task.FromResult<Stream>(new FileStream(Full(path), mode, access));
+
+        public Task<Stream> OpenFileAsync(string path, FileMode mode, FileAccess access, FileShare share) => Task.FromResult<Stream>(new FileStream(Full(path), mode, access, share));
     }
 
     /// <summary>Animation ticks every 16 ms, delivered as main-thread work.</summary>

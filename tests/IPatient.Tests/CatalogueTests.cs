@@ -1,0 +1,298 @@
+using System;
+using System.Linq;
+using FFImageLoading.Forms;
+using FormsPlatform;
+using IPatient.Host;
+using IPatient.Services.DataBase;
+using IPatient.ViewModels.Base;
+using IPatient.Views;
+using IPatient.Views.PopUps;
+using Rg.Plugins.Popup.Services;
+using Xamarin.Forms;
+using Xunit;
+using UserDialogs = Acr.UserDialogs.UserDialogs;
+
+namespace IPatient.Tests
+{
+    /// <summary>
+    /// The dashboard, the test catalogue, the cart and checkout into a home-sampling order.
+    /// </summary>
+    [Collection("App")]
+    public class CatalogueTests : IClassFixture<BackendFixture>, IDisposable
+    {
+        const string Mobile = "03001234567";
+        const string CartGlyph = "&#xf217;";
+        readonly BackendFixture _backend;
+
+        public CatalogueTests(BackendFixture backend)
+        {
+            _backend = backend;
+            Dispose();
+            Environment.SetEnvironmentVariable("IPATIENT_GPS", "31.5200,74.3500");
+        }
+
+        /// <summary>
+        /// A new process: nothing loaded into memory or shown yet, the network up, no GPS fix.
+        /// </summary>
+        public void Dispose()
+        {
+            while (PopupNavigation.Instance.PopupStack.Any())
+            {
+                PopupNavigation.Instance.PopAsync().Wait();
+            }
+            Root.Instance.Tests = null;
+            Root.Instance.Locations = null;
+            Root.Instance.Promos = null;
+            Environment.SetEnvironmentVariable("IPATIENT_NETWORK", null);
+            Environment.SetEnvironmentVariable("IPATIENT_GPS", null);
+        }
+
+        void Home(bool signIn = false)
+        {
+            _ = signIn ? Phone.SignIn(_backend, Mobile) : Phone.Launch(_backend);
+            Screen.Tab("Home");
+            Assert.True(Screen.WaitFor(() => Root.Instance.Tests != null), "the catalogue did not load");
+        }
+
+        static void AllTests(string search)
+        {
+            Screen.Tap("All");
+            Assert.True(Screen.WaitFor(() => Screen.Current is TestView));
+            Screen.Type("Search", search);
+        }
+
+        static int Rows() => Screen.Texts().Count(t => t == "Detail");
+
+        /// <summary>
+        /// Switches the given family members (1 = first) in the open family popup and adds.
+        /// </summary>
+        static void AddToCart(params int[] members)
+        {
+            Assert.True(Screen.WaitFor(() => Screen.Current is FamilyPopup), "the family popup did not open");
+            foreach (var member in members)
+            {
+                Screen.Toggle(member);
+            }
+            Screen.Tap("Add to Cart");
+            Assert.True(Screen.WaitFor(() => Screen.Texts().Contains("Cart updated.")));
+            Screen.Tap("Ok");
+        }
+
+        static void OpenCart()
+        {
+            Screen.Tap(Screen.Find($"{Root.Instance.Cart.Count}"));
+            Assert.True(Screen.WaitFor(() => Screen.Current is CartView));
+        }
+
+        [Fact]
+        public void HomeShowsPromosTilesAndOthersAndCachesTheCatalogueAndLabs()
+        {
+            Home();
+
+            Assert.True(Screen.WaitFor(() => Screen.Elements(Screen.Current).OfType<CachedImage>().Count(i => i.Source is UriImageSource) == 3));
+            var slide = (UriImageSource)Screen.Elements(Screen.Current).OfType<CachedImage>().First(i => i.Source is UriImageSource).Source;
+            Assert.Equal(_backend.Url + "api/promos/winter-checkup.bmp", slide.Uri.ToString());
+            Assert.Superset(new[] { "Quick Services", "Book", "All", "Health Cards", "Track Order", "Others", "Medicine", "Radiology", "Appointment", "Home Care", "Ambulance" }.ToHashSet(), Screen.Texts().ToHashSet());
+            var db = DbClient.GetConnection();
+            Assert.True(Screen.WaitFor(() => db.Table<LocationTable>().CountAsync().Result == 6 && db.Table<TestTable>().CountAsync().Result == _backend.Store.Tests.Count));
+        }
+
+        [Fact]
+        public void CatalogueComesFromTheCacheUntilTheNextDayAndStaleOfflineKeepsIt()
+        {
+            Home();
+            var db = DbClient.GetConnection();
+            int i = _backend.Store.Tests.FindIndex(t => t.Name == "Beta hCG");
+            _backend.Store.Tests[i] = _backend.Store.Tests[i] with { Rate = 1750 };
+            decimal Rate() => Root.Instance.Tests.Single(t => t.Name == "Beta hCG").Rate;
+
+            Dispose();
+            Home();
+            Assert.Equal(1700, Rate());
+
+            db.ExecuteAsync("update TestTable set RefreshDate = ?", DateTime.Now.AddDays(-1).Ticks).Wait();
+            Dispose();
+            Environment.SetEnvironmentVariable("IPATIENT_NETWORK", "none");
+            Home();
+            Assert.Equal(1700, Rate());
+
+            Dispose();
+            Home();
+            Assert.Equal(1750, Rate());
+            Assert.Equal(DateTime.Today, db.Table<TestTable>().FirstAsync().Result.RefreshDate.Date);
+            db.DeleteAllAsync<TestTable>().Wait();
+        }
+
+        [Fact]
+        public void AllTestsFiltersOnThreeOrMoreLettersInAnyCaseAndToastsNoMatch()
+        {
+            Home();
+
+            AllTests("bl");
+            Assert.Equal(_backend.Store.Tests.Count, Rows());
+            Screen.Type("bl", "BLOOD");
+            Assert.Equal(4, Rows());
+            Assert.Contains("Complete Blood Count", Screen.Texts());
+            Screen.Type("BLOOD", "xyz");
+            Assert.Equal(0, Rows());
+            Assert.Equal("No test found with the name 'xyz'", UserDialogs.Toasts.Last());
+        }
+
+        [Fact]
+        public void TestDetailShowsNameSynonymsGenderFastingRateAndIncludedTests()
+        {
+            Home();
+            AllTests("lipid");
+
+            Screen.Tap("Detail");
+
+            Assert.True(Screen.WaitFor(() => Screen.Current is TestDetailView && Screen.Texts().Contains("2200 PKR")));
+            Assert.Equal(new[] { "Lipid Profile", "Cholesterol Profile", "Recommended for: Both", "Do not eat or drink anything (except water) 8-10 hours before test.", "2200 PKR", "Includes 2 Tests", "Serum Cholesterol", "Serum Triglycerides", "Add To Cart" },
+                Screen.Texts().Skip(3).Where(t => t.Length > 1));
+            Screen.Back();
+            Screen.Type("lipid", "Blood Sugar Random");
+            Screen.Tap("Detail");
+            Assert.True(Screen.WaitFor(() => Screen.Texts().Contains("200 PKR")));
+            Assert.DoesNotContain("Do not eat or drink anything (except water) 8-10 hours before test.", Screen.Texts());
+            Assert.DoesNotContain(Screen.Texts(), t => t.StartsWith("Includes"));
+        }
+
+        [Fact]
+        public void FamilyPopupPutsSwitchedOnMembersInTheCartAndTakesSwitchedOffOnesOut()
+        {
+            Home(true);
+            AllTests("lipid");
+
+            Screen.Tap(CartGlyph);
+            Assert.True(Screen.WaitFor(() => Screen.Current is FamilyPopup));
+            Assert.Equal(new[] { "Lipid Profile", "Please select family member", "Ali Raza", "[off]", "Sana Ali", "[off]", "Ahmed Ali", "[off]" }, Screen.Texts().Take(8));
+            AddToCart(1, 2);
+            Assert.Contains("2", Screen.Texts());
+            Screen.Tap("Detail");
+            Assert.True(Screen.WaitFor(() => Screen.Current is TestDetailView));
+            Screen.Tap("Add To Cart");
+            Assert.True(Screen.WaitFor(() => Screen.Current is FamilyPopup));
+            Assert.Equal(new[] { "[on]", "[on]", "[off]" }, Screen.Texts().Where(t => t.StartsWith("[")));
+            AddToCart(1);
+
+            Assert.Equal(new[] { "Sana Ali" }, Root.Instance.Cart.Select(c => c.Family.Name));
+            Assert.Contains("1", Screen.Texts());
+        }
+
+        [Fact]
+        public void SignedOutAddToCartOpensTheLoginPopup()
+        {
+            Home();
+            AllTests("lipid");
+
+            Screen.Tap(CartGlyph);
+
+            Assert.True(Screen.WaitFor(() => Screen.Current is Login));
+            Assert.Empty(Root.Instance.Cart);
+        }
+
+        [Fact]
+        public void CartGroupsByMemberWithTotalsAndRemovesOnlyWhenConfirmed()
+        {
+            Home(true);
+            AllTests("lipid");
+            Screen.Tap(CartGlyph);
+            AddToCart(1, 2);
+            Screen.Type("lipid", "complete blood");
+            Screen.Tap(CartGlyph);
+            AddToCart(1);
+
+            OpenCart();
+            Assert.Equal(new[] { "My Cart", "Ali Raza", "Lipid Profile", "2200 PKR", "Complete Blood Count", "900 PKR", "Sana Ali", "Lipid Profile", "2200 PKR", "Total Test: 3", "5300 PKR", "Proceed To Check out" }, Screen.Texts());
+            Screen.Tap("delete.png", 3);
+            Assert.Equal(3, Root.Instance.Cart.Count);
+            UserDialogs.AnswerConfirm = message => true;
+            Screen.Tap("delete.png", 3);
+            Assert.True(Screen.WaitFor(() => Screen.Texts().Contains("Total Test: 2")));
+            Screen.Tap("delete.png", 1);
+            Screen.Tap("delete.png", 1);
+            Assert.True(Screen.WaitFor(() => Screen.Texts().SequenceEqual(new[] { "My Cart", "Your cart is empty." })));
+        }
+
+        [Fact]
+        public void CheckoutOfAPlacePickedOnTheMapPlacesTheOrderAndStoresTheRequest()
+        {
+            Home(true);
+            AllTests("lipid");
+            Screen.Tap(CartGlyph);
+            AddToCart(1, 3);
+            OpenCart();
+
+            Screen.Tap("Proceed To Check out");
+            Assert.True(Screen.WaitFor(() => Screen.Current is ConfirmCheckoutView && Screen.Texts().Contains("MM Alam Road, Gulberg II, Lahore, Pakistan")));
+            Assert.Equal(new[] { "Ali Raza", "x1", "2200 PKR", "Ahmed Ali", "x1", "2200 PKR", "Total Test: 2", "4400 PKR" }, Screen.Texts().Skip(2).Take(8));
+            Screen.Tap("Pick on Map");
+            Assert.True(Screen.WaitFor(() => Screen.Texts().Contains("MM Alam Road, Gulberg II, Lahore, Pakistan") && !Screen.Elements(Screen.Current).OfType<ListView>().Any()));
+            Screen.Type("MM Alam Road, Gulberg II, Lahore, Pakistan", "Liberty");
+            Assert.True(Screen.WaitFor(() => Screen.Texts().Contains("Liberty Market")));
+            Screen.Tap("Liberty Market");
+            Assert.True(Screen.WaitFor(() => Screen.Texts().Contains("Liberty Market, Gulberg III, Lahore, Pakistan")));
+            Screen.Tap("Confirm Address");
+            var tomorrow = DateTime.Today.AddDays(1);
+            Screen.Pick(Screen.Texts().First(t => t.Contains('/')), tomorrow.ToString("yyyy-MM-dd"));
+            Assert.True(Screen.WaitFor(() => ((Picker)Screen.Find("Select time slot")).Items.Count == 13));
+            Screen.Pick("Select time slot", "10:00");
+            Screen.Tap("Check out");
+
+            Assert.True(Screen.WaitFor(() => Screen.Current is PromptMessage));
+            var order = _backend.Store.Orders.Last();
+            Assert.Equal((1001, tomorrow.AddHours(10), "Liberty Market, Gulberg III, Lahore, Pakistan"), (order.Patient.ID, order.Pickup, order.Address.Address));
+            Assert.Equal(new[] { 1004 }, order.TestCodes);
+            Assert.Contains($"scheduled for {tomorrow.AddHours(10):f} at Liberty Market, Gulberg III, Lahore, Pakistan. Your visit number is {order.Number}", string.Join(" ", Screen.Texts()));
+            Assert.Equal("Ali Raza", DbClient.GetConnection().Table<RequestTable>().FirstAsync(r => r.RequestID == order.Uuid).Result.PatientName);
+            Assert.Empty(Root.Instance.Cart);
+        }
+
+        [Fact]
+        public void CheckoutToASavedAddressNeedsATimeSlot()
+        {
+            Home(true);
+            AllTests("lipid");
+            Screen.Tap(CartGlyph);
+            AddToCart(2);
+            OpenCart();
+            Screen.Tap("Proceed To Check out");
+            Assert.True(Screen.WaitFor(() => Screen.Current is ConfirmCheckoutView && Screen.Texts().Contains("MM Alam Road, Gulberg II, Lahore, Pakistan")));
+            Screen.Tap("Saved Addresses");
+            Assert.True(Screen.WaitFor(() => Screen.Texts().Contains("Flat 4, Block C, Model Town, Lahore")));
+            Screen.Tap("Flat 4, Block C, Model Town, Lahore");
+            Screen.Tap("Close");
+            int orders = _backend.Store.Orders.Count;
+
+            Screen.Tap("Check out");
+            Assert.True(Screen.WaitFor(() => Screen.Texts().Contains("please select time slot.")));
+            Assert.Equal(orders, _backend.Store.Orders.Count);
+            Screen.Tap("Ok");
+            Screen.Pick(Screen.Texts().First(t => t.Contains('/')), DateTime.Today.AddDays(2).ToString("yyyy-MM-dd"));
+            Assert.True(Screen.WaitFor(() => ((Picker)Screen.Find("Select time slot")).Items.Count == 13));
+            Screen.Pick("Select time slot", "07:00");
+            Screen.Tap("Check out");
+
+            Assert.True(Screen.WaitFor(() => _backend.Store.Orders.Count == orders + 1));
+            Assert.Equal((1002, 2), (_backend.Store.Orders.Last().Patient.ID, _backend.Store.Orders.Last().Address.Id));
+        }
+
+        [Fact]
+        public void ProceedOfflineOrWithTheLocationServiceOffStaysOnTheCart()
+        {
+            Home(true);
+            AllTests("lipid");
+            Screen.Tap(CartGlyph);
+            AddToCart(1);
+            OpenCart();
+            Environment.SetEnvironmentVariable("IPATIENT_NETWORK", "none");
+
+            Screen.Tap("Proceed To Check out");
+            Assert.True(Screen.WaitFor(() => HeadlessPlatform.Alerts.LastOrDefault()?.Message == "Please make sure you are conected to internet"));
+            Dispose();
+            Screen.Tap("Proceed To Check out");
+            Assert.True(Screen.WaitFor(() => HeadlessPlatform.Alerts.LastOrDefault()?.Message == "Please make sure device location service is enabled."));
+            Assert.IsType<CartView>(Screen.Current);
+        }
+    }
+}
