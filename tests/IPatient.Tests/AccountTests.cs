@@ -115,9 +115,9 @@ namespace IPatient.Tests
             int sms = _backend.Otp(Ali), sent = _backend.Store.Messages.Count;
 
             Screen.Tap("Resend OTP");
-            Assert.True(Screen.WaitFor(() => _backend.Store.Messages.Count == sent + 1));
+            Assert.True(Screen.WaitFor(() => _backend.Store.Messages.Count == sent + 1 && !Acr.UserDialogs.UserDialogs.IsLoading));
             Screen.Tap("Call me");
-            Assert.True(Screen.WaitFor(() => _backend.Store.Messages.Count == sent + 2));
+            Assert.True(Screen.WaitFor(() => _backend.Store.Messages.Count == sent + 2 && !Acr.UserDialogs.UserDialogs.IsLoading));
             Assert.StartsWith($"Call to {Ali}", _backend.Store.Messages.Last());
             Screen.Type("OTP", $"{sms}");
             Screen.Tap("CONFIRM");

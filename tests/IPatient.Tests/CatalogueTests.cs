@@ -203,7 +203,7 @@ namespace IPatient.Tests
             AddToCart(1);
 
             OpenCart();
-            Assert.Equal(new[] { "My Cart", "Ali Raza", "Lipid Profile", "2200 PKR", "Complete Blood Count", "900 PKR", "Sana Ali", "Lipid Profile", "2200 PKR", "Total Test: 3", "5300 PKR", "Proceed To Check out" }, Screen.Texts());
+            Assert.Equal(new[] { "My Cart", "Ali Raza", "Lipid Profile", "2200 PKR", "delete.png", "Complete Blood Count", "900 PKR", "delete.png", "Sana Ali", "Lipid Profile", "2200 PKR", "delete.png", "Total Test: 3", "5300 PKR", "Proceed To Check out" }, Screen.Texts());
             Screen.Tap("delete.png", 3);
             Assert.Equal(3, Root.Instance.Cart.Count);
             UserDialogs.AnswerConfirm = message => true;

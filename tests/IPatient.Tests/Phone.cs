@@ -27,6 +27,8 @@ namespace IPatient.Tests
         /// </summary>
         public static App Launch(BackendFixture backend)
         {
+            // One app runs at a time on a phone: let the last one's loading finish first.
+            Screen.WaitFor(() => new[] { Root.Instance.TetsDataState, Root.Instance.LocationDataState, Root.Instance.SliderDataState }.All(s => s != Models.Enums.DataState.Fetching));
             SignedOut();
             var app = Head.Start(backend.Url, DataFolder);
             if (!app.Properties.TryGetValue("onboardingcompleted", out var done) || !(bool)done)
