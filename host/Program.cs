@@ -16,7 +16,7 @@ namespace IPatient.Host
   screen                 print what the page on top shows
   tap TEXT [N]           tap the (N-th) control that shows TEXT
   type FIELD = TEXT      type TEXT into the entry that shows FIELD (its placeholder or text)
-  pick FIELD = ITEM      pick ITEM in the picker that shows FIELD, or a date (yyyy-MM-dd)
+  pick FIELD = ITEM      pick ITEM in the picker that shows FIELD (or is under the caption FIELD), or a date (yyyy-MM-dd)
   toggle [N]             flip the (N-th) switch or check box
   tab TITLE              bring a main tab to the front
   back                   close the popup on top, or go back a page

@@ -151,13 +151,14 @@ namespace IPatient.Host
         }
 
         /// <summary>
-        /// The n-th (from 1) shown element whose text is the given one, or failing that contains
-        /// it, ignoring case.
+        /// The n-th (from 1) shown element whose text is the given one (those in the same case
+        /// first), or failing that contains it, ignoring case.
         /// </summary>
         public static Element Find(string text, int nth = 1, Page page = null)
         {
             var shown = Elements(page ?? Current).Where(e => TextOf(e) != null).ToList();
-            var found = shown.Where(e => string.Equals(TextOf(e).Trim(), text, StringComparison.OrdinalIgnoreCase)).ToList();
+            var found = shown.Where(e => string.Equals(TextOf(e).Trim(), text, StringComparison.OrdinalIgnoreCase))
+                .OrderBy(e => TextOf(e).Trim() == text ? 0 : 1).ToList();
             if (found.Count < nth)
             {
                 found = shown.Where(e => TextOf(e).IndexOf(text, StringComparison.OrdinalIgnoreCase) >= 0).ToList();
@@ -238,11 +239,13 @@ namespace IPatient.Host
         }
 
         /// <summary>
-        /// Picks an item in the picker that shows the text, or sets the date picker's date.
+        /// Picks an item in the picker that shows the text, or sets the date picker's date; a
+        /// caption stands for the first picker after it (a picker with no title shows nothing).
         /// </summary>
         public static void Pick(string field, string item)
         {
-            switch (Find(field))
+            var found = Find(field);
+            switch (found is Picker || found is DatePicker ? found : Elements(Current).SkipWhile(e => e != found).FirstOrDefault(e => e is Picker || e is DatePicker) ?? found)
             {
                 case Picker picker:
                     var index = Enumerable.Range(0, picker.Items.Count)

@@ -315,6 +315,15 @@ namespace IPatient.Views
                 TextColor = Color.FromHex("#212564")
             };
             cardsGrid.Children.Add(trackOrderFrame);
+
+            cardsGrid.ColumnDefinitions.Add(new ColumnDefinition { Width = GridLength.Star });
+            var travelFrame = new Frame { BackgroundColor = Color.FromHex("#AFC4F9"), CornerRadius = 10, HasShadow = false };
+            Grid.SetColumn(travelFrame, 2);
+            var travelTap = new TapGestureRecognizer();
+            travelTap.SetBinding(TapGestureRecognizer.CommandProperty, "TravelRequestCollectionCommand");
+            travelFrame.GestureRecognizers.Add(travelTap);
+            travelFrame.Content = new Label { HorizontalTextAlignment = TextAlignment.Center, Style = (Style)FindResource("TextSubHeadline"), Text = "Travel", TextColor = Color.White };
+            cardsGrid.Children.Add(travelFrame);
             contentGrid.Children.Add(cardsGrid);
 
             // Chat

@@ -361,29 +361,6 @@ namespace Backend
                     return o == null ? Results.NotFound() : Results.Ok(OrderInfo(o, true));
                 }
             });
-            // Not called by the app: the dispatch side, moving an order through the fleet states.
-            app.MapPost("/api/orders/{uuid}/state/{state}", (string uuid, string state) =>
-            {
-                lock (store)
-                {
-                    var o = store.Orders.FirstOrDefault(x => x.Uuid == uuid);
-                    if (o == null || !Store.OrderStates.Contains(state))
-                    {
-                        return o == null ? Results.NotFound() : Results.BadRequest("Unknown state.");
-                    }
-                    o.State = state;
-                    o.Modified = DateTime.Now;
-                    if (state == "assigned" || state == "reached" || state == "collected" || state == "delivered")
-                    {
-                        o.Rider ??= store.Riders[(o.Id - 1) % store.Riders.Count];
-                    }
-                    else if (state == "scheduled" || state == "needs_assignment")
-                    {
-                        o.Rider = null;
-                    }
-                    return Results.Ok(OrderInfo(o, true));
-                }
-            });
             app.MapPost("/api/requests/service", (JsonObject r) =>
             {
                 lock (store)

@@ -17,11 +17,6 @@ namespace Backend
         /// </summary>
         public static readonly string[] Relations = { "Self", "Spouse", "Child", "Parent", "GrandParent", "Sibling", "Friend", "Relative", "Neighbour", "Colleague", "Others" };
 
-        /// <summary>
-        /// The fleet service's order states, as the tracking page compares them.
-        /// </summary>
-        public static readonly string[] OrderStates = { "scheduled", "needs_assignment", "assigned", "reached", "collected", "delivered", "cancelled", "problem", "offline_in_progress", "unverified" };
-
         public List<Category> Categories { get; set; }
         public List<LabTest> Tests { get; set; }
         public List<JsonObject> Labs { get; set; }
