@@ -53,9 +53,8 @@ namespace IPatient.Tests
 
             OpenDetail(1);
 
-            Assert.True(Screen.WaitFor(() => Screen.Current is RequestTrackingView), "tracking did not open");
+            Shows("Sana", FamilyMobile, order.Address.Address, "assigned", "Rider", order.Rider.FirstName, order.Rider.Phone);
             Assert.Equal("Assigned", ReachedStep());
-            Assert.Subset(Screen.Texts().ToHashSet(), new HashSet<string> { "Sana", FamilyMobile, order.Address.Address, "assigned", "Rider", order.Rider.FirstName, order.Rider.Phone });
         }
 
         [Fact]
@@ -65,8 +64,7 @@ namespace IPatient.Tests
 
             Screen.Tap("Health Cards");
 
-            Assert.True(Screen.WaitFor(() => Screen.Texts().Contains("4000123412341234")), "the card did not show");
-            Assert.Subset(Screen.Texts().ToHashSet(), new HashSet<string> { "06/2027", "950" });
+            Shows("4000123412341234", "06/2027", "950");
         }
 
         [Fact]
@@ -130,7 +128,7 @@ namespace IPatient.Tests
             Assert.False(Screen.WaitFor(() => Screen.Current is RequestTrackingView, 1500), "an unknown order opened");
             Screen.Tap("Detail", 2);
 
-            Assert.True(Screen.WaitFor(() => Screen.Current is RequestTrackingView), "tracking did not open");
+            Shows("Sana", "scheduled");
             Assert.Equal("Scheduled", ReachedStep());
             Assert.DoesNotContain("Rider", Screen.Texts());
         }
@@ -144,7 +142,7 @@ namespace IPatient.Tests
             Screen.Tap("My Wallet");
 
             Assert.True(Screen.WaitFor(() => Screen.Current is BlueCardView && !Acr.UserDialogs.UserDialogs.IsLoading), "the wallet did not open");
-            Assert.Subset(Screen.Texts().ToHashSet(), new HashSet<string> { "0000000000000000", "000000", DateTime.Now.ToString("MM/yyyy") });
+            Shows("0000000000000000", "000000", DateTime.Now.ToString("MM/yyyy"));
         }
 
         [Fact]
@@ -213,6 +211,11 @@ namespace IPatient.Tests
             Screen.Tap("Detail", nth);
         }
 
+        private static void Shows(params string[] texts)
+        {
+            Assert.True(Screen.WaitFor(() => !texts.Except(Screen.Texts()).Any()), "shown: " + string.Join(" | ", Screen.Texts()));
+        }
+
         private static string ReachedStep()
         {
             return Screen.Elements(Screen.Current).OfType<StepView>().Single(s => s.Status == StepStatus.Completed).PrimaryFormattedText.ToString().Trim();
@@ -220,7 +223,7 @@ namespace IPatient.Tests
 
         private static void FillTravel(string pnr)
         {
-            Screen.Pick("Select Traveler", "Ahmed");
+            Assert.True(Screen.WaitFor(() => { Screen.Pick("Select Traveler", "Ahmed"); return true; }), "the family did not show");
             Screen.Type("Enter Passport number", "AB1234567");
             Screen.Type("Enter Ref/PNR number", pnr);
             Screen.Type("Enter flight number", "PK-785");
