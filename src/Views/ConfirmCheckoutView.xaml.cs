@@ -59,18 +59,15 @@ namespace IPatient.Views
                 if (Context.Pins.Any())
                 {
                     var currentPin = Context.Pins.FirstOrDefault();
-                    // Lookup uses the pin's position, which CameraIdled moves to the map centre;
-                    // if this runs before the idle update, the name belongs to the previous
-                    // centre.
-                    currentPin.Label = await Context.GetLocationName(currentPin.Position);
+                    currentPin.Label = await Context.GetLocationName(e.Position.Target);
                     // An empty or null name leaves the earlier selected position and pickup text
                     // unchanged.
                     if (!string.IsNullOrEmpty(currentPin.Label))
                     {
                         Context.SelectedPosition = new IPatient.Models.Arguments.Position()
                         {
-                            Latitude = currentPin.Position.Latitude,
-                            Longitude = currentPin.Position.Longitude
+                            Latitude = e.Position.Target.Latitude,
+                            Longitude = e.Position.Target.Longitude
                         };
                         Context.PickupText = currentPin.Label;
                         // Raises the change on this page, not on the view model, so only bindings

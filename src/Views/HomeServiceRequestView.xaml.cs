@@ -59,8 +59,8 @@ namespace IPatient.Views
                     {
                         Context.SelectedPosition = new IPatient.Models.Arguments.Position()
                         {
-                            Latitude = currentPin.Position.Latitude,
-                            Longitude = currentPin.Position.Longitude
+                            Latitude = e.Position.Target.Latitude,
+                            Longitude = e.Position.Target.Longitude
                         };
 
                         // PickupText and SelectedPosition are set together, only when a name was

@@ -227,23 +227,28 @@ namespace IPatient.Tests
             Assert.True(Screen.WaitFor(() => Screen.Current is ConfirmCheckoutView && Screen.Texts().Contains("MM Alam Road, Gulberg II, Lahore, Pakistan")));
             Assert.Equal(new[] { "Ali Raza", "x1", "2200 PKR", "Ahmed Ali", "x1", "2200 PKR", "Total Test: 2", "4400 PKR" }, Screen.Texts().Skip(2).Take(8));
             Screen.Tap("Pick on Map");
-            Assert.True(Screen.WaitFor(() => Screen.Texts().Contains("MM Alam Road, Gulberg II, Lahore, Pakistan") && !Screen.Elements(Screen.Current).OfType<ListView>().Any()));
+            Phone.MapAt("MM Alam Road, Gulberg II, Lahore, Pakistan");
+            Assert.True(Screen.WaitFor(() => !Screen.Elements(Screen.Current).OfType<ListView>().Any()));
             Screen.Type("MM Alam Road, Gulberg II, Lahore, Pakistan", "Liberty");
             Assert.True(Screen.WaitFor(() => Screen.Texts().Contains("Liberty Market")));
             Screen.Tap("Liberty Market");
-            Assert.True(Screen.WaitFor(() => Screen.Texts().Contains("Liberty Market, Gulberg III, Lahore, Pakistan")));
+            Phone.MapAt("Liberty Market, Gulberg III, Lahore, Pakistan");
+            Screen.Elements(Screen.Current).OfType<Xamarin.Forms.GoogleMaps.Map>().Single().MoveToRegion(
+                Xamarin.Forms.GoogleMaps.MapSpan.FromCenterAndRadius(new Xamarin.Forms.GoogleMaps.Position(31.4676, 74.2660), Xamarin.Forms.GoogleMaps.Distance.FromKilometers(1)));
+            Phone.MapAt("Emporium Mall, Johar Town, Lahore, Pakistan");
             Screen.Tap("Confirm Address");
+            Assert.True(Screen.WaitFor(() => !UserDialogs.IsLoading));
             var tomorrow = DateTime.Today.AddDays(1);
             Screen.Pick(Screen.Texts().First(t => t.Contains('/')), tomorrow.ToString("yyyy-MM-dd"));
-            Assert.True(Screen.WaitFor(() => ((Picker)Screen.Find("Select time slot")).Items.Count == 13));
+            Assert.True(Screen.WaitFor(() => !UserDialogs.IsLoading && ((Picker)Screen.Find("Select time slot")).Items.Count == 13));
             Screen.Pick("Select time slot", "10:00");
             Screen.Tap("Check out");
 
             Assert.True(Screen.WaitFor(() => Screen.Current is PromptMessage));
             var order = _backend.Store.Orders.Last();
-            Assert.Equal((1001, tomorrow.AddHours(10), "Liberty Market, Gulberg III, Lahore, Pakistan"), (order.Patient.ID, order.Pickup, order.Address.Address));
+            Assert.Equal((1001, tomorrow.AddHours(10), "Emporium Mall, Johar Town, Lahore, Pakistan", 31.4676), (order.Patient.ID, order.Pickup, order.Address.Address, order.Address.Latitude));
             Assert.Equal(new[] { 1004 }, order.TestCodes);
-            Assert.Contains($"scheduled for {tomorrow.AddHours(10):f} at Liberty Market, Gulberg III, Lahore, Pakistan. Your visit number is {order.Number}", string.Join(" ", Screen.Texts()));
+            Assert.Contains($"scheduled for {tomorrow.AddHours(10):f} at Emporium Mall, Johar Town, Lahore, Pakistan. Your visit number is {order.Number}", string.Join(" ", Screen.Texts()));
             Assert.Equal("Ali Raza", DbClient.GetConnection().Table<RequestTable>().FirstAsync(r => r.RequestID == order.Uuid).Result.PatientName);
             Assert.Empty(Root.Instance.Cart);
         }
@@ -269,7 +274,7 @@ namespace IPatient.Tests
             Assert.Equal(orders, _backend.Store.Orders.Count);
             Screen.Tap("Ok");
             Screen.Pick(Screen.Texts().First(t => t.Contains('/')), DateTime.Today.AddDays(2).ToString("yyyy-MM-dd"));
-            Assert.True(Screen.WaitFor(() => ((Picker)Screen.Find("Select time slot")).Items.Count == 13));
+            Assert.True(Screen.WaitFor(() => !UserDialogs.IsLoading && ((Picker)Screen.Find("Select time slot")).Items.Count == 13));
             Screen.Pick("Select time slot", "07:00");
             Screen.Tap("Check out");
 

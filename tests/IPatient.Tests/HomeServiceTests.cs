@@ -75,8 +75,8 @@ namespace IPatient.Tests
         static Map PickOnMap(HomeServiceRequestViewModel vm)
         {
             Screen.Tap("Pick on Map");
-            Assert.True(Screen.WaitFor(() => Screen.Texts().Contains("MM Alam Road, Gulberg II, Lahore, Pakistan") && !vm.AutoCompleteResultsVisible),
-                "the map did not open at the GPS fix");
+            Phone.MapAt("MM Alam Road, Gulberg II, Lahore, Pakistan");
+            Assert.True(Screen.WaitFor(() => !vm.AutoCompleteResultsVisible), "the map did not open at the GPS fix");
             return (Map)Screen.Current.FindByName("map");
         }
 

@@ -59,6 +59,17 @@ namespace IPatient.Tests
         }
 
         /// <summary>
+        /// Waits for the current page's map to come to rest on its pin with the name that the
+        /// camera's lookup gave it, shown in the address search: a lookup still in flight would
+        /// overwrite what is picked next.
+        /// </summary>
+        public static void MapAt(string name)
+        {
+            Assert.True(Screen.WaitFor(() => Screen.Elements(Screen.Current).OfType<Xamarin.Forms.GoogleMaps.Map>().Single().Pins.FirstOrDefault()?.Label == name
+                && Screen.Elements(Screen.Current).OfType<Entry>().Any(e => e.Placeholder == "Search Address" && e.Text == name)), "the map did not come to rest at " + name);
+        }
+
+        /// <summary>
         /// What a fresh installation has: no popups, no stored user, an empty cart.
         /// </summary>
         static void SignedOut()
