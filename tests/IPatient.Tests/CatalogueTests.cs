@@ -232,8 +232,7 @@ namespace IPatient.Tests
             Screen.Type("MM Alam Road, Gulberg II, Lahore, Pakistan", "Liberty");
             Assert.True(Screen.WaitFor(() => Screen.Texts().Contains("Liberty Market")));
             Screen.Tap("Liberty Market");
-            Phone.MapAt("Liberty Market, Gulberg III, Lahore, Pakistan");
-            Screen.Elements(Screen.Current).OfType<Xamarin.Forms.GoogleMaps.Map>().Single().MoveToRegion(
+            Phone.MapAt("Liberty Market, Gulberg III, Lahore, Pakistan").MoveToRegion(
                 Xamarin.Forms.GoogleMaps.MapSpan.FromCenterAndRadius(new Xamarin.Forms.GoogleMaps.Position(31.4676, 74.2660), Xamarin.Forms.GoogleMaps.Distance.FromKilometers(1)));
             Phone.MapAt("Emporium Mall, Johar Town, Lahore, Pakistan");
             Screen.Tap("Confirm Address");

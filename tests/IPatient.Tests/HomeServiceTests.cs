@@ -75,9 +75,9 @@ namespace IPatient.Tests
         static Map PickOnMap(HomeServiceRequestViewModel vm)
         {
             Screen.Tap("Pick on Map");
-            Phone.MapAt("MM Alam Road, Gulberg II, Lahore, Pakistan");
+            var map = Phone.MapAt("MM Alam Road, Gulberg II, Lahore, Pakistan");
             Assert.True(Screen.WaitFor(() => !vm.AutoCompleteResultsVisible), "the map did not open at the GPS fix");
-            return (Map)Screen.Current.FindByName("map");
+            return map;
         }
 
         static string Submit()

@@ -61,12 +61,14 @@ namespace IPatient.Tests
         /// <summary>
         /// Waits for the current page's map to come to rest on its pin with the name that the
         /// camera's lookup gave it, shown in the address search: a lookup still in flight would
-        /// overwrite what is picked next.
+        /// overwrite what is picked next. Gives that map.
         /// </summary>
-        public static void MapAt(string name)
+        public static Xamarin.Forms.GoogleMaps.Map MapAt(string name)
         {
-            Assert.True(Screen.WaitFor(() => Screen.Elements(Screen.Current).OfType<Xamarin.Forms.GoogleMaps.Map>().Single().Pins.FirstOrDefault()?.Label == name
+            var map = Screen.Elements(Screen.Current).OfType<Xamarin.Forms.GoogleMaps.Map>().Single();
+            Assert.True(Screen.WaitFor(() => map.Pins.FirstOrDefault()?.Label == name
                 && Screen.Elements(Screen.Current).OfType<Entry>().Any(e => e.Placeholder == "Search Address" && e.Text == name)), "the map did not come to rest at " + name);
+            return map;
         }
 
         /// <summary>
