@@ -151,7 +151,7 @@ namespace IPatient.Host
                 case SearchBar search:
                     return string.IsNullOrEmpty(search.Text) ? search.Placeholder : search.Text;
                 case Picker picker:
-                    return picker.SelectedItem == null ? picker.Title : picker.ItemDisplayBinding == null ? $"{picker.SelectedItem}" : picker.Items[picker.SelectedIndex];
+                    return picker.SelectedItem == null || picker.SelectedIndex < 0 ? picker.Title : picker.ItemDisplayBinding == null ? $"{picker.SelectedItem}" : picker.Items[picker.SelectedIndex];
                 case DatePicker date:
                     return date.Date.ToString(date.Format);
                 case Switch toggle:

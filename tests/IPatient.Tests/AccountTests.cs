@@ -151,6 +151,19 @@ namespace IPatient.Tests
             Assert.Contains(Root.Instance.Currentuser.Patients, p => p.ID == added.ID);
             Assert.Contains(Stored().Patients, p => p.ID == added.ID);
             Assert.True(Shows("Zara Khan"));
+
+            Screen.Tap("adduser");
+            Screen.Type("First Name", "Bilal");
+            Screen.Type("Last Name", "Khan");
+            Screen.Type("F/H Name", "Khalid Khan");
+            Screen.Tap("ADD");
+            Assert.True(Shows("All fields are required"));
+            Screen.Tap("Ok");
+            Assert.DoesNotContain(_backend.Store.Family("03217654321"), p => p.FirstName == "Bilal");
+            Screen.Pick("Gender", "Male");
+            Screen.Tap("ADD");
+            Assert.True(Shows("User successfully added."));
+            Assert.Equal(1, _backend.Store.Family("03217654321").Single(p => p.FirstName == "Bilal").Sex);
         }
 
         [Fact]

@@ -332,6 +332,7 @@ namespace IPatient.ViewModels.Base
         public async void ShowSignupDialog()
         {
             signup = new PatientInfo();
+            selectedGender = null;
             if (Root.Instance.Currentuser != null)
             {
                 signup.Mobile = Root.Instance.Currentuser.Patients?.FirstOrDefault()?.Mobile;
