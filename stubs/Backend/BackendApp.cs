@@ -267,11 +267,6 @@ namespace Backend
         {
             app.MapGet("/api/promos", (HttpRequest request) =>
                 store.Promos.Select(p => new { p.FileName, Url = $"{request.Scheme}://{request.Host}/api/promos/{Uri.EscapeDataString(p.FileName)}" }).ToList());
-            app.MapGet("/api/promos/{file}", (string file) =>
-            {
-                var p = store.Promos.FirstOrDefault(x => x.FileName == file);
-                return p == null ? Results.NotFound() : Results.File(Documents.Bmp(p.Color), "image/bmp");
-            });
             app.MapGet("/api/tests", () => store.Tests.Select(store.TestInfo).ToList());
             app.MapGet("/api/locations", () => store.Labs.Where(l => l["Status"]?.GetValue<bool>() != false).ToList());
         }

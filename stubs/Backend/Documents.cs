@@ -1,9 +1,7 @@
 // Stand-in for the lab's server: the files it serves, made on request from its data (report and
-// invoice PDFs, promo banner images).
+// invoice PDFs).
 using System;
-using System.Buffers.Binary;
 using System.Collections.Generic;
-using System.Globalization;
 using System.Linq;
 using System.Text;
 
@@ -53,37 +51,6 @@ namespace Backend
         {
             var ascii = new string((text ?? "").Select(c => c >= 32 && c < 127 ? c : '?').ToArray());
             return ascii.Replace("\\", "\\\\").Replace("(", "\\(").Replace(")", "\\)");
-        }
-
-        /// <summary>
-        /// A 24-bit BMP banner filled with one colour given as "#RRGGBB".
-        /// </summary>
-        public static byte[] Bmp(string color, int width = 320, int height = 120)
-        {
-            int rgb = int.Parse((color ?? "#808080").TrimStart('#'), NumberStyles.HexNumber);
-            int row = (width * 3 + 3) & ~3;
-            var bytes = new byte[54 + row * height];
-            bytes[0] = (byte)'B';
-            bytes[1] = (byte)'M';
-            BinaryPrimitives.WriteInt32LittleEndian(bytes.AsSpan(2), bytes.Length);
-            BinaryPrimitives.WriteInt32LittleEndian(bytes.AsSpan(10), 54);
-            BinaryPrimitives.WriteInt32LittleEndian(bytes.AsSpan(14), 40);
-            BinaryPrimitives.WriteInt32LittleEndian(bytes.AsSpan(18), width);
-            BinaryPrimitives.WriteInt32LittleEndian(bytes.AsSpan(22), height);
-            BinaryPrimitives.WriteInt16LittleEndian(bytes.AsSpan(26), 1);
-            BinaryPrimitives.WriteInt16LittleEndian(bytes.AsSpan(28), 24);
-            BinaryPrimitives.WriteInt32LittleEndian(bytes.AsSpan(34), row * height);
-            for (int y = 0; y < height; y++)
-            {
-                for (int x = 0; x < width; x++)
-                {
-                    int at = 54 + y * row + x * 3;
-                    bytes[at] = (byte)rgb;
-                    bytes[at + 1] = (byte)(rgb >> 8);
-                    bytes[at + 2] = (byte)(rgb >> 16);
-                }
-            }
-            return bytes;
         }
     }
 }

@@ -209,7 +209,7 @@ namespace Backend
     public record LabTest(int ID, string Code, string Name, string Description, string Synonyms, decimal Rate, bool IsFasting,
         string Specimen, string ReportDays, int Gender, List<int> Categories, List<string> IncludedTests);
 
-    public record PromoImage(string FileName, string Color);
+    public record PromoImage(string FileName);
 
     public record Place(string Id, string Name, string Address, double Latitude, double Longitude);
 
