@@ -4,7 +4,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using System.Threading;
 using Rg.Plugins.Popup.Services;
 using Xamarin.Forms;
 
@@ -173,18 +172,10 @@ namespace IPatient.Host
         }
 
         /// <summary>
-        /// Every text shown on the page on top, one line each.
-        /// </summary>
-        public static List<string> Texts(Page page = null)
-        {
-            return Elements(page ?? Current).Select(TextOf).Where(t => !string.IsNullOrWhiteSpace(t)).ToList();
-        }
-
-        /// <summary>
         /// The n-th (from 1) shown element whose text is the given one (in its case first), or
         /// failing that contains it, ignoring case; a tappable image shows its file name.
         /// </summary>
-        public static Element Find(string text, int nth = 1, Page page = null)
+        static Element Find(string text, int nth = 1, Page page = null)
         {
             var shown = Elements(page ?? Current).Where(e => TextOf(e) != null).ToList();
             var found = shown.Where(e => string.Equals(TextOf(e).Trim(), text, StringComparison.Ordinal)).ToList();
@@ -226,7 +217,7 @@ namespace IPatient.Host
             return ((segments.ItemsSource as IEnumerable)?.Cast<object>() ?? Enumerable.Empty<object>()).Select(s => $"{s}").ToList();
         }
 
-        public static void Tap(Element element)
+        static void Tap(Element element)
         {
             if (element is Button button)
             {
@@ -272,7 +263,7 @@ namespace IPatient.Host
         /// A picker the app opens by focusing it (a tap on something else), as a renderer opens
         /// its list; the user then picks in it.
         /// </summary>
-        public static Picker Opened { get; private set; }
+        static Picker Opened { get; set; }
 
         static readonly System.Runtime.CompilerServices.ConditionalWeakTable<Picker, object> Openable =
             new System.Runtime.CompilerServices.ConditionalWeakTable<Picker, object>();
@@ -403,29 +394,6 @@ namespace IPatient.Host
             {
                 Application.Current.MainPage.Navigation.PopAsync().Wait();
             }
-        }
-
-        /// <summary>
-        /// Waits until the condition holds, as a user waits for the screen; false after the time.
-        /// </summary>
-        public static bool WaitFor(Func<bool> condition, int milliseconds = 10000)
-        {
-            var until = DateTime.UtcNow.AddMilliseconds(milliseconds);
-            while (DateTime.UtcNow < until)
-            {
-                try
-                {
-                    if (condition())
-                    {
-                        return true;
-                    }
-                }
-                catch (InvalidOperationException)
-                {
-                }
-                Thread.Sleep(50);
-            }
-            return false;
         }
     }
 }

@@ -1,9 +1,9 @@
 using System;
-using System.IO;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
 using IPatient.Host;
 using IPatient.Services.BO;
-using IPatient.ViewModels;
 using IPatient.ViewModels.Base;
 using IPatient.Views;
 using IPatient.Views.PopUps;
@@ -37,11 +37,7 @@ namespace IPatient.Tests
             Screen.Tap("LOGIN");
         }
 
-        private bool Shows(string text) => Screen.WaitFor(() => Screen.Texts().Contains(text));
-
         private Backend.Patient Patient(long id) => _backend.Store.FindPatient(id);
-
-        private Models.Patient.Login Stored() => ViewModelLocator.Resolve<IUserService>().GetUser().Result;
 
         private bool Registered(string token)
         {
@@ -56,13 +52,13 @@ namespace IPatient.Tests
         {
             Phone.SignIn(_backend, Ali);
 
-            Assert.Equal(new long[] { 1001, 1002, 1003 }, Stored().Patients.Select(p => p.ID));
+            Assert.Equal(new long[] { 1001, 1002, 1003 }, Phone.Stored().Patients.Select(p => p.ID));
             Assert.Equal(new long[] { 1001, 1002, 1003 }, Root.Instance.Currentuser.Patients.Select(p => p.ID));
             Assert.Equal(new[] { "Ali Raza", "Sana Ali", "Ahmed Ali" }, Root.Instance.FamilyMembers.Select(f => f.Name));
             Assert.Equal("True", App.IsLogin);
-            Assert.True(Screen.WaitFor(() => Registered(App.NotificationToken)), "the device was not registered");
+            Assert.True(Phone.WaitFor(() => Registered(App.NotificationToken)), "the device was not registered");
             Screen.Tab("Account");
-            Assert.True(Shows("Ali Raza"));
+            Phone.Shows("Ali Raza");
         }
 
         [Fact]
@@ -70,20 +66,20 @@ namespace IPatient.Tests
         {
             Phone.Launch(_backend);
             Screen.Tap("Sampling");
-            Assert.True(Screen.WaitFor(() => Screen.Current is Login));
+            Assert.True(Phone.WaitFor(() => Screen.Current is Login));
             Screen.Back();
             Screen.Tap("Reports");
-            Assert.True(Shows("Please login first to get patients."));
+            Phone.Shows("Please login first to get patients.");
             Screen.Tap("Ok");
             Screen.Tap("Login");
-            Assert.True(Screen.WaitFor(() => Screen.Current is Login));
+            Assert.True(Phone.WaitFor(() => Screen.Current is Login));
             Screen.Back();
             Screen.Back();
             Screen.Tap("Tests");
-            Assert.True(Screen.WaitFor(() => Screen.Current is TestView && Screen.Texts().Contains("Complete Blood Count")));
-            var tests = (TestViewModel)Screen.Current.BindingContext;
-            tests.ViewFamilyCommand.Execute(Screen.Find("Complete Blood Count").BindingContext);
-            Assert.True(Screen.WaitFor(() => Screen.Current is Login));
+            Assert.True(Phone.WaitFor(() => Screen.Current is TestView && Phone.Texts().Contains("Complete Blood Count")));
+            Screen.Tap("&#xf217;");
+            Assert.True(Phone.WaitFor(() => Screen.Current is Login));
+            Assert.Empty(Root.Instance.Cart);
         }
 
         [Fact]
@@ -91,14 +87,14 @@ namespace IPatient.Tests
         {
             Phone.Launch(_backend);
             OpenLogin("0300123456");
-            Assert.True(Shows("Please enter valid number"));
+            Phone.Shows("Please enter valid number");
             Screen.Tap("Ok");
 
             OpenLogin(Ali);
-            Assert.True(Screen.WaitFor(() => Screen.Current is OTPAuthenticate));
+            Assert.True(Phone.WaitFor(() => Screen.Current is OTPAuthenticate));
             Screen.Type("OTP", $"{_backend.Otp(Ali) + 1}");
             Screen.Tap("CONFIRM");
-            Assert.True(Shows("OTP is not correct."));
+            Phone.Shows("OTP is not correct.");
             Screen.Tap("Ok");
 
             Assert.IsType<OTPAuthenticate>(Screen.Current);
@@ -111,22 +107,22 @@ namespace IPatient.Tests
         {
             Phone.Launch(_backend);
             OpenLogin(Ali);
-            Assert.True(Screen.WaitFor(() => Screen.Current is OTPAuthenticate));
+            Assert.True(Phone.WaitFor(() => Screen.Current is OTPAuthenticate));
             int sms = _backend.Otp(Ali), sent = _backend.Store.Messages.Count;
 
             Screen.Tap("Resend OTP");
-            Assert.True(Screen.WaitFor(() => _backend.Store.Messages.Count == sent + 1 && !Acr.UserDialogs.UserDialogs.IsLoading));
+            Assert.True(Phone.WaitFor(() => _backend.Store.Messages.Count == sent + 1 && !Acr.UserDialogs.UserDialogs.IsLoading));
             Screen.Tap("Call me");
-            Assert.True(Screen.WaitFor(() => _backend.Store.Messages.Count == sent + 2 && !Acr.UserDialogs.UserDialogs.IsLoading));
+            Assert.True(Phone.WaitFor(() => _backend.Store.Messages.Count == sent + 2 && !Acr.UserDialogs.UserDialogs.IsLoading));
             Assert.StartsWith($"Call to {Ali}", _backend.Store.Messages.Last());
             Screen.Type("OTP", $"{sms}");
             Screen.Tap("CONFIRM");
-            Assert.True(Shows("OTP is not correct."));
+            Phone.Shows("OTP is not correct.");
             Screen.Tap("Ok");
             Screen.Type("OTP", $"{_backend.Otp(Ali)}");
             Screen.Tap("CONFIRM");
 
-            Assert.True(Screen.WaitFor(() => Root.Instance.Currentuser != null && !PopupNavigation.Instance.PopupStack.Any()));
+            Assert.True(Phone.WaitFor(() => Root.Instance.Currentuser != null && !PopupNavigation.Instance.PopupStack.Any()));
         }
 
         [Fact]
@@ -135,7 +131,7 @@ namespace IPatient.Tests
             Phone.SignIn(_backend, "03217654321");
             Screen.Tab("Account");
             Screen.Tap("Manage Family");
-            Assert.True(Screen.WaitFor(() => Screen.Current is ManageFamilyView));
+            Assert.True(Phone.WaitFor(() => Screen.Current is ManageFamilyView));
             Screen.Tap("adduser");
             Screen.Type("First Name", "Zara");
             Screen.Type("Last Name", "Khan");
@@ -143,26 +139,26 @@ namespace IPatient.Tests
             Screen.Pick("Gender", "Female");
             Screen.Pick("Date of Birth", "2015-03-04");
             Screen.Tap("ADD");
-            Assert.True(Shows("User successfully added."));
+            Phone.Shows("User successfully added.");
             Screen.Tap("Ok");
 
             var added = _backend.Store.Family("03217654321").Single(p => p.FirstName == "Zara");
             Assert.Equal(("Khan", (byte)2, new DateTime(2015, 3, 4)), (added.LastName, added.Sex, added.DateOfBirth.Date));
             Assert.Contains(Root.Instance.Currentuser.Patients, p => p.ID == added.ID);
-            Assert.Contains(Stored().Patients, p => p.ID == added.ID);
-            Assert.True(Shows("Zara Khan"));
+            Assert.Contains(Phone.Stored().Patients, p => p.ID == added.ID);
+            Phone.Shows("Zara Khan");
 
             Screen.Tap("adduser");
             Screen.Type("First Name", "Bilal");
             Screen.Type("Last Name", "Khan");
             Screen.Type("F/H Name", "Khalid Khan");
             Screen.Tap("ADD");
-            Assert.True(Shows("All fields are required"));
+            Phone.Shows("All fields are required");
             Screen.Tap("Ok");
             Assert.DoesNotContain(_backend.Store.Family("03217654321"), p => p.FirstName == "Bilal");
             Screen.Pick("Gender", "Male");
             Screen.Tap("ADD");
-            Assert.True(Shows("User successfully added."));
+            Phone.Shows("User successfully added.");
             Assert.Equal(1, _backend.Store.Family("03217654321").Single(p => p.FirstName == "Bilal").Sex);
         }
 
@@ -170,32 +166,52 @@ namespace IPatient.Tests
         public void AnUnregisteredNumberIsPromptedToSignUpWithEveryFieldRequired()
         {
             var pushed = new System.Collections.Generic.List<string>();
-            EventHandler<Rg.Plugins.Popup.Events.PopupNavigationEventArgs> record = (s, e) => pushed.Add(e.Page is PromptMessage ? string.Join(" ", Screen.Texts(e.Page)) : e.Page.GetType().Name);
+            EventHandler<Rg.Plugins.Popup.Events.PopupNavigationEventArgs> record = (s, e) => pushed.Add(e.Page is PromptMessage ? string.Join(" ", Phone.Texts(e.Page)) : e.Page.GetType().Name);
             Phone.Launch(_backend);
             PopupNavigation.Instance.Pushed += record;
             try
             {
                 OpenLogin("03009990000");
-                Assert.True(Screen.WaitFor(() => Screen.Current is Signup));
+                Assert.True(Phone.WaitFor(() => Screen.Current is Signup));
             }
             finally
             {
                 PopupNavigation.Instance.Pushed -= record;
             }
             Assert.Equal(new[] { "Login", "Given number is not registered. Ok", "Signup" }, pushed);
-            Assert.True(Shows("03009990000"));
+            Phone.Shows("03009990000");
 
             Screen.Type("First Name", "Omar");
             Screen.Tap("ADD");
-            Assert.True(Shows("All fields are required"));
+            Phone.Shows("All fields are required");
             Screen.Tap("Ok");
             Screen.Type("Last Name", "Farooq");
             Screen.Type("F/H Name", "Farooq Ahmad");
             Screen.Pick("Gender", "Male");
             Screen.Tap("ADD");
-            Assert.True(Shows("User successfully added."));
+            Phone.Shows("User successfully added.");
 
             Assert.Equal("0", _backend.Store.Family("03009990000").Single().FamilyRelation);
+            Assert.Null(Root.Instance.Currentuser);
+        }
+
+        [Fact]
+        public void WithTheServerUnreachableALoginFindsNoPatientsAndOffersTheSignUp()
+        {
+            Phone.Launch(_backend);
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            App.BackendUrl = $"http://127.0.0.1:{((IPEndPoint)listener.LocalEndpoint).Port}/";
+            listener.Stop();
+            try
+            {
+                OpenLogin(Ali);
+                Assert.True(Phone.WaitFor(() => Screen.Current is Signup));
+            }
+            finally
+            {
+                App.BackendUrl = _backend.Url;
+            }
             Assert.Null(Root.Instance.Currentuser);
         }
 
@@ -203,10 +219,10 @@ namespace IPatient.Tests
         public void LogoutAsksThenRemovesTheDeviceTheStoredUserAndTheCart()
         {
             Phone.SignIn(_backend, Ali);
-            Assert.True(Screen.WaitFor(() => Registered(App.NotificationToken)));
+            Assert.True(Phone.WaitFor(() => Registered(App.NotificationToken)));
             Root.Instance.Cart.Add(new Models.Cart { Family = Root.Instance.FamilyMembers[0], Test = new Models.Tests.Test { ID = 1 } });
             Screen.Tab("Account");
-            Assert.True(Shows("03001234567"));
+            Phone.Shows("03001234567");
 
             Screen.Tap("Logout");
             Assert.Equal("Are you sure you want to logout?", FormsPlatform.HeadlessPlatform.Alerts.Last().Message);
@@ -214,7 +230,7 @@ namespace IPatient.Tests
             FormsPlatform.HeadlessPlatform.AnswerAlert = a => true;
             Screen.Tap("Logout");
 
-            Assert.True(Screen.WaitFor(() => Screen.Texts().Contains("Login") && !Registered(App.NotificationToken)));
+            Assert.True(Phone.WaitFor(() => Phone.Texts().Contains("Login") && !Registered(App.NotificationToken)));
             Assert.Equal(0, ViewModelLocator.Resolve<IUserService>().UserCount().Result);
             Assert.Equal("False", App.IsLogin);
             Assert.Null(Root.Instance.Currentuser);
@@ -228,17 +244,17 @@ namespace IPatient.Tests
             Phone.SignIn(_backend, Ali);
             Screen.Tab("Account");
             Screen.Tap("Manage Family");
-            Assert.True(Screen.WaitFor(() => Screen.Current is ManageFamilyView && Screen.Texts().Contains("Ahmed Ali")));
+            Assert.True(Phone.WaitFor(() => Screen.Current is ManageFamilyView && Phone.Texts().Contains("Ahmed Ali")));
 
             Screen.Tap(EditGlyph, 1);
             Screen.Pick("Sibling");
-            Assert.True(Screen.WaitFor(() => Patient(1003).FamilyRelation == "5"));
-            Assert.True(Screen.WaitFor(() => Stored().Patients?.Single(p => p.ID == 1003).FamilyRelation == "5"));
-            Assert.True(Shows("Sibling"));
+            Assert.True(Phone.WaitFor(() => Patient(1003).FamilyRelation == "5"));
+            Assert.True(Phone.WaitFor(() => Phone.Stored().Patients?.Single(p => p.ID == 1003).FamilyRelation == "5"));
+            Phone.Shows("Sibling");
 
             Screen.Tap(EditGlyph, 3);
             Screen.Pick("Self");
-            Assert.True(Shows("you can mark one member of your family as self."));
+            Phone.Shows("you can mark one member of your family as self.");
             Assert.Equal("1", Patient(1002).FamilyRelation);
         }
 
@@ -247,50 +263,33 @@ namespace IPatient.Tests
         {
             Phone.Launch(_backend);
             Screen.Tab("Account");
-            var console = Console.Out;
-            var opened = new StringWriter();
-            Console.SetOut(opened);
-            try
+            var opened = Phone.Printed("Launcher: vnd.youtube", () =>
             {
                 foreach (var item in new[] { "Call Us", "Facebook", "Twitter", "Instagram", "LinkedIn", "YouTube" })
                 {
                     Screen.Tap(item);
                 }
-            }
-            finally
-            {
-                Console.SetOut(console);
-            }
+            });
             Assert.Equal(new[] { "PhoneDialer: 03001234567", "Launcher: fb://page/100000000000", "Launcher: twitter://user?screen_name=BralefenLab",
                 "Launcher: instagram://user?username=bralefenlab", "Launcher: linkedin://profile/company/bralefenlab", "Launcher: vnd.youtube://user/BralefenLab" },
-                opened.ToString().Split(Environment.NewLine, StringSplitOptions.RemoveEmptyEntries).Where(l => l.StartsWith("Launcher") || l.StartsWith("PhoneDialer")));
+                opened.Where(l => l.StartsWith("Launcher") || l.StartsWith("PhoneDialer")));
 
             Screen.Tap("About Us");
-            Assert.True(Screen.WaitFor(() => Screen.Current is WebControlView));
+            Assert.True(Phone.WaitFor(() => Screen.Current is WebControlView));
             var page = Screen.Elements(Screen.Current).OfType<WebView>().Single();
             Assert.Equal("https://emrapi.example/AboutUs.htm", ((UrlWebViewSource)page.Source).Url);
         }
 
         [Fact]
-        public void AHandedOverTokenIsStoredAndRegisteredForTheSignedInUser()
-        {
-            Phone.SignIn(_backend, Ali);
-
-            App.RegisterPushnotificationToken("push-renewed").Wait();
-
-            Assert.Equal(("push-renewed", "push-renewed"), (App.NotificationToken, App.DeviceId));
-            Assert.True(Screen.WaitFor(() => Registered("push-renewed")));
-        }
-
-        [Fact]
-        public void ATokenHandedOverBeforeTheStoredUserIsLoadedIsRegisteredForIt()
+        public void ATokenHandedOverBeforeTheStoredUserIsLoadedIsStoredAndRegisteredForIt()
         {
             Phone.SignIn(_backend, Ali);
             Root.Instance.Currentuser = null;
 
             App.RegisterPushnotificationToken("push-at-launch").Wait();
 
-            Assert.True(Screen.WaitFor(() => Registered("push-at-launch")), "the stored user's device was not registered");
+            Assert.Equal(("push-at-launch", "push-at-launch"), (App.NotificationToken, App.DeviceId));
+            Assert.True(Phone.WaitFor(() => Registered("push-at-launch")), "the stored user's device was not registered");
         }
     }
 }

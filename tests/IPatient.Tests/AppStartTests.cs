@@ -43,16 +43,16 @@ namespace IPatient.Tests
             Screen.Tap("Next");
             Assert.IsType<OnboardingStep3View>(Screen.Current);
             Screen.Tap("Next");
-            Assert.True(Screen.WaitFor(() => Screen.Current is OnboardingDoneView));
+            Assert.True(Phone.WaitFor(() => Screen.Current is OnboardingDoneView));
             Screen.Tap("Finish");
-            Assert.True(Screen.WaitFor(() => Screen.Current is UpdatedHomeView));
+            Assert.True(Phone.WaitFor(() => Screen.Current is UpdatedHomeView));
 
             var appeared = new System.Collections.Generic.List<Page>();
             FormsPlatform.HeadlessPlatform.PageAppeared += appeared.Add;
             try
             {
                 Head.Start(_backend.Url, folder);
-                Assert.True(Screen.WaitFor(() => Screen.Current is UpdatedHomeView));
+                Assert.True(Phone.WaitFor(() => Screen.Current is UpdatedHomeView));
             }
             finally
             {
@@ -69,16 +69,16 @@ namespace IPatient.Tests
 
             Screen.Tab("Locations");
             Assert.IsType<CallView>(Screen.Current);
-            Assert.True(Screen.WaitFor(() => Screen.Texts().Contains("Lahore")), "the Locations tab did not load its cities");
+            Assert.True(Phone.WaitFor(() => Phone.Texts().Contains("Lahore")), "the Locations tab did not load its cities");
             Screen.Tab("Account");
             Assert.IsType<ProfileView>(Screen.Current);
-            Assert.Contains("Login", Screen.Texts());
+            Assert.Contains("Login", Phone.Texts());
 
             var profile = (ViewModelBase)Screen.Current.BindingContext;
             PopupNavigation.Instance.PushAsync(new PromptMessage("Done.", PropmptType.Sucess) { BindingContext = profile }).Wait();
             Screen.Tap("Ok");
 
-            Assert.True(Screen.WaitFor(() => Screen.Current is UpdatedHomeView), "Ok did not bring Home to the front");
+            Assert.True(Phone.WaitFor(() => Screen.Current is UpdatedHomeView), "Ok did not bring Home to the front");
         }
 
         [Fact]

@@ -7,7 +7,6 @@ using IPatient.Services.DataBase;
 using IPatient.ViewModels.Base;
 using IPatient.Views;
 using IPatient.Views.PopUps;
-using Rg.Plugins.Popup.Services;
 using Xamarin.Forms;
 using Xunit;
 using UserDialogs = Acr.UserDialogs.UserDialogs;
@@ -36,10 +35,7 @@ namespace IPatient.Tests
         /// </summary>
         public void Dispose()
         {
-            while (PopupNavigation.Instance.PopupStack.Any())
-            {
-                PopupNavigation.Instance.PopAsync().Wait();
-            }
+            Phone.ClosePopups();
             Root.Instance.Tests = null;
             Root.Instance.Locations = null;
             Root.Instance.Promos = null;
@@ -51,37 +47,39 @@ namespace IPatient.Tests
         {
             _ = signIn ? Phone.SignIn(_backend, Mobile) : Phone.Launch(_backend);
             Screen.Tab("Home");
-            Assert.True(Screen.WaitFor(() => Root.Instance.Tests != null), "the catalogue did not load");
+            Assert.True(Phone.WaitFor(() => Root.Instance.Tests != null), "the catalogue did not load");
         }
 
         static void AllTests(string search)
         {
             Screen.Tap("All");
-            Assert.True(Screen.WaitFor(() => Screen.Current is TestView));
+            Assert.True(Phone.WaitFor(() => Screen.Current is TestView));
             Screen.Type("Search", search);
         }
 
-        static int Rows() => Screen.Texts().Count(t => t == "Detail");
+        static int Rows() => Phone.Texts().Count(t => t == "Detail");
+
+        static int Slots() => Screen.Elements(Screen.Current).OfType<Picker>().Single(p => p.Title == "Select time slot").Items.Count;
 
         /// <summary>
         /// Switches the given family members (1 = first) in the open family popup and adds.
         /// </summary>
         static void AddToCart(params int[] members)
         {
-            Assert.True(Screen.WaitFor(() => Screen.Current is FamilyPopup), "the family popup did not open");
+            Assert.True(Phone.WaitFor(() => Screen.Current is FamilyPopup), "the family popup did not open");
             foreach (var member in members)
             {
                 Screen.Toggle(member);
             }
             Screen.Tap("Add to Cart");
-            Assert.True(Screen.WaitFor(() => Screen.Texts().Contains("Cart updated.")));
+            Assert.True(Phone.WaitFor(() => Phone.Texts().Contains("Cart updated.")));
             Screen.Tap("Ok");
         }
 
         static void OpenCart()
         {
-            Screen.Tap(Screen.Find($"{Root.Instance.Cart.Count}"));
-            Assert.True(Screen.WaitFor(() => Screen.Current is CartView));
+            Screen.Tap($"{Root.Instance.Cart.Count}");
+            Assert.True(Phone.WaitFor(() => Screen.Current is CartView));
         }
 
         [Fact]
@@ -89,12 +87,12 @@ namespace IPatient.Tests
         {
             Home();
 
-            Assert.True(Screen.WaitFor(() => Screen.Elements(Screen.Current).OfType<CachedImage>().Count(i => i.Source is UriImageSource) == 3));
+            Assert.True(Phone.WaitFor(() => Screen.Elements(Screen.Current).OfType<CachedImage>().Count(i => i.Source is UriImageSource) == 3));
             var slide = (UriImageSource)Screen.Elements(Screen.Current).OfType<CachedImage>().First(i => i.Source is UriImageSource).Source;
             Assert.Equal(_backend.Url + "api/promos/winter-checkup.bmp", slide.Uri.ToString());
-            Assert.Superset(new[] { "Quick Services", "Book", "All", "Health Cards", "Track Order", "Others", "Medicine", "Radiology", "Appointment", "Home Care", "Ambulance" }.ToHashSet(), Screen.Texts().ToHashSet());
+            Assert.Superset(new[] { "Quick Services", "Book", "All", "Health Cards", "Track Order", "Others", "Medicine", "Radiology", "Appointment", "Home Care", "Ambulance" }.ToHashSet(), Phone.Texts().ToHashSet());
             var db = DbClient.GetConnection();
-            Assert.True(Screen.WaitFor(() => db.Table<LocationTable>().CountAsync().Result == 6 && db.Table<TestTable>().CountAsync().Result == _backend.Store.Tests.Count));
+            Assert.True(Phone.WaitFor(() => db.Table<LocationTable>().CountAsync().Result == 6 && db.Table<TestTable>().CountAsync().Result == _backend.Store.Tests.Count));
         }
 
         [Fact]
@@ -132,7 +130,7 @@ namespace IPatient.Tests
             Assert.Equal(_backend.Store.Tests.Count, Rows());
             Screen.Type("bl", "BLOOD");
             Assert.Equal(4, Rows());
-            Assert.Contains("Complete Blood Count", Screen.Texts());
+            Assert.Contains("Complete Blood Count", Phone.Texts());
             Screen.Type("BLOOD", "xyz");
             Assert.Equal(0, Rows());
             Assert.Equal("No test found with the name 'xyz'", UserDialogs.Toasts.Last());
@@ -146,15 +144,15 @@ namespace IPatient.Tests
 
             Screen.Tap("Detail");
 
-            Assert.True(Screen.WaitFor(() => Screen.Current is TestDetailView && Screen.Texts().Contains("2200 PKR")));
+            Assert.True(Phone.WaitFor(() => Screen.Current is TestDetailView && Phone.Texts().Contains("2200 PKR")));
             Assert.Equal(new[] { "Lipid Profile", "Cholesterol Profile", "Recommended for: Both", "Do not eat or drink anything (except water) 8-10 hours before test.", "2200 PKR", "Includes 2 Tests", "Serum Cholesterol", "Serum Triglycerides", "Add To Cart" },
-                Screen.Texts().Skip(3).Where(t => t.Length > 1));
+                Phone.Texts().Skip(3).Where(t => t.Length > 1));
             Screen.Back();
             Screen.Type("lipid", "Blood Sugar Random");
             Screen.Tap("Detail");
-            Assert.True(Screen.WaitFor(() => Screen.Texts().Contains("200 PKR")));
-            Assert.DoesNotContain("Do not eat or drink anything (except water) 8-10 hours before test.", Screen.Texts());
-            Assert.DoesNotContain(Screen.Texts(), t => t.StartsWith("Includes"));
+            Assert.True(Phone.WaitFor(() => Phone.Texts().Contains("200 PKR")));
+            Assert.DoesNotContain("Do not eat or drink anything (except water) 8-10 hours before test.", Phone.Texts());
+            Assert.DoesNotContain(Phone.Texts(), t => t.StartsWith("Includes"));
         }
 
         [Fact]
@@ -164,31 +162,19 @@ namespace IPatient.Tests
             AllTests("lipid");
 
             Screen.Tap(CartGlyph);
-            Assert.True(Screen.WaitFor(() => Screen.Current is FamilyPopup));
-            Assert.Equal(new[] { "Lipid Profile", "Please select family member", "Ali Raza", "[off]", "Sana Ali", "[off]", "Ahmed Ali", "[off]" }, Screen.Texts().Take(8));
+            Assert.True(Phone.WaitFor(() => Screen.Current is FamilyPopup));
+            Assert.Equal(new[] { "Lipid Profile", "Please select family member", "Ali Raza", "[off]", "Sana Ali", "[off]", "Ahmed Ali", "[off]" }, Phone.Texts().Take(8));
             AddToCart(1, 2);
-            Assert.Contains("2", Screen.Texts());
+            Assert.Contains("2", Phone.Texts());
             Screen.Tap("Detail");
-            Assert.True(Screen.WaitFor(() => Screen.Current is TestDetailView));
+            Assert.True(Phone.WaitFor(() => Screen.Current is TestDetailView));
             Screen.Tap("Add To Cart");
-            Assert.True(Screen.WaitFor(() => Screen.Current is FamilyPopup));
-            Assert.Equal(new[] { "[on]", "[on]", "[off]" }, Screen.Texts().Where(t => t.StartsWith("[")));
+            Assert.True(Phone.WaitFor(() => Screen.Current is FamilyPopup));
+            Assert.Equal(new[] { "[on]", "[on]", "[off]" }, Phone.Texts().Where(t => t.StartsWith("[")));
             AddToCart(1);
 
             Assert.Equal(new[] { "Sana Ali" }, Root.Instance.Cart.Select(c => c.Family.Name));
-            Assert.Contains("1", Screen.Texts());
-        }
-
-        [Fact]
-        public void SignedOutAddToCartOpensTheLoginPopup()
-        {
-            Home();
-            AllTests("lipid");
-
-            Screen.Tap(CartGlyph);
-
-            Assert.True(Screen.WaitFor(() => Screen.Current is Login));
-            Assert.Empty(Root.Instance.Cart);
+            Assert.Contains("1", Phone.Texts());
         }
 
         [Fact]
@@ -203,15 +189,15 @@ namespace IPatient.Tests
             AddToCart(1);
 
             OpenCart();
-            Assert.Equal(new[] { "My Cart", "Ali Raza", "Lipid Profile", "2200 PKR", "delete.png", "Complete Blood Count", "900 PKR", "delete.png", "Sana Ali", "Lipid Profile", "2200 PKR", "delete.png", "Total Test: 3", "5300 PKR", "Proceed To Check out" }, Screen.Texts());
+            Assert.Equal(new[] { "My Cart", "Ali Raza", "Lipid Profile", "2200 PKR", "delete.png", "Complete Blood Count", "900 PKR", "delete.png", "Sana Ali", "Lipid Profile", "2200 PKR", "delete.png", "Total Test: 3", "5300 PKR", "Proceed To Check out" }, Phone.Texts());
             Screen.Tap("delete.png", 3);
             Assert.Equal(3, Root.Instance.Cart.Count);
             UserDialogs.AnswerConfirm = message => true;
             Screen.Tap("delete.png", 3);
-            Assert.True(Screen.WaitFor(() => Screen.Texts().Contains("Total Test: 2")));
+            Assert.True(Phone.WaitFor(() => Phone.Texts().Contains("Total Test: 2")));
             Screen.Tap("delete.png", 1);
             Screen.Tap("delete.png", 1);
-            Assert.True(Screen.WaitFor(() => Screen.Texts().SequenceEqual(new[] { "My Cart", "Your cart is empty." })));
+            Assert.True(Phone.WaitFor(() => Phone.Texts().SequenceEqual(new[] { "My Cart", "Your cart is empty." })));
         }
 
         [Fact]
@@ -224,30 +210,30 @@ namespace IPatient.Tests
             OpenCart();
 
             Screen.Tap("Proceed To Check out");
-            Assert.True(Screen.WaitFor(() => Screen.Current is ConfirmCheckoutView && Screen.Texts().Contains("MM Alam Road, Gulberg II, Lahore, Pakistan")));
-            Assert.Equal(new[] { "Ali Raza", "x1", "2200 PKR", "Ahmed Ali", "x1", "2200 PKR", "Total Test: 2", "4400 PKR" }, Screen.Texts().Skip(2).Take(8));
+            Assert.True(Phone.WaitFor(() => Screen.Current is ConfirmCheckoutView && Phone.Texts().Contains("MM Alam Road, Gulberg II, Lahore, Pakistan")));
+            Assert.Equal(new[] { "Ali Raza", "x1", "2200 PKR", "Ahmed Ali", "x1", "2200 PKR", "Total Test: 2", "4400 PKR" }, Phone.Texts().Skip(2).Take(8));
             Screen.Tap("Pick on Map");
             Phone.MapAt("MM Alam Road, Gulberg II, Lahore, Pakistan");
-            Assert.True(Screen.WaitFor(() => !Screen.Elements(Screen.Current).OfType<ListView>().Any()));
+            Assert.True(Phone.WaitFor(() => !Screen.Elements(Screen.Current).OfType<ListView>().Any()));
             Screen.Type("MM Alam Road, Gulberg II, Lahore, Pakistan", "Liberty");
-            Assert.True(Screen.WaitFor(() => Screen.Texts().Contains("Liberty Market")));
+            Assert.True(Phone.WaitFor(() => Phone.Texts().Contains("Liberty Market")));
             Screen.Tap("Liberty Market");
             Phone.MapAt("Liberty Market, Gulberg III, Lahore, Pakistan").MoveToRegion(
                 Xamarin.Forms.GoogleMaps.MapSpan.FromCenterAndRadius(new Xamarin.Forms.GoogleMaps.Position(31.4676, 74.2660), Xamarin.Forms.GoogleMaps.Distance.FromKilometers(1)));
             Phone.MapAt("Emporium Mall, Johar Town, Lahore, Pakistan");
             Screen.Tap("Confirm Address");
-            Assert.True(Screen.WaitFor(() => !UserDialogs.IsLoading));
+            Assert.True(Phone.WaitFor(() => !UserDialogs.IsLoading));
             var tomorrow = DateTime.Today.AddDays(1);
-            Screen.Pick(Screen.Texts().First(t => t.Contains('/')), tomorrow.ToString("yyyy-MM-dd"));
-            Assert.True(Screen.WaitFor(() => !UserDialogs.IsLoading && ((Picker)Screen.Find("Select time slot")).Items.Count == 13));
+            Screen.Pick(Phone.Texts().First(t => t.Contains('/')), tomorrow.ToString("yyyy-MM-dd"));
+            Assert.True(Phone.WaitFor(() => !UserDialogs.IsLoading && Slots() == 13));
             Screen.Pick("Select time slot", "10:00");
             Screen.Tap("Check out");
 
-            Assert.True(Screen.WaitFor(() => Screen.Current is PromptMessage));
+            Assert.True(Phone.WaitFor(() => Screen.Current is PromptMessage));
             var order = _backend.Store.Orders.Last();
             Assert.Equal((1001, tomorrow.AddHours(10), "Emporium Mall, Johar Town, Lahore, Pakistan", 31.4676), (order.Patient.ID, order.Pickup, order.Address.Address, order.Address.Latitude));
             Assert.Equal(new[] { 1004 }, order.TestCodes);
-            Assert.Contains($"scheduled for {tomorrow.AddHours(10):f} at Emporium Mall, Johar Town, Lahore, Pakistan. Your visit number is {order.Number}", string.Join(" ", Screen.Texts()));
+            Assert.Contains($"scheduled for {tomorrow.AddHours(10):f} at Emporium Mall, Johar Town, Lahore, Pakistan. Your visit number is {order.Number}", string.Join(" ", Phone.Texts()));
             Assert.Equal("Ali Raza", DbClient.GetConnection().Table<RequestTable>().FirstAsync(r => r.RequestID == order.Uuid).Result.PatientName);
             Assert.Empty(Root.Instance.Cart);
         }
@@ -261,23 +247,23 @@ namespace IPatient.Tests
             AddToCart(2);
             OpenCart();
             Screen.Tap("Proceed To Check out");
-            Assert.True(Screen.WaitFor(() => Screen.Current is ConfirmCheckoutView && Screen.Texts().Contains("MM Alam Road, Gulberg II, Lahore, Pakistan")));
+            Assert.True(Phone.WaitFor(() => Screen.Current is ConfirmCheckoutView && Phone.Texts().Contains("MM Alam Road, Gulberg II, Lahore, Pakistan")));
             Screen.Tap("Saved Addresses");
-            Assert.True(Screen.WaitFor(() => Screen.Texts().Contains("Flat 4, Block C, Model Town, Lahore")));
+            Assert.True(Phone.WaitFor(() => Phone.Texts().Contains("Flat 4, Block C, Model Town, Lahore")));
             Screen.Tap("Flat 4, Block C, Model Town, Lahore");
             Screen.Tap("Close");
             int orders = _backend.Store.Orders.Count;
 
             Screen.Tap("Check out");
-            Assert.True(Screen.WaitFor(() => Screen.Texts().Contains("please select time slot.")));
+            Assert.True(Phone.WaitFor(() => Phone.Texts().Contains("please select time slot.")));
             Assert.Equal(orders, _backend.Store.Orders.Count);
             Screen.Tap("Ok");
-            Screen.Pick(Screen.Texts().First(t => t.Contains('/')), DateTime.Today.AddDays(2).ToString("yyyy-MM-dd"));
-            Assert.True(Screen.WaitFor(() => !UserDialogs.IsLoading && ((Picker)Screen.Find("Select time slot")).Items.Count == 13));
+            Screen.Pick(Phone.Texts().First(t => t.Contains('/')), DateTime.Today.AddDays(2).ToString("yyyy-MM-dd"));
+            Assert.True(Phone.WaitFor(() => !UserDialogs.IsLoading && Slots() == 13));
             Screen.Pick("Select time slot", "07:00");
             Screen.Tap("Check out");
 
-            Assert.True(Screen.WaitFor(() => _backend.Store.Orders.Count == orders + 1));
+            Assert.True(Phone.WaitFor(() => _backend.Store.Orders.Count == orders + 1));
             Assert.Equal((1002, 2), (_backend.Store.Orders.Last().Patient.ID, _backend.Store.Orders.Last().Address.Id));
         }
 
@@ -292,10 +278,10 @@ namespace IPatient.Tests
             Environment.SetEnvironmentVariable("IPATIENT_NETWORK", "none");
 
             Screen.Tap("Proceed To Check out");
-            Assert.True(Screen.WaitFor(() => HeadlessPlatform.Alerts.LastOrDefault()?.Message == "Please make sure you are conected to internet"));
+            Assert.True(Phone.WaitFor(() => HeadlessPlatform.Alerts.LastOrDefault()?.Message == "Please make sure you are conected to internet"));
             Dispose();
             Screen.Tap("Proceed To Check out");
-            Assert.True(Screen.WaitFor(() => HeadlessPlatform.Alerts.LastOrDefault()?.Message == "Please make sure device location service is enabled."));
+            Assert.True(Phone.WaitFor(() => HeadlessPlatform.Alerts.LastOrDefault()?.Message == "Please make sure device location service is enabled."));
             Assert.IsType<CartView>(Screen.Current);
         }
     }

@@ -9,7 +9,6 @@ using IPatient.ViewModels;
 using IPatient.ViewModels.Base;
 using IPatient.Views;
 using IPatient.Views.PopUps;
-using Rg.Plugins.Popup.Services;
 using Xamarin.Forms.GoogleMaps;
 using Xunit;
 
@@ -39,23 +38,7 @@ namespace IPatient.Tests
             Environment.SetEnvironmentVariable("IPATIENT_MEDIA_FILE", null);
             Environment.SetEnvironmentVariable("IPATIENT_NETWORK", null);
             // A result prompt left open would cover the next test class's first screen.
-            while (PopupNavigation.Instance.PopupStack.Any())
-            {
-                PopupNavigation.Instance.PopAsync().Wait();
-            }
-        }
-
-        /// <summary>
-        /// Taps the Home tile or Others item and waits for its request page to finish loading.
-        /// </summary>
-        static HomeServiceRequestViewModel Open(string tile)
-        {
-            Screen.Tab("Home");
-            Screen.Tap(tile);
-            HomeServiceRequestViewModel vm = null;
-            Assert.True(Screen.WaitFor(() => (vm = Screen.Current.BindingContext as HomeServiceRequestViewModel) != null
-                && vm.AddressCollection != null && !vm.IsBusy && !UserDialogs.IsLoading), tile + " did not open its page");
-            return vm;
+            Phone.ClosePopups();
         }
 
         /// <summary>
@@ -66,7 +49,7 @@ namespace IPatient.Tests
             var field = Screen.Elements(Screen.Current).OfType<Xamarin.Forms.DatePicker>().Single();
             var before = vm.TimeSlots;
             Screen.Pick(Screen.TextOf(field), day.ToString("yyyy-MM-dd"));
-            Assert.True(Screen.WaitFor(() => !UserDialogs.IsLoading && vm.TimeSlots != before), "no slots came");
+            Assert.True(Phone.WaitFor(() => !UserDialogs.IsLoading && vm.TimeSlots != before), "no slots came");
         }
 
         /// <summary>
@@ -76,31 +59,27 @@ namespace IPatient.Tests
         {
             Screen.Tap("Pick on Map");
             var map = Phone.MapAt("MM Alam Road, Gulberg II, Lahore, Pakistan");
-            Assert.True(Screen.WaitFor(() => !vm.AutoCompleteResultsVisible), "the map did not open at the GPS fix");
+            Assert.True(Phone.WaitFor(() => !vm.AutoCompleteResultsVisible), "the map did not open at the GPS fix");
             return map;
         }
 
         static string Submit()
         {
             Screen.Tap("Submit");
-            Assert.True(Screen.WaitFor(() => Screen.Current is PromptMessage), "Submit showed nothing");
-            return string.Join(" ", Screen.Texts());
+            Assert.True(Phone.WaitFor(() => Screen.Current is PromptMessage), "Submit showed nothing");
+            return string.Join(" ", Phone.Texts());
         }
 
         [Fact]
-        public void EachServiceAsksSignedOutUsersToLogInAndOpensItsOwnPageForSignedInOnes()
+        public void EachServiceOpensItsOwnPageForSignedInUsers()
         {
-            Phone.Launch(_backend);
-            Screen.Tap("Book");
-            Assert.IsType<Login>(Screen.Current);
-
             Phone.SignIn(_backend, Mobile);
             foreach (var (tile, title) in new[] { ("Book", "Home Sample Collection"), ("Medicine", "Medicine Delivery"), ("Radiology", "Radiology"),
                 ("Appointment", "Appointment For Doctor"), ("Home Care", "Home Care"), ("Ambulance", "Ambulance") })
             {
-                Open(tile);
+                Phone.Open(tile);
                 Assert.Equal(title, Screen.Current.Title);
-                Assert.Equal(tile == "Book", Screen.Texts().Contains("Include Tests"));
+                Assert.Equal(tile == "Book", Phone.Texts().Contains("Include Tests"));
                 Screen.Back();
             }
         }
@@ -108,9 +87,7 @@ namespace IPatient.Tests
         [Fact]
         public void TheFormTakesTestsAddressesAMapPickADateAndSlotAndAPrescription()
         {
-            Phone.SignIn(_backend, Mobile);
-            var vm = Open("Book");
-            Screen.Pick("Select patient", "Sana");
+            var vm = Phone.Book(_backend, "Sana");
 
             Screen.Tap("Include Tests");
             Screen.Type("Search Tests", "xyz");
@@ -125,19 +102,19 @@ namespace IPatient.Tests
             Screen.Tap("Saved Addresses");
             Screen.Tap("Flat 4, Block C, Model Town, Lahore");
             Screen.Tap("Close");
-            Assert.Contains("Saved address: Flat 4, Block C, Model Town, Lahore", Screen.Texts());
+            Assert.Contains("Saved address: Flat 4, Block C, Model Town, Lahore", Phone.Texts());
 
             var map = PickOnMap(vm);
             Screen.Type("MM Alam Road", "Liberty");
-            Assert.True(Screen.WaitFor(() => Screen.Texts().Contains("Gulberg III, Lahore, Pakistan")), "no place suggestions");
+            Assert.True(Phone.WaitFor(() => Phone.Texts().Contains("Gulberg III, Lahore, Pakistan")), "no place suggestions");
             Screen.Tap("Liberty Market");
-            Assert.True(Screen.WaitFor(() => Screen.Texts().Contains("Liberty Market, Gulberg III, Lahore, Pakistan")));
+            Assert.True(Phone.WaitFor(() => Phone.Texts().Contains("Liberty Market, Gulberg III, Lahore, Pakistan")));
             Assert.Equal(31.5108, map.Pins.Single().Position.Latitude);
             map.MoveToRegion(MapSpan.FromCenterAndRadius(new Position(31.4676, 74.2660), Distance.FromKilometers(1)));
-            Assert.True(Screen.WaitFor(() => Screen.Texts().Contains("Emporium Mall, Johar Town, Lahore, Pakistan")), "the camera move was not looked up");
+            Assert.True(Phone.WaitFor(() => Phone.Texts().Contains("Emporium Mall, Johar Town, Lahore, Pakistan")), "the camera move was not looked up");
             Screen.Tap("Confirm Address");
-            Assert.True(Screen.WaitFor(() => !UserDialogs.IsLoading));
-            Assert.Contains("Emporium Mall, Johar Town, Lahore, Pakistan", Screen.Texts());
+            Assert.True(Phone.WaitFor(() => !UserDialogs.IsLoading));
+            Assert.Contains("Emporium Mall, Johar Town, Lahore, Pakistan", Phone.Texts());
 
             PickDate(vm, Tomorrow);
             Assert.Equal(13, vm.TimeSlots.Count);
@@ -148,20 +125,18 @@ namespace IPatient.Tests
             File.WriteAllBytes(photo, new byte[] { 1, 2, 3 });
             Environment.SetEnvironmentVariable("IPATIENT_MEDIA_FILE", photo);
             Screen.Tap("Take Photo");
-            Assert.True(Screen.WaitFor(() => Screen.Texts().Any(t => t.StartsWith("SampleCollection") && t.EndsWith(".png"))), "the photo was not attached");
+            Assert.True(Phone.WaitFor(() => Phone.Texts().Any(t => t.StartsWith("SampleCollection") && t.EndsWith(".png"))), "the photo was not attached");
             Screen.Tap("Remove");
-            Assert.DoesNotContain("Remove", Screen.Texts());
+            Assert.DoesNotContain("Remove", Phone.Texts());
             Screen.Tap("Choose Photo");
-            Assert.True(Screen.WaitFor(() => Screen.Texts().Contains("Remove")));
+            Assert.True(Phone.WaitFor(() => Phone.Texts().Contains("Remove")));
             Assert.Equal(new byte[] { 1, 2, 3 }, vm.MailArgument.Attachment);
         }
 
         [Fact]
         public void SubmittingSendsTheOrderOrTheRequestAndShowsTheResult()
         {
-            Phone.SignIn(_backend, Mobile);
-            var vm = Open("Book");
-            Screen.Pick("Select patient", "Sana");
+            var vm = Phone.Book(_backend, "Sana");
             Screen.Tap("Include Tests");
             Screen.Type("Search Tests", "HbA1c");
             Screen.Tap("HbA1c", 2);
@@ -182,7 +157,7 @@ namespace IPatient.Tests
             Assert.Contains(stored, r => r.RequestID == order.Uuid && r.PatientName == "Sana Ali");
             Screen.Tap("Ok");
 
-            Open("Medicine");
+            Phone.Open("Medicine");
             Screen.Pick("Select patient", "Ahmed");
             shown = Submit();
 
@@ -193,8 +168,7 @@ namespace IPatient.Tests
         [Fact]
         public void MissingRequiredInputShowsThePagesOwnPrompt()
         {
-            Phone.SignIn(_backend, Mobile);
-            var vm = Open("Book");
+            var vm = Phone.Book(_backend);
             var orders = _backend.Store.Orders.Count;
 
             Assert.Contains("please fill all required fields", Submit());
@@ -222,7 +196,7 @@ namespace IPatient.Tests
             Assert.IsType<UpdatedHomeView>(Screen.Current);
 
             Environment.SetEnvironmentVariable("IPATIENT_GPS", "31.5204,74.3587");
-            Open("Radiology");
+            Phone.Open("Radiology");
             Screen.Pick("Select patient", "Ali");
             var requests = _backend.Store.ServiceRequests.Count;
             Environment.SetEnvironmentVariable("IPATIENT_NETWORK", "none");
@@ -233,18 +207,16 @@ namespace IPatient.Tests
         [Fact]
         public void WithoutASavedAddressTheOrderCarriesTheMapAddressAndItsPosition()
         {
-            Phone.SignIn(_backend, Mobile);
-            var vm = Open("Book");
-            Screen.Pick("Select patient", "Ali");
+            var vm = Phone.Book(_backend, "Ali");
             Screen.Tap("Saved Addresses");
             Screen.Tap("House 12, Street 5, Gulberg III, Lahore");
             Screen.Tap("Close");
             Screen.Tap("Saved Addresses");
             Screen.Tap("Close");
             PickOnMap(vm).MoveToRegion(MapSpan.FromCenterAndRadius(new Position(31.4676, 74.2660), Distance.FromKilometers(1)));
-            Assert.True(Screen.WaitFor(() => Screen.Texts().Contains("Emporium Mall, Johar Town, Lahore, Pakistan")));
+            Assert.True(Phone.WaitFor(() => Phone.Texts().Contains("Emporium Mall, Johar Town, Lahore, Pakistan")));
             Screen.Tap("Confirm Address");
-            Assert.True(Screen.WaitFor(() => !UserDialogs.IsLoading));
+            Assert.True(Phone.WaitFor(() => !UserDialogs.IsLoading));
             PickDate(vm, Tomorrow);
             Screen.Pick("Select time slot", "07:00");
 
@@ -257,8 +229,7 @@ namespace IPatient.Tests
         [Fact]
         public void TestSearchStartsAtThreeLettersAndAddsEachTestOnce()
         {
-            Phone.SignIn(_backend, Mobile);
-            var vm = Open("Book");
+            var vm = Phone.Book(_backend);
             Screen.Tap("Include Tests");
             Screen.Type("Search Tests", "Lipid");
             Screen.Type("Lipid", "Se");

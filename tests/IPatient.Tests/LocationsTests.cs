@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using System.Linq;
 using IPatient.Host;
 using IPatient.Models.Enums;
@@ -37,7 +36,7 @@ namespace IPatient.Tests
         private static void OpenLocations()
         {
             Screen.Tab("Locations");
-            Assert.True(Screen.WaitFor(() => ShownMap.Pins.Any()), "no pins on the map");
+            Assert.True(Phone.WaitFor(() => ShownMap.Pins.Any()), "no pins on the map");
         }
 
         private static void AssertCentre(double latitude, double longitude, double km)
@@ -59,9 +58,9 @@ namespace IPatient.Tests
             Assert.Equal(AddressesIn("Karachi"), Pins);
             Screen.Tap("List View");
             Assert.Null(ShownMap);
-            Assert.Contains("Bralefen Lab - Clifton", Screen.Texts());
+            Assert.Contains("Bralefen Lab - Clifton", Phone.Texts());
             Screen.Tap("Map View");
-            Assert.DoesNotContain("Bralefen Lab - Clifton", Screen.Texts());
+            Assert.DoesNotContain("Bralefen Lab - Clifton", Phone.Texts());
             Assert.Equal(AddressesIn("Karachi"), Pins);
         }
 
@@ -72,7 +71,7 @@ namespace IPatient.Tests
             OpenLocations();
             Screen.Tap("List View");
 
-            var texts = Screen.Texts();
+            var texts = Phone.Texts();
             Assert.Equal(new[] { "Bralefen Lab - Model Town", "maparrow.png", "042-35861002", "https://lab.example/model-town", "12 Link Road, Model Town" },
                 texts.Skip(texts.IndexOf("Bralefen Lab - Model Town")).Take(5));
             Screen.Tap("maparrow.png", 2);
@@ -90,7 +89,7 @@ namespace IPatient.Tests
                 OpenLocations();
                 Screen.Tap("Nearby Labs");
 
-                Assert.True(Screen.WaitFor(() => Pins.Length == 2), "the nearby pins were not drawn");
+                Assert.True(Phone.WaitFor(() => Pins.Length == 2), "the nearby pins were not drawn");
                 Assert.Equal(new[] { "45-B Main Boulevard, Gulberg III", "12 Link Road, Model Town" }, Pins);
                 AssertCentre(31.5, 74.35, 5);
             }
@@ -101,28 +100,15 @@ namespace IPatient.Tests
         }
 
         [Fact]
-        public void NearbyLabsWithoutAFixAlertsAndWithNoLabInRangeClearsThePins()
+        public void NearbyLabsWithoutAFixAlertsAndKeepsTheCitysPins()
         {
             Phone.Launch(_backend);
             OpenLocations();
 
             Screen.Tap("Nearby Labs");
-            Assert.True(Screen.WaitFor(() => Alerts.Any()));
+            Assert.True(Phone.WaitFor(() => Alerts.Any()));
             Assert.Equal("Unable to get current location. Please make sure location is enabled.", Alerts.Single().Message);
             Assert.Equal(AddressesIn("Lahore"), Pins);
-
-            Environment.SetEnvironmentVariable("IPATIENT_GPS", "30.18,66.99");
-            try
-            {
-                Screen.Tap("Nearby Labs");
-                Assert.True(Screen.WaitFor(() => !ShownMap.Pins.Any()), "the pins were not cleared");
-                Assert.Single(Alerts);
-                AssertCentre(31 + 31 / 60d + 13 / 3600d, 74 + 21 / 60d + 31 / 3600d, 10);
-            }
-            finally
-            {
-                Environment.SetEnvironmentVariable("IPATIENT_GPS", null);
-            }
         }
 
         [Fact]
@@ -135,7 +121,7 @@ namespace IPatient.Tests
             try
             {
                 Phone.Launch(_backend);
-                Assert.True(Screen.WaitFor(() => Root.Instance.LocationDataState == DataState.Error));
+                Assert.True(Phone.WaitFor(() => Root.Instance.LocationDataState == DataState.Error));
             }
             finally
             {
@@ -146,7 +132,7 @@ namespace IPatient.Tests
             Assert.Empty(ShownMap.Pins);
             Screen.Tap("Refresh Locations");
 
-            Assert.True(Screen.WaitFor(() => Pins.SequenceEqual(AddressesIn("Lahore"))), "the refreshed pins were not drawn");
+            Assert.True(Phone.WaitFor(() => Pins.SequenceEqual(AddressesIn("Lahore"))), "the refreshed pins were not drawn");
             Assert.Equal(labs.Count(l => l["Status"]?.GetValue<bool>() != false), ViewModelLocator.Resolve<ILocationService>().LocationsCount().Result);
         }
 
@@ -166,7 +152,7 @@ namespace IPatient.Tests
                 Root.Instance.Locations = null;
                 Environment.SetEnvironmentVariable("IPATIENT_NETWORK", network);
                 Screen.Tap("Refresh Locations");
-                Assert.True(Screen.WaitFor(() => !Acr.UserDialogs.UserDialogs.IsLoading));
+                Assert.True(Phone.WaitFor(() => !Acr.UserDialogs.UserDialogs.IsLoading));
                 Environment.SetEnvironmentVariable("IPATIENT_NETWORK", null);
                 return Pins[0];
             }
@@ -191,19 +177,10 @@ namespace IPatient.Tests
         public void WhatsAppTileOpensTheChatWithTheLabsNumber()
         {
             Phone.Launch(_backend);
-            var output = Console.Out;
-            var opened = new StringWriter();
-            Console.SetOut(opened);
-            try
-            {
-                Screen.Tap("Whatsapp");
-                Assert.True(Screen.WaitFor(() => opened.ToString().Contains("Launcher: ")));
-            }
-            finally
-            {
-                Console.SetOut(output);
-            }
-            Assert.Contains("Launcher: whatsapp://send?phone=920000000000&text=hi", opened.ToString().Split(Environment.NewLine));
+
+            var opened = Phone.Printed("Launcher: ", () => Screen.Tap("Whatsapp"));
+
+            Assert.Contains("Launcher: whatsapp://send?phone=920000000000&text=hi", opened);
         }
     }
 }

@@ -5,8 +5,6 @@ using System.Linq;
 using System.Net;
 using System.Text.Json.Nodes;
 using IPatient.Host;
-using IPatient.Services.BO;
-using IPatient.ViewModels.Base;
 using IPatient.Views;
 using IPatient.Views.PopUps;
 using Xamarin.Forms;
@@ -37,7 +35,7 @@ namespace IPatient.Tests
         {
             Screen.Tab("Home");
             Screen.Tap("Reports");
-            Assert.True(Settled(() => Screen.Current is ServicesView && Screen.Texts().Contains("Ali Raza")), "Reports did not list the family");
+            Assert.True(Settled(() => Screen.Current is ServicesView && Phone.Texts().Contains("Ali Raza")), "Reports did not list the family");
         }
 
         /// <summary>
@@ -45,18 +43,18 @@ namespace IPatient.Tests
         /// </summary>
         static bool Settled(Func<bool> shown)
         {
-            return Screen.WaitFor(() => shown() && !Acr.UserDialogs.UserDialogs.IsLoading);
+            return Phone.WaitFor(() => shown() && !Acr.UserDialogs.UserDialogs.IsLoading);
         }
 
         static void Prompted(string message)
         {
-            Assert.True(Settled(() => Screen.Current is PromptMessage && Screen.Texts().Contains(message)), $"no prompt \"{message}\"");
+            Assert.True(Settled(() => Screen.Current is PromptMessage && Phone.Texts().Contains(message)), $"no prompt \"{message}\"");
             Screen.Tap("Ok");
         }
 
         static Models.Patient.PatientInfo Stored(long id)
         {
-            return ViewModelLocator.Resolve<IUserService>().GetUser().Result.Patients?.Single(p => p.ID == id);
+            return Phone.Stored().Patients?.Single(p => p.ID == id);
         }
 
         static List<string> SavedReports()
@@ -66,19 +64,13 @@ namespace IPatient.Tests
         }
 
         [Fact]
-        public void ReportsListsTheMembersWithCasesAndSignedOutOffersTheLogin()
+        public void ReportsListsTheMembersWithCases()
         {
-            Phone.Launch(_backend);
-            Screen.Tap("Reports");
-            Prompted("Please login first to get patients.");
-            Screen.Tap("Login");
-            Assert.IsType<Login>(Screen.Current);
-
             Phone.SignIn(_backend, Mobile);
             OpenReports();
 
-            Assert.Contains("Sana Ali", Screen.Texts());
-            Assert.DoesNotContain("Ahmed Ali", Screen.Texts());
+            Assert.Contains("Sana Ali", Phone.Texts());
+            Assert.DoesNotContain("Ahmed Ali", Phone.Texts());
         }
 
         [Fact]
@@ -95,7 +87,7 @@ namespace IPatient.Tests
             {
                 Screen.Tap("Referesh Family");
 
-                Assert.True(Settled(() => Screen.Texts().Contains("Ahmed Ali")), "the refreshed family did not show");
+                Assert.True(Settled(() => Phone.Texts().Contains("Ahmed Ali")), "the refreshed family did not show");
                 Assert.Equal(1, Stored(1003).CaseCount);
             }
             finally
@@ -115,9 +107,9 @@ namespace IPatient.Tests
 
             Screen.Tap("Ali Raza");
 
-            Assert.True(Settled(() => Screen.Current is CaseView && Screen.Texts().Contains("LHR-24-000501")), "the cases did not show");
+            Assert.True(Settled(() => Screen.Current is CaseView && Phone.Texts().Contains("LHR-24-000501")), "the cases did not show");
             var shown = new[] { "LHR-25-000502", "Complete Blood Count", "Renal Function Tests", "In Process", "LHR-24-000501", "HbA1c", "Lipid Profile" };
-            Assert.Equal(shown, Screen.Texts().Where(shown.Contains));
+            Assert.Equal(shown, Phone.Texts().Where(shown.Contains));
         }
 
         [Fact]
@@ -126,7 +118,7 @@ namespace IPatient.Tests
             Phone.SignIn(_backend, Mobile);
             OpenReports();
             Screen.Tap("Ali Raza");
-            Assert.True(Settled(() => Screen.Current is CaseView && Screen.Texts().Contains("HbA1c")));
+            Assert.True(Settled(() => Screen.Current is CaseView && Phone.Texts().Contains("HbA1c")));
 
             Screen.Tap("Complete Blood Count");
             Prompted("Reports are not ready yet: 1 test(s) in process.");
@@ -147,30 +139,19 @@ namespace IPatient.Tests
             Phone.SignIn(_backend, Mobile);
             OpenReports();
             Screen.Tap("Ali Raza");
-            Assert.True(Settled(() => Screen.Current is CaseView && Screen.Texts().Contains("Invoice")));
+            Assert.True(Settled(() => Screen.Current is CaseView && Phone.Texts().Contains("Invoice")));
             Screen.Tap("Invoice");
             Assert.True(Settled(() => Screen.Current is TestReportView), "the invoice did not open");
             var before = SavedReports();
-            var console = Console.Out;
-            var printed = new StringWriter();
 
             Screen.Tap("downloadIcon.png");
-            Assert.True(Screen.WaitFor(() => SavedReports().Count > before.Count), "the invoice was not saved");
+            Assert.True(Phone.WaitFor(() => SavedReports().Count > before.Count), "the invoice was not saved");
             var saved = SavedReports().Except(before).Single();
-            Console.SetOut(printed);
-            try
-            {
-                Screen.Tap("shareIcon.png");
-                Assert.True(Screen.WaitFor(() => printed.ToString().Contains("Share: Report ")), "nothing was shared");
-            }
-            finally
-            {
-                Console.SetOut(console);
-            }
+            var printed = Phone.Printed("Share: Report ", () => Screen.Tap("shareIcon.png"));
 
             Assert.StartsWith("NORSARIXPatientReport", Path.GetFileName(saved));
             Assert.Contains("Case: LHR-25-000502", File.ReadAllText(saved));
-            var shared = printed.ToString().Split('\n').First(l => l.StartsWith("Share: Report ")).Substring(14).Trim();
+            var shared = printed.First(l => l.StartsWith("Share: Report ")).Substring(14).Trim();
             Assert.EndsWith(".pdf", shared);
             Assert.Equal(File.ReadAllBytes(saved), File.ReadAllBytes(shared));
         }
@@ -180,13 +161,7 @@ namespace IPatient.Tests
         {
             Phone.SignIn(_backend, Mobile);
             OpenReports();
-            Screen.Tap("Merge Records");
-            Assert.True(Settled(() => Screen.Current is MergeView));
-
-            Screen.Toggle(1);
-            Screen.Toggle(2);
-            Screen.Tap("Submit");
-            Assert.True(Settled(() => Screen.Current is MergeFinalizeView), "the members to keep were not offered");
+            Phone.OpenMerge(1, 2);
             Screen.Tap("Default", 2);
             Screen.Tap("Submit");
             Prompted("Merge request for Mr./Miss. Ali Raza is submitted");
@@ -203,13 +178,12 @@ namespace IPatient.Tests
         {
             Phone.SignIn(_backend, Mobile);
             OpenReports();
-            Screen.Tap("Merge Records");
-            Assert.True(Settled(() => Screen.Current is MergeView));
+            Phone.OpenMerge();
 
             Screen.Toggle(1);
             Screen.Toggle(3);
             Prompted("you can merge same members if it has multiple occurrence.");
-            Assert.Equal(new[] { "[x]", "[ ]", "[ ]" }, Screen.Texts().Where(t => t.StartsWith("[")));
+            Assert.Equal(new[] { "[x]", "[ ]", "[ ]" }, Phone.Texts().Where(t => t.StartsWith("[")));
             Screen.Tap("Submit");
             Prompted("Please choose multiple members to merge");
 
@@ -220,11 +194,10 @@ namespace IPatient.Tests
             Screen.Back();
             Screen.Tap("Referesh Family");
             Assert.True(Settled(() => Stored(1003)?.IsToMergePatients.Contains(1001) == true), "the merge in process did not come back");
-            Screen.Tap("Merge Records");
-            Assert.True(Settled(() => Screen.Current is MergeView));
+            Phone.OpenMerge();
             Screen.Toggle(2);
             Prompted("Merge Request for this member is already in process.");
-            Assert.DoesNotContain("[x]", Screen.Texts());
+            Assert.DoesNotContain("[x]", Phone.Texts());
         }
 
         [Fact]
@@ -232,12 +205,7 @@ namespace IPatient.Tests
         {
             Phone.SignIn(_backend, Mobile);
             OpenReports();
-            Screen.Tap("Merge Records");
-            Assert.True(Settled(() => Screen.Current is MergeView));
-            Screen.Toggle(1);
-            Screen.Toggle(2);
-            Screen.Tap("Submit");
-            Assert.True(Settled(() => Screen.Current is MergeFinalizeView));
+            Phone.OpenMerge(1, 2);
 
             Screen.Tap("Submit");
             Prompted("Please choose one member as default");
@@ -246,7 +214,7 @@ namespace IPatient.Tests
             try
             {
                 Screen.Tap("Submit");
-                Assert.True(Screen.WaitFor(() => Screen.Texts().Contains("Please make sure you are connected to Internet.")));
+                Assert.True(Phone.WaitFor(() => Phone.Texts().Contains("Please make sure you are connected to Internet.")));
             }
             finally
             {

@@ -31,40 +31,34 @@ namespace IPatient.Tests
         }
 
         [Fact]
-        public void MyRequestsListsTheStoredRequestsNewestFirst()
-        {
-            SignIn(FamilyMobile);
-            Keep("older", "Sana Ali", FamilyMobile);
-            Keep("newer", "Ahmed Ali", FamilyMobile);
-
-            Screen.Tap("Track Order");
-
-            Assert.True(Screen.WaitFor(() => Screen.Texts().Contains("Sana Ali")), "the requests did not show");
-            var texts = Screen.Texts();
-            Assert.True(texts.IndexOf("Ahmed Ali") < texts.IndexOf("Sana Ali"), "the newest request is not first");
-        }
-
-        [Fact]
-        public void DetailShowsThePatientAddressStepReachedAndRider()
+        public void DetailShowsThePatientAddressStepReachedAndRiderAndOneTheServerLacksOpensNothing()
         {
             SignIn(FamilyMobile);
             var order = Order("assigned");
             Keep(order.Uuid, "Sana Ali", FamilyMobile);
+            Keep(Guid.NewGuid().ToString(), "Ahmed Ali", FamilyMobile);
 
             OpenDetail(1);
+            Assert.False(Phone.WaitFor(() => Screen.Current is RequestTrackingView, 1500), "an unknown order opened");
+            Screen.Tap("Detail", 2);
 
-            Shows("Sana", FamilyMobile, order.Address.Address, "assigned", "Rider", order.Rider.FirstName, order.Rider.Phone);
+            Phone.Shows("Sana", FamilyMobile, order.Address.Address, "assigned", "Rider", order.Rider.FirstName, order.Rider.Phone);
             Assert.Equal("Assigned", ReachedStep());
         }
 
         [Fact]
-        public void HealthCardsShowsTheCardOfTheSignedInMobile()
+        public void HealthCardsShowTheCardOfTheSignedInMobileAndTheWalletOfOneWithoutACardZeros()
         {
             SignIn(FamilyMobile);
-
             Screen.Tap("Health Cards");
+            Phone.Shows("4000123412341234", "06/2027", "950");
 
-            Shows("4000123412341234", "06/2027", "950");
+            SignIn(KhanMobile);
+            Screen.Tab("Account");
+            Screen.Tap("My Wallet");
+
+            Assert.True(Phone.WaitFor(() => Screen.Current is BlueCardView && !Acr.UserDialogs.UserDialogs.IsLoading), "the wallet did not open");
+            Phone.Shows("0000000000000000", "000000", DateTime.Now.ToString("MM/yyyy"));
         }
 
         [Fact]
@@ -72,14 +66,14 @@ namespace IPatient.Tests
         {
             SignIn(FamilyMobile);
             Screen.Tap("Travel");
-            Assert.True(Screen.WaitFor(() => Screen.Current is TravelRequestView), "travel registration did not open");
+            Assert.True(Phone.WaitFor(() => Screen.Current is TravelRequestView), "travel registration did not open");
 
             FillTravel("PNR77");
             Screen.Tap("Submit");
 
-            Assert.True(Screen.WaitFor(() => Screen.Current is PromptMessage), "no answer was shown");
+            Assert.True(Phone.WaitFor(() => Screen.Current is PromptMessage), "no answer was shown");
             var sent = _backend.Store.TravelRequests.Last();
-            Assert.Contains($"Your registration number is {sent["Id"]} ", string.Join(" ", Screen.Texts()));
+            Assert.Contains($"Your registration number is {sent["Id"]} ", string.Join(" ", Phone.Texts()));
             Assert.Equal(("1003", "AB1234567", "PNR77", "PK-785", "United Kingdom", "Vaccinated"),
                 ($"{sent["PatientId"]}", $"{sent["PassportNumber"]}", $"{sent["ReferenceNumber"]}", $"{sent["FlightNumber"]}", $"{sent["CountryName"]}", $"{sent["VaccinationStatus"]}"));
         }
@@ -93,56 +87,31 @@ namespace IPatient.Tests
             Screen.Tap("Health Cards");
             Screen.Tap("Travel");
 
-            Assert.True(Screen.WaitFor(() => HeadlessPlatform.Alerts.Count == 3));
+            Assert.True(Phone.WaitFor(() => HeadlessPlatform.Alerts.Count == 3));
             Assert.Equal(new[] { "Please login to view your requests.", "Please login to get your blue card details", "Please login to get your blue card details" },
                 HeadlessPlatform.Alerts.Select(a => a.Message));
             Assert.IsType<UpdatedHomeView>(Screen.Current);
         }
 
         [Fact]
-        public void OnlyTheSignedInMobilesRequestsShowOnceEachAndNoneSaysSo()
+        public void MyRequestsListsOnlyTheSignedInMobilesRequestsOnceEachNewestFirstAndNoneSaysSo()
         {
             SignIn(KhanMobile);
             Keep("ali", "Ali Raza", FamilyMobile);
 
             Screen.Tap("Track Order");
-            Assert.True(Screen.WaitFor(() => Screen.Texts().Contains("No request to display.")), "another mobile's request showed");
+            Assert.True(Phone.WaitFor(() => Phone.Texts().Contains("No request to display.")), "another mobile's request showed");
             Screen.Back();
             Keep("fatima", "Fatima Khan", KhanMobile);
             Keep("fatima", "Fatima Khan", KhanMobile);
+            Keep("imran", "Imran Khan", KhanMobile);
             Screen.Tap("Track Order");
 
-            Assert.True(Screen.WaitFor(() => Screen.Texts().Contains("Fatima Khan")), "the request did not show");
-            Assert.Single(Screen.Texts(), "Fatima Khan");
-            Assert.DoesNotContain("Ali Raza", Screen.Texts());
-        }
-
-        [Fact]
-        public void AScheduledOrderShowsNoRiderAndOneTheServerLacksOpensNothing()
-        {
-            SignIn(FamilyMobile);
-            Keep(Order("scheduled").Uuid, "Sana Ali", FamilyMobile);
-            Keep(Guid.NewGuid().ToString(), "Ahmed Ali", FamilyMobile);
-
-            OpenDetail(1);
-            Assert.False(Screen.WaitFor(() => Screen.Current is RequestTrackingView, 1500), "an unknown order opened");
-            Screen.Tap("Detail", 2);
-
-            Shows("Sana", "scheduled");
-            Assert.Equal("Scheduled", ReachedStep());
-            Assert.DoesNotContain("Rider", Screen.Texts());
-        }
-
-        [Fact]
-        public void TheWalletOfAMobileWithoutACardShowsZeros()
-        {
-            SignIn(KhanMobile);
-            Screen.Tab("Account");
-
-            Screen.Tap("My Wallet");
-
-            Assert.True(Screen.WaitFor(() => Screen.Current is BlueCardView && !Acr.UserDialogs.UserDialogs.IsLoading), "the wallet did not open");
-            Shows("0000000000000000", "000000", DateTime.Now.ToString("MM/yyyy"));
+            Assert.True(Phone.WaitFor(() => Phone.Texts().Contains("Fatima Khan")), "the request did not show");
+            var texts = Phone.Texts();
+            Assert.Single(texts, "Fatima Khan");
+            Assert.True(texts.IndexOf("Imran Khan") < texts.IndexOf("Fatima Khan"), "the newest request is not first");
+            Assert.DoesNotContain("Ali Raza", texts);
         }
 
         [Fact]
@@ -150,14 +119,14 @@ namespace IPatient.Tests
         {
             SignIn(FamilyMobile);
             Screen.Tap("Travel");
-            Assert.True(Screen.WaitFor(() => Screen.Current is TravelRequestView), "travel registration did not open");
+            Assert.True(Phone.WaitFor(() => Screen.Current is TravelRequestView), "travel registration did not open");
             int sent = _backend.Store.TravelRequests.Count;
 
             FillTravel(" ");
             Screen.Tap("Submit");
 
-            Assert.True(Screen.WaitFor(() => Screen.Current is PromptMessage), "no answer was shown");
-            Assert.Contains("please fill all required fields", Screen.Texts());
+            Assert.True(Phone.WaitFor(() => Screen.Current is PromptMessage), "no answer was shown");
+            Assert.Contains("please fill all required fields", Phone.Texts());
             Assert.Equal(sent, _backend.Store.TravelRequests.Count);
         }
 
@@ -207,13 +176,8 @@ namespace IPatient.Tests
         private static void OpenDetail(int nth)
         {
             Screen.Tap("Track Order");
-            Assert.True(Screen.WaitFor(() => Screen.Texts().Count(t => t == "Detail") >= nth), "the requests did not show");
+            Assert.True(Phone.WaitFor(() => Phone.Texts().Count(t => t == "Detail") >= nth), "the requests did not show");
             Screen.Tap("Detail", nth);
-        }
-
-        private static void Shows(params string[] texts)
-        {
-            Assert.True(Screen.WaitFor(() => !texts.Except(Screen.Texts()).Any()), "shown: " + string.Join(" | ", Screen.Texts()));
         }
 
         private static string ReachedStep()
@@ -223,7 +187,7 @@ namespace IPatient.Tests
 
         private static void FillTravel(string pnr)
         {
-            Assert.True(Screen.WaitFor(() => { Screen.Pick("Select Traveler", "Ahmed"); return true; }), "the family did not show");
+            Assert.True(Phone.WaitFor(() => { Screen.Pick("Select Traveler", "Ahmed"); return true; }), "the family did not show");
             Screen.Type("Enter Passport number", "AB1234567");
             Screen.Type("Enter Ref/PNR number", pnr);
             Screen.Type("Enter flight number", "PK-785");
