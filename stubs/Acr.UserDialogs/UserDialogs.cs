@@ -1,6 +1,6 @@
 // Stand-in for the Acr.UserDialogs package (not served here): the dialogs the app calls (loading, toasts,
-// alerts, confirm, action sheet), recorded instead of drawn. Instance works without Init. Confirm and
-// action-sheet answers come from settable answerers; every dialog is announced through Shown.
+// alerts, confirm, action sheet), recorded instead of drawn. Instance works without Init. The confirm answer
+// comes from a settable answerer, an action sheet picks its Cancel option; every dialog is announced through Shown.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -17,9 +17,6 @@ namespace Acr.UserDialogs
 
         /// <summary>Answers ConfirmAsync, given its message: true is OK, false is Cancel (the default).</summary>
         public static Func<string, bool> AnswerConfirm { get; set; } = message => false;
-
-        /// <summary>Picks the option of an action sheet; the default picks config.Cancel.</summary>
-        public static Func<ActionSheetConfig, ActionSheetOption> AnswerActionSheet { get; set; } = config => config.Cancel;
 
         /// <summary>The text of every toast shown, in order.</summary>
         public static List<string> Toasts { get; set; } = new List<string>();
@@ -46,20 +43,12 @@ namespace Acr.UserDialogs
 
     public interface IUserDialogs
     {
-        void ShowLoading(string title = null, MaskType? maskType = null);
+        void ShowLoading(string title = null);
         void HideLoading();
         IDisposable Toast(string title, TimeSpan? dismissTimer = null);
         Task AlertAsync(string message, string title = null, string okText = null, CancellationToken? cancelToken = null);
         Task<bool> ConfirmAsync(string message, string title = null, string okText = null, string cancelText = null, CancellationToken? cancelToken = null);
         IDisposable ActionSheet(ActionSheetConfig config);
-    }
-
-    public enum MaskType
-    {
-        None,
-        Clear,
-        Black,
-        Gradient
     }
 
     public enum ToastPosition
@@ -81,12 +70,10 @@ namespace Acr.UserDialogs
         {
             Text = text;
             Action = action;
-            ItemIcon = imagePath;
         }
 
         public string Text { get; set; }
         public Action Action { get; set; }
-        public string ItemIcon { get; set; }
     }
 
     public class ActionSheetConfig
@@ -99,7 +86,7 @@ namespace Acr.UserDialogs
 
     sealed class RecordingUserDialogs : IUserDialogs
     {
-        public void ShowLoading(string title = null, MaskType? maskType = null)
+        public void ShowLoading(string title = null)
         {
             UserDialogs.IsLoading = true;
             UserDialogs.Announce("Loading: " + (string.IsNullOrEmpty(title) ? "..." : title));
@@ -143,7 +130,7 @@ namespace Acr.UserDialogs
             {
                 throw new ArgumentNullException(nameof(config));
             }
-            var chosen = UserDialogs.AnswerActionSheet?.Invoke(config);
+            var chosen = config.Cancel;
             var texts = (config.Options ?? new List<ActionSheetOption>()).Select(o => o.Text).ToList();
             if (config.Cancel != null)
             {

@@ -1,6 +1,6 @@
 // Stand-in for the phone platform (what Forms.Init and the renderers do), without pixels:
 // services for Device, pages marked as rendered, Appearing/Disappearing as pages come and go,
-// and dialogs answered by settable answerers and recorded.
+// and alerts answered by a settable answerer and recorded.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -19,34 +19,18 @@ namespace FormsPlatform
         /// <summary>Raised each time a page is sent Appearing (after its OnAppearing).</summary>
         public static event Action<Page> PageAppeared;
 
-        /// <summary>Raised with a short line (title and message) for each alert, action sheet and prompt.</summary>
+        /// <summary>Raised with a short line (title and message) for each alert.</summary>
         public static event Action<string> AlertShown;
 
-        /// <summary>Alerts, action sheets and prompts the app showed, in order.</summary>
+        /// <summary>Alerts the app showed, in order.</summary>
         public static List<AlertArguments> Alerts { get; } = new List<AlertArguments>();
-        public static List<ActionSheetArguments> ActionSheets { get; } = new List<ActionSheetArguments>();
-        public static List<PromptArguments> Prompts { get; } = new List<PromptArguments>();
 
-        /// <summary>URIs passed to Device.OpenUri, in order.</summary>
-        public static List<Uri> OpenedUris { get; } = new List<Uri>();
-
-        /// <summary>How the "user" answers. Defaults: alert false (cancel), sheet the cancel button, prompt null (cancelled).</summary>
+        /// <summary>How the "user" answers an alert. Default: false (cancel).</summary>
         public static Func<AlertArguments, bool> AnswerAlert { get; set; }
-        public static Func<ActionSheetArguments, string> AnswerActionSheet { get; set; }
-        public static Func<PromptArguments, string> AnswerPrompt { get; set; }
-
-        /// <summary>False (default): main-thread work runs inline. True: it waits for RunPending().</summary>
-        public static bool QueueMainThreadWork { get; set; }
-
-        /// <summary>Runs the queued main-thread work (timers, animation ticks, BeginInvokeOnMainThread); returns how many ran.</summary>
-        public static int RunPending() => HeadlessPlatformServices.RunPending();
-
-        /// <summary>Set when the app asks to quit.</summary>
-        public static bool QuitRequested { get; internal set; }
 
         /// <summary>Forms.Init: Device services, system resources, Application.Properties saved to propertiesFile
         /// (isolated storage in a folder beside it).
-        /// May be called again (a new app start); it resets the records and the answerers.</summary>
+        /// May be called again (a new app start); it resets the record and the answerer.</summary>
         public static void Init(string propertiesFile, string runtimePlatform = Device.Android)
         {
             Device.PlatformServices = new HeadlessPlatformServices(runtimePlatform,
@@ -56,38 +40,17 @@ namespace FormsPlatform
             DependencyService.RegisterSingleton<ISystemResourcesProvider>(new SystemResourcesProvider());
             DependencyService.RegisterSingleton<IDeserializer>(new FileDeserializer(propertiesFile));
 
-            QueueMainThreadWork = false;
-            HeadlessPlatformServices.ClearPending();
-            QuitRequested = false;
             lock (Subscriber)
             {
                 Alerts.Clear();
-                ActionSheets.Clear();
-                Prompts.Clear();
-                OpenedUris.Clear();
             }
             AnswerAlert = a => false;
-            AnswerActionSheet = a => a.Cancel;
-            AnswerPrompt = a => null;
 
             MessagingCenter.Unsubscribe<Page, AlertArguments>(Subscriber, Page.AlertSignalName);
-            MessagingCenter.Unsubscribe<Page, ActionSheetArguments>(Subscriber, Page.ActionSheetSignalName);
-            MessagingCenter.Unsubscribe<Page, PromptArguments>(Subscriber, Page.PromptSignalName);
             MessagingCenter.Subscribe<Page, AlertArguments>(Subscriber, Page.AlertSignalName, (page, a) =>
             {
                 Record(Alerts, a, $"Alert: {a.Title} | {a.Message}");
                 a.SetResult(AnswerAlert(a));
-            });
-            MessagingCenter.Subscribe<Page, ActionSheetArguments>(Subscriber, Page.ActionSheetSignalName, (page, a) =>
-            {
-                var buttons = new[] { a.Destruction }.Concat(a.Buttons ?? Enumerable.Empty<string>()).Concat(new[] { a.Cancel });
-                Record(ActionSheets, a, $"ActionSheet: {a.Title} | {string.Join(", ", buttons.Where(b => b != null))}");
-                a.SetResult(AnswerActionSheet(a));
-            });
-            MessagingCenter.Subscribe<Page, PromptArguments>(Subscriber, Page.PromptSignalName, (page, a) =>
-            {
-                Record(Prompts, a, $"Prompt: {a.Title} | {a.Message}");
-                a.SetResult(AnswerPrompt(a));
             });
         }
 
@@ -101,13 +64,13 @@ namespace FormsPlatform
                 // else sent Appearing: render it now, and report it as the others are reported.
                 if (!Hooked.TryGetValue(page, out _))
                 {
-                    Enable(page);
+                    Enable(page, true);
                     PageAppeared?.Invoke(page);
                 }
             };
             app.ModalPushing += (s, e) =>
             {
-                Enable(e.Modal);
+                Enable(e.Modal, true);
                 Hide(TopPage(app, e.Modal));
             };
             app.ModalPushed += (s, e) => Show(e.Modal);
@@ -127,22 +90,20 @@ namespace FormsPlatform
             {
                 if (e.PropertyName == nameof(Application.MainPage) && app.MainPage != null)
                 {
-                    Enable(app.MainPage);
+                    Enable(app.MainPage, true);
                     Show(app.MainPage);
                 }
             };
             if (app.MainPage != null)
             {
-                Enable(app.MainPage);
+                Enable(app.MainPage, true);
                 Show(app.MainPage);
             }
             app.SendStart();
         }
 
-        /// <summary>Marks an element tree as rendered (Page.DisplayAlert waits until its page is) and
-        /// follows its navigation and tab pages. Pages outside the app's tree need this call.</summary>
-        public static void Enable(Element root) => Enable(root, true);
-
+        /// <summary>Marks an element (and its tree, if asked) as rendered (Page.DisplayAlert waits until its page is)
+        /// and follows its navigation and tab pages.</summary>
         static void Enable(Element root, bool withDescendants)
         {
             var all = withDescendants ? new[] { root }.Concat(root.Descendants()) : new[] { root };
@@ -231,15 +192,6 @@ namespace FormsPlatform
                 list.Add(item);
             }
             AlertShown?.Invoke(line);
-        }
-
-        internal static void RecordUri(Uri uri)
-        {
-            lock (Subscriber)
-            {
-                OpenedUris.Add(uri);
-            }
-            Console.WriteLine($"OpenUri: {uri}");
         }
     }
 }

@@ -1,7 +1,6 @@
 // Stand-in for the phone platform (what Forms.Init and the renderers do), without pixels:
 // Device.PlatformServices (runtime platform, timers, main-thread work, assemblies) and Device.Info.
 using System;
-using System.Collections.Concurrent;
 using System.IO;
 using System.Linq;
 using System.Net.Http;
@@ -15,10 +14,9 @@ using Xamarin.Forms.Internals;
 
 namespace FormsPlatform
 {
-    /// <summary>IPlatformServices with no UI: main-thread work runs inline, or queued (HeadlessPlatform.QueueMainThreadWork).</summary>
+    /// <summary>IPlatformServices with no UI: main-thread work runs inline.</summary>
     sealed class HeadlessPlatformServices : IPlatformServices
     {
-        static readonly ConcurrentQueue<Action> Pending = new ConcurrentQueue<Action>();
         static readonly HttpClient Http = new HttpClient();
 
         readonly string _storage;
@@ -35,7 +33,7 @@ namespace FormsPlatform
 
         public OSAppTheme RequestedTheme => OSAppTheme.Light;
 
-        public void BeginInvokeOnMainThread(Action action) => Post(action);
+        public void BeginInvokeOnMainThread(Action action) => action();
 
         public Ticker CreateTicker() => new HeadlessTicker();
 
@@ -91,12 +89,14 @@ namespace FormsPlatform
         // UriImageSource keeps its download cache here (asked once, when the first one is made).
         public IIsolatedStorageFile GetUserStoreForApplication() => new FolderStorage(_storage);
 
-        public void OpenUriAction(Uri uri) => HeadlessPlatform.RecordUri(uri);
+        public void OpenUriAction(Uri uri)
+        {
+        }
 
         public void StartTimer(TimeSpan interval, Func<bool> callback)
         {
             Timer timer = null;
-            timer = new Timer(_ => Post(() =>
+            timer = new Timer(_ =>
             {
                 if (callback())
                 {
@@ -106,44 +106,16 @@ namespace FormsPlatform
                 {
                     timer.Dispose();
                 }
-            }), null, interval, Timeout.InfiniteTimeSpan);
+            }, null, interval, Timeout.InfiniteTimeSpan);
         }
 
-        public void QuitApplication() => HeadlessPlatform.QuitRequested = true;
+        public void QuitApplication()
+        {
+        }
 
         // Only called when something measures platform-enabled views; no layout is done here.
         public SizeRequest GetNativeSize(VisualElement view, double widthConstraint, double heightConstraint) =>
             new SizeRequest(new Size(100, 20));
-
-        internal static void Post(Action action)
-        {
-            if (HeadlessPlatform.QueueMainThreadWork)
-            {
-                Pending.Enqueue(action);
-            }
-            else
-            {
-                action();
-            }
-        }
-
-        internal static int RunPending()
-        {
-            var n = 0;
-            while (Pending.TryDequeue(out var action))
-            {
-                action();
-                n++;
-            }
-            return n;
-        }
-
-        internal static void ClearPending()
-        {
-            while (Pending.TryDequeue(out _))
-            {
-            }
-        }
     }
 
     /// <summary>The app's isolated storage: a folder.</summary>
@@ -168,13 +140,13 @@ namespace FormsPlatform
         public Task<Stream> OpenFileAsync(string path, FileMode mode, FileAccess access, FileShare share) => Task.FromResult<Stream>(new FileStream(Full(path), mode, access, share));
     }
 
-    /// <summary>Animation ticks every 16 ms, delivered as main-thread work.</summary>
+    /// <summary>Animation ticks every 16 ms.</summary>
     sealed class HeadlessTicker : Ticker
     {
         Timer _timer;
 
         protected override void EnableTimer() =>
-            _timer = new Timer(_ => HeadlessPlatformServices.Post(() => SendSignals()), null, 16, 16);
+            _timer = new Timer(_ => SendSignals(), null, 16, 16);
 
         protected override void DisableTimer()
         {

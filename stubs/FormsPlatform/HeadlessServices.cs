@@ -1,5 +1,5 @@
 // Stand-in for the phone platform (what Forms.Init and the renderers do), without pixels:
-// Application.Properties saved to a file, and the system styles (Device.Styles).
+// Application.Properties saved to a file, and the system style the app uses (Device.Styles.ListItemTextStyle).
 using System.Collections.Generic;
 using System.IO;
 using System.Runtime.Serialization;
@@ -53,7 +53,7 @@ namespace FormsPlatform
         }
     }
 
-    /// <summary>The platform's system styles (Device.Styles.*), with fixed font sizes.</summary>
+    /// <summary>The platform's system style the app uses (Device.Styles.ListItemTextStyle), with a fixed font size.</summary>
     sealed class SystemResourcesProvider : ISystemResourcesProvider
     {
         public IResourceDictionary GetSystemResources()
@@ -61,12 +61,7 @@ namespace FormsPlatform
             var dict = new ResourceDictionary();
             void Add(string key, double size) =>
                 dict[key] = new Style(typeof(Label)) { Setters = { new Setter { Property = Label.FontSizeProperty, Value = size } } };
-            Add(Device.Styles.TitleStyleKey, 24);
-            Add(Device.Styles.SubtitleStyleKey, 18);
-            Add(Device.Styles.BodyStyleKey, 16);
-            Add(Device.Styles.CaptionStyleKey, 12);
             Add(Device.Styles.ListItemTextStyleKey, 16);
-            Add(Device.Styles.ListItemDetailTextStyleKey, 14);
             return dict;
         }
     }

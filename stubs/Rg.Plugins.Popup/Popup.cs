@@ -1,5 +1,5 @@
 // Stand-in for the Rg.Plugins.Popup package (not served here): PopupPage, the popup navigation stack and the
-// animation types the XAML sets. Nothing is drawn: a pushed popup is parented to Application.Current (so app
+// animation the XAML sets. Nothing is drawn: a pushed popup is parented to Application.Current (so app
 // resources and DynamicResource resolve), marked platform-enabled and sent Appearing; a popped one is sent
 // Disappearing and unparented. Popping an empty stack faults with IndexOutOfRangeException, as the real one does.
 using System;
@@ -32,14 +32,12 @@ namespace Rg.Plugins.Popup.Events
 {
     public class PopupNavigationEventArgs : EventArgs
     {
-        public PopupNavigationEventArgs(PopupPage page, bool isAnimated)
+        public PopupNavigationEventArgs(PopupPage page)
         {
             Page = page;
-            IsAnimated = isAnimated;
         }
 
         public PopupPage Page { get; }
-        public bool IsAnimated { get; }
     }
 }
 
@@ -100,7 +98,7 @@ namespace Rg.Plugins.Popup.Services
             page.Parent = Application.Current;
             EnablePlatform(page);
             page.SendAppearing();
-            Pushed?.Invoke(this, new PopupNavigationEventArgs(page, animate));
+            Pushed?.Invoke(this, new PopupNavigationEventArgs(page));
             return Task.CompletedTask;
         }
 
@@ -118,7 +116,7 @@ namespace Rg.Plugins.Popup.Services
             }
             page.SendDisappearing();
             page.Parent = null;
-            Popped?.Invoke(this, new PopupNavigationEventArgs(page, animate));
+            Popped?.Invoke(this, new PopupNavigationEventArgs(page));
             return Task.CompletedTask;
         }
 
@@ -170,46 +168,29 @@ namespace Rg.Plugins.Popup.Enums
 
 namespace Rg.Plugins.Popup.Animations
 {
-    // Nothing is drawn here, so the animations hold their settings and complete at once.
-    public abstract class BaseAnimation : IPopupAnimation
+    // Nothing is drawn here, so the animation holds its settings and completes at once.
+    public class ScaleAnimation : IPopupAnimation
     {
         public uint DurationIn { get; set; } = 200;
         public uint DurationOut { get; set; } = 200;
         public Easing EasingIn { get; set; } = Easing.Linear;
         public Easing EasingOut { get; set; } = Easing.Linear;
-
-        public abstract void Preparing(View content, PopupPage page);
-        public abstract void Disposing(View content, PopupPage page);
-        public abstract Task Appearing(View content, PopupPage page);
-        public abstract Task Disappearing(View content, PopupPage page);
-    }
-
-    public class FadeAnimation : BaseAnimation
-    {
         public bool HasBackgroundAnimation { get; set; } = true;
-
-        public override void Preparing(View content, PopupPage page)
-        {
-        }
-
-        public override void Disposing(View content, PopupPage page)
-        {
-        }
-
-        public override Task Appearing(View content, PopupPage page) => Task.CompletedTask;
-
-        public override Task Disappearing(View content, PopupPage page) => Task.CompletedTask;
-    }
-
-    public class MoveAnimation : FadeAnimation
-    {
         public MoveAnimationOptions PositionIn { get; set; }
         public MoveAnimationOptions PositionOut { get; set; }
-    }
-
-    public class ScaleAnimation : MoveAnimation
-    {
         public double ScaleIn { get; set; } = 0.8;
         public double ScaleOut { get; set; } = 0.8;
+
+        public void Preparing(View content, PopupPage page)
+        {
+        }
+
+        public void Disposing(View content, PopupPage page)
+        {
+        }
+
+        public Task Appearing(View content, PopupPage page) => Task.CompletedTask;
+
+        public Task Disappearing(View content, PopupPage page) => Task.CompletedTask;
     }
 }

@@ -1,5 +1,5 @@
 // Stand-in for Syncfusion.SfProgressBar.XForms (Syncfusion Essential Studio for Xamarin.Forms): the step progress
-// bar. SfStepProgressBar holds its StepViews as direct children and lays them out in a row or column; each StepView
+// bar. SfStepProgressBar holds its StepViews as direct children (no layout is done here); each StepView
 // shows its PrimaryFormattedText in a Label and has a bindable Status; StepStyle<TState> carries the marker style of
 // the steps in one state.
 using Xamarin.Forms;
@@ -146,23 +146,8 @@ namespace Syncfusion.XForms.ProgressBar
 
         public StepStyle<CompletedStepState> CompletedStepStyle { get; set; }
 
-        // Equal slots along the orientation, one per step.
         protected override void LayoutChildren(double x, double y, double width, double height)
         {
-            var count = Children.Count;
-            if (count == 0)
-            {
-                return;
-            }
-            var vertical = Orientation == StepProgressBarOrientation.Vertical;
-            var slot = (vertical ? height : width) / count;
-            for (var i = 0; i < count; i++)
-            {
-                var bounds = vertical
-                    ? new Rectangle(x, y + i * slot, width, slot)
-                    : new Rectangle(x + i * slot, y, slot, height);
-                LayoutChildIntoBoundingRegion(Children[i], bounds);
-            }
         }
     }
 }

@@ -1,8 +1,8 @@
 // Stand-in for TinyIoC (the single-file container; the app keeps only TinyIoCConstructorAttribute and
 // ReverseTypeExtender of it in src/TinyIoC/TinyIoC.cs, so neither is declared here). Registrations of an interface or
 // abstract type are singletons, concrete ones give a new instance per resolve, registering again replaces, and an
-// unregistered concrete class is built on demand. Constructors are chosen as TinyIoC does: one marked
-// [TinyIoCConstructor] first, then the public one with the most parameters whose types all resolve.
+// unregistered concrete class is built on demand. Constructors are chosen as TinyIoC does: the public one with the
+// most parameters whose types all resolve.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -113,8 +113,7 @@ namespace TinyIoC
             try
             {
                 return type.GetConstructors()
-                    .OrderByDescending(c => c.CustomAttributes.Any(a => a.AttributeType.Name == "TinyIoCConstructorAttribute"))
-                    .ThenByDescending(c => c.GetParameters().Length)
+                    .OrderByDescending(c => c.GetParameters().Length)
                     .FirstOrDefault(c => c.GetParameters().All(p => CanResolve(p.ParameterType, building)));
             }
             finally

@@ -106,14 +106,12 @@ namespace Xamarin.Essentials
 
     public enum DistanceUnits
     {
-        Kilometers,
-        Miles
+        Kilometers
     }
 
     public class Location
     {
         const double EarthRadiusKm = 6371.0;
-        const double KmPerMile = 1.609344;
 
         public Location(double latitude, double longitude)
         {
@@ -142,8 +140,7 @@ namespace Xamarin.Essentials
             var dLng = ToRadians(locationEnd.Longitude - locationStart.Longitude);
             var a = Math.Sin(dLat / 2) * Math.Sin(dLat / 2)
                 + Math.Cos(lat1) * Math.Cos(lat2) * Math.Sin(dLng / 2) * Math.Sin(dLng / 2);
-            var km = EarthRadiusKm * 2 * Math.Atan2(Math.Sqrt(a), Math.Sqrt(1 - a));
-            return units == DistanceUnits.Miles ? km / KmPerMile : km;
+            return EarthRadiusKm * 2 * Math.Atan2(Math.Sqrt(a), Math.Sqrt(1 - a));
         }
 
         static double ToRadians(double degrees) => degrees * Math.PI / 180.0;

@@ -1,6 +1,6 @@
 // Stand-in for the Xamarin.Forms.GoogleMaps package (not served here): a map with no tiles. Map keeps its pins
 // and its visible region; MoveToRegion sets the region and then raises CameraChanged and CameraIdled with the
-// new centre, as the real map does once a camera move ends. Position, Distance and MapSpan do real geography.
+// new centre, as the real map does once a camera move ends. A MapSpan is a centre and a radius.
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -52,40 +52,20 @@ namespace Xamarin.Forms.GoogleMaps
 
     public sealed class MapSpan
     {
-        // Mean earth radius 6371 km: one degree of latitude is about 111.19 km.
-        const double KilometersPerDegree = 6371d * Math.PI / 180d;
-
         readonly double _radiusKilometers;
-
-        public MapSpan(Position center, double latitudeDegrees, double longitudeDegrees)
-        {
-            Center = center;
-            LatitudeDegrees = Math.Min(Math.Abs(latitudeDegrees), 180d);
-            LongitudeDegrees = Math.Min(Math.Abs(longitudeDegrees), 360d);
-            var latitudeKilometers = LatitudeDegrees * KilometersPerDegree / 2d;
-            var longitudeKilometers = LongitudeDegrees * KilometersPerDegree * Math.Cos(ToRadians(center.Latitude)) / 2d;
-            _radiusKilometers = Math.Min(latitudeKilometers, longitudeKilometers);
-        }
 
         MapSpan(Position center, Distance radius)
         {
             Center = center;
             _radiusKilometers = radius.Kilometers;
-            LatitudeDegrees = Math.Min(2d * radius.Kilometers / KilometersPerDegree, 180d);
-            var cosine = Math.Max(Math.Cos(ToRadians(center.Latitude)), 1e-6);
-            LongitudeDegrees = Math.Min(LatitudeDegrees / cosine, 360d);
         }
 
         public Position Center { get; }
-        public double LatitudeDegrees { get; }
-        public double LongitudeDegrees { get; }
 
-        /// <summary>Half the shorter side of the span.</summary>
+        /// <summary>The radius the span was made with.</summary>
         public Distance Radius => Distance.FromKilometers(_radiusKilometers);
 
         public static MapSpan FromCenterAndRadius(Position center, Distance radius) => new MapSpan(center, radius);
-
-        static double ToRadians(double degrees) => degrees * Math.PI / 180d;
     }
 
     public enum PinType
@@ -156,31 +136,27 @@ namespace Xamarin.Forms.GoogleMaps
 
     public sealed class CameraPosition
     {
-        public CameraPosition(Position target, double zoom)
+        public CameraPosition(Position target)
         {
             Target = target;
-            Zoom = zoom;
         }
 
         public Position Target { get; }
-        public double Zoom { get; }
     }
 
     public sealed class CameraUpdate
     {
-        internal CameraUpdate(Position position, double zoom)
+        internal CameraUpdate(Position position)
         {
             Position = position;
-            Zoom = zoom;
         }
 
         public Position Position { get; }
-        public double Zoom { get; }
     }
 
     public static class CameraUpdateFactory
     {
-        public static CameraUpdate NewPositionZoom(Position position, double zoom) => new CameraUpdate(position, zoom);
+        public static CameraUpdate NewPositionZoom(Position position, double zoom) => new CameraUpdate(position);
     }
 
     public sealed class CameraChangedEventArgs : EventArgs
@@ -258,17 +234,9 @@ namespace Xamarin.Forms.GoogleMaps
                 throw new ArgumentNullException(nameof(mapSpan));
             }
             VisibleRegion = mapSpan;
-            var camera = new CameraPosition(mapSpan.Center, ZoomFor(mapSpan));
+            var camera = new CameraPosition(mapSpan.Center);
             CameraChanged?.Invoke(this, new CameraChangedEventArgs(camera));
             CameraIdled?.Invoke(this, new CameraIdledEventArgs(camera));
-        }
-
-        // Google zoom levels: level 0 shows the whole equator (about 40075 km) across the view, and each
-        // level halves it. The span's shorter side (twice the radius) is fitted into the view.
-        static double ZoomFor(MapSpan span)
-        {
-            var kilometers = Math.Max(2d * span.Radius.Kilometers, 1e-3);
-            return Math.Min(Math.Max(Math.Log(40075d / kilometers, 2d), 0d), 21d);
         }
     }
 }
