@@ -229,23 +229,23 @@ namespace IPatient.ViewModels.Base
                 },
                       new LookUp()
                 {
-                    ID=5,
+                    ID=6,
                     Name= "B -ve"
                 },
                         new LookUp()
                 {
-                    ID=5,
+                    ID=7,
                     Name= "O -ve"
                 },
                           new LookUp()
                 {
-                    ID=5,
+                    ID=8,
                     Name= "AB +ve"
                 },
 
                            new LookUp()
                 {
-                    ID=5,
+                    ID=9,
                     Name= "AB -ve"
                 },
             };
