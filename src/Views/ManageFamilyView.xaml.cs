@@ -32,9 +32,11 @@ namespace IPatient.Views
         void picker_SelectedIndexChanged(object sender, EventArgs e)
         {
             // Runs after the selection event returns; copies the chosen item onto this row's
-            // PatientInfo, then hands that record to the view model's EditCommand to save.
+            // PatientInfo, then hands that record to the view model's EditCommand to save. A
+            // cleared selection (index -1) has no item to copy and saves nothing.
             Device.BeginInvokeOnMainThread(() => {
                 var rb = sender as Picker;
+                if (rb.SelectedItem == null) return;
                 PatientInfo pinfo = rb.BindingContext as PatientInfo;
 
                 var vm = (this.BindingContext as ManageFamilyViewModel);
