@@ -145,8 +145,8 @@ namespace IPatient.ViewModels
 
         /// <summary>
         /// With one patient that patient is returned. When IsSelfAvailble is set, the entry with
-        /// FamilyID 0 is returned, or null if none has it. Otherwise the first entry is returned.
-        /// With no user or no patients the result is null.
+        /// FamilyID 0 is returned, or the first entry if none has it. Otherwise the first entry is
+        /// returned. With no user or no patients the result is null.
         /// </summary>
         public IPatient.Models.Patient.PatientInfo SelfUser
         {
@@ -160,7 +160,7 @@ namespace IPatient.ViewModels
                         return user.Patients.FirstOrDefault();
                     }
                     else if (user.IsSelfAvailble)
-                        return user.Patients.FirstOrDefault(t => t.FamilyID == 0);
+                        return user.Patients.FirstOrDefault(t => t.FamilyID == 0) ?? user.Patients.FirstOrDefault();
                     return user.Patients.FirstOrDefault();
                 }
                 return null;

@@ -59,6 +59,10 @@ namespace IPatient.Tests
             Assert.True(Phone.WaitFor(() => Registered(App.NotificationToken)), "the device was not registered");
             Screen.Tab("Account");
             Phone.Shows("Ali Raza");
+
+            // A family with the self flag set but no member with family ID 0 or relation "0".
+            Root.Instance.Currentuser = new Models.Patient.Login { IsSelfAvailble = true, Patients = Root.Instance.Currentuser.Patients.Where(p => p.FamilyRelation != "0").ToList() };
+            Phone.Shows("03001234567");
         }
 
         [Fact]

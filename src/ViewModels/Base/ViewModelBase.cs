@@ -453,7 +453,7 @@ namespace IPatient.ViewModels.Base
                         {
                             if (user.IsSelfAvailble)
                             {
-                                return user.Patients.FirstOrDefault(t => t.FamilyID == 0).Mobile;
+                                return (user.Patients.FirstOrDefault(t => t.FamilyID == 0) ?? user.Patients.FirstOrDefault()).Mobile;
                             }
                             else
                             {
