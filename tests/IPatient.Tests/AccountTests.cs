@@ -260,6 +260,12 @@ namespace IPatient.Tests
             Screen.Pick("Self");
             Phone.Shows("you can mark one member of your family as self.");
             Assert.Equal("1", Patient(1002).FamilyRelation);
+
+            // The row's relation list is reset, which clears its selection.
+            Screen.Tap("Ok");
+            var row = (StackLayout)Screen.Elements(Screen.Current).OfType<Label>().Where(l => l.Text == EditGlyph).ElementAt(2).Parent;
+            row.Children.OfType<Picker>().Single().ItemsSource = ((ViewModels.ManageFamilyViewModel)Screen.Current.BindingContext).RelationshipList;
+            Assert.Equal("1", Patient(1002).FamilyRelation);
         }
 
         [Fact]
