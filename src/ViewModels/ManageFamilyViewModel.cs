@@ -120,8 +120,8 @@ namespace IPatient.ViewModels
 
         /// <summary>
         /// Saves one member's relationship to the server, then replaces that member in the cached
-        /// user, persists it and rebuilds the list. Failures inside the try are swallowed, and the
-        /// loading indicator is always hidden.
+        /// user, persists it and rebuilds the list. Failures inside the try show the update error,
+        /// and the loading indicator is always hidden.
         /// </summary>
         private async Task Edit(PatientInfo patient)
         {
@@ -141,7 +141,7 @@ namespace IPatient.ViewModels
                             {
                                 // Clears the rejected "Self" on the cached member so it cannot be
                                 // saved; assumes the member is in Patients, otherwise this throws
-                                // and the exception is swallowed.
+                                // and the catch shows the update error.
                                 Root.Instance.Currentuser.Patients.FirstOrDefault(t => t.ID == patient.ID).RelationDescription = string.Empty;
                                 string ab = "you can mark one member of your family as self."; await PopupNavigation.Instance.PushAsync(new PromptMessage(ab, PropmptType.Prompt) { BindingContext = this });
                                 return;
@@ -149,7 +149,7 @@ namespace IPatient.ViewModels
                         }
 
                         // Throws for an empty or unknown description, including the one just
-                        // cleared above; the catch absorbs it.
+                        // cleared above; the catch shows the update error.
                         var noun = (Relations)Enum.Parse(typeof(Relations), patient.RelationDescription);
                         // Only a "Self" member sends FamilyID, set to its own ID; other relations
                         // send just ID and the numeric relation.
@@ -203,6 +203,9 @@ namespace IPatient.ViewModels
             }
             catch (Exception)
             {
+                UserDialogs.Instance.HideLoading();
+                string ab = "Unable to update relation. Please try again later.";
+                await PopupNavigation.Instance.PushAsync(new PromptMessage(ab, PropmptType.Prompt) { BindingContext = this });
             }
             finally
             {
