@@ -43,9 +43,11 @@ namespace IPatient.Services.BO
                     RequiredSelf = userTable.RequiredSelf,
                     RequiredSignUp = userTable.RequiredSignUp
                 };
-                // The login flag is the string "True" or "False", not a bool.
+                int inserted = await db.InsertAsync(user);
+                // The login flag is the string "True" or "False", not a bool; it is set only once
+                // the row is stored.
                 App.IsLogin = "True";
-                return await db.InsertAsync(user);
+                return inserted;
             }
             catch (Exception ex)
             {
