@@ -269,6 +269,9 @@ namespace IPatient.ViewModels.Base
             }
             catch (Exception ex)
             {
+                UserDialogs.Instance.HideLoading();
+                var msg = "Not able to sign-up. Please try again later.";
+                await PopupNavigation.Instance.PushAsync(new PromptMessage(msg, PropmptType.Error) { BindingContext = this }, true);
             }
             finally
             {
@@ -416,6 +419,8 @@ namespace IPatient.ViewModels.Base
                 catch (Exception ex)
                 {
                     Acr.UserDialogs.UserDialogs.Instance.HideLoading();
+                    var msg = "Something went wrong. Please try again later";
+                    await PopupNavigation.Instance.PushAsync(new PromptMessage(msg, PropmptType.Prompt) { BindingContext = this }, true);
                 }
                 finally
                 {
