@@ -360,10 +360,11 @@ namespace IPatient.ViewModels
                 try
                 {
                     OrderArgument orderArgument = new OrderArgument();
-                    // The patient is taken from the first cart line only, so an order always goes
-                    // out under that family member even when the cart holds tests for several
-                    // patients; an empty cart makes FirstOrDefault return null and the .Family
-                    // access throws into the catch below.
+                    // The patient is taken from the first cart line, and the order carries only
+                    // that family member's tests; once it is placed, the other members' tests are
+                    // ordered the same way, one order per member. An empty cart makes
+                    // FirstOrDefault return null and the .Family access throws into the catch
+                    // below.
                     var currentPatient = Root.Instance.Currentuser.Patients.FirstOrDefault(t => t.ID == Root.Instance.Cart.FirstOrDefault().Family.PatientID);
 
                     if (currentPatient != null)
@@ -421,11 +422,11 @@ namespace IPatient.ViewModels
 
                             if (Root.Instance.Cart != null && Root.Instance.Cart.Any())
                             {
-                                foreach (var item in Root.Instance.Cart)
+                                foreach (var item in Root.Instance.Cart.Where(t => t.Family.PatientID == currentPatient.ID))
                                 {
                                     // FirstOrDefault on a List<int> returns 0 when the code is
                                     // absent, so 0 doubles as "not yet added"; this de-duplicates
-                                    // test codes across family members, but a test whose code
+                                    // the member's test codes, but a test whose code
                                     // converts to 0 would be added again on every cart line that
                                     // carries it.
                                     if (orderArgument.Order.TestCodes.FirstOrDefault(t => t == Convert.ToInt32(item.Test.Code)) == 0)
@@ -458,11 +459,16 @@ namespace IPatient.ViewModels
                                 var patientAddress = SelectedAddress == null ? orderArgument.Order.NexusCustomerAddress.Address : SelectedAddress.Address;
                                 message = $"Dear {orderArgument.Order.NexusPatient.FullName}. Thank you for choosing Bralefen Lab. Your sample collection visit has been scheduled for {visitDate} at {patientAddress}. Your visit number is {testRequestResult.Number}";
                                 UserDialogs.Instance.HideLoading();
-                                // The cart is cleared only after the server returned a result, so
-                                // a failed order leaves it intact for a retry.
-                                Root.Instance.Cart = new ObservableCollection<Cart>();
+                                // This member's lines leave the cart only after the server returned
+                                // a result, so a failed order leaves them intact for a retry.
+                                Root.Instance.Cart = new ObservableCollection<Cart>(Root.Instance.Cart.Where(t => t.Family.PatientID != currentPatient.ID));
                                 GroupedData = new ObservableCollection<CheckoutGrouping>();
+                                OnPropertyChanged(nameof(GroupedData));
+                                TotalAmount = 0;
+                                TotalTest = 0;
                                 await PopupNavigation.Instance.PushAsync(new PromptMessage(message, PropmptType.Sucess) { BindingContext = this });
+                                if (Root.Instance.Cart.Any())
+                                    await PostExternalOrderRequest();
 
                             }
                             else
@@ -790,6 +796,7 @@ namespace IPatient.ViewModels
                         Type = PinType.Place,
                         IsDraggable = false
                     };
+                    searchPoint = jobPin.Position;
 
                     Pins.Add(jobPin);
                 }

@@ -229,11 +229,11 @@ namespace IPatient.Tests
             Screen.Pick("Select time slot", "10:00");
             Screen.Tap("Check out");
 
-            Assert.True(Phone.WaitFor(() => Screen.Current is PromptMessage));
-            var order = _backend.Store.Orders.Last();
+            Assert.True(Phone.WaitFor(() => Phone.Texts().Any(t => t.StartsWith("Dear Ahmed Ali."))), "no order for the second member");
+            var order = _backend.Store.Orders[^2];
             Assert.Equal((1001, tomorrow.AddHours(10), "Emporium Mall, Johar Town, Lahore, Pakistan", 31.4676), (order.Patient.ID, order.Pickup, order.Address.Address, order.Address.Latitude));
-            Assert.Equal(new[] { 1004 }, order.TestCodes);
-            Assert.Contains($"scheduled for {tomorrow.AddHours(10):f} at Emporium Mall, Johar Town, Lahore, Pakistan. Your visit number is {order.Number}", string.Join(" ", Phone.Texts()));
+            Assert.Equal(new[] { (1001L, 1004), (1003L, 1004) }, _backend.Store.Orders.TakeLast(2).Select(o => (o.Patient.ID, o.TestCodes.Single())));
+            Assert.Contains($"scheduled for {tomorrow.AddHours(10):f} at Emporium Mall, Johar Town, Lahore, Pakistan. Your visit number is {_backend.Store.Orders.Last().Number}", string.Join(" ", Phone.Texts()));
             Assert.Equal("Ali Raza", DbClient.GetConnection().Table<RequestTable>().FirstAsync(r => r.RequestID == order.Uuid).Result.PatientName);
             Assert.Empty(Root.Instance.Cart);
         }
