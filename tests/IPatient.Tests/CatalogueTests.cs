@@ -178,6 +178,29 @@ namespace IPatient.Tests
         }
 
         [Fact]
+        public void FamilyPopupLeavesOutAMemberMergedAwayAfterTheTestWasAdded()
+        {
+            Home(true);
+            AllTests("lipid");
+            Screen.Tap(CartGlyph);
+            AddToCart(3);
+            Screen.Back();
+            Screen.Tap("Reports");
+            Assert.True(Phone.WaitFor(() => Phone.Texts().Contains("Ali Raza") && !UserDialogs.IsLoading));
+            Phone.OpenMerge(1, 2);
+            Screen.Tap("Default", 2);
+            Screen.Tap("Submit");
+            Assert.True(Phone.WaitFor(() => Phone.Texts().Contains("Merge request for Mr./Miss. Ali Raza is submitted")));
+            Screen.Tap("Ok");
+            Assert.True(Phone.WaitFor(() => Screen.Current is UpdatedHomeView));
+
+            AllTests("lipid");
+            Screen.Tap(CartGlyph);
+            Assert.True(Phone.WaitFor(() => Screen.Current is FamilyPopup), "the family popup did not open");
+            Assert.Equal(new[] { "Ali Raza", "[off]", "Sana Ali", "[off]" }, Phone.Texts().Skip(2).Take(4));
+        }
+
+        [Fact]
         public void CartGroupsByMemberWithTotalsAndRemovesOnlyWhenConfirmed()
         {
             Home(true);

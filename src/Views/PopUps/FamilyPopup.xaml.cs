@@ -36,9 +36,11 @@ namespace IPatient.Views.PopUps
             if (itemsAdded != null)
                 foreach (var item in itemsAdded)
                 {
-                    // FirstOrDefault returns null when a cart entry's family member is not in
-                    // Root.Instance.FamilyMembers, so this line throws for such an entry.
-                    TestToAdd.FirstOrDefault(t => t.Family.PatientID == item.Family.PatientID).Family.Added = true;
+                    // A cart entry whose family member is no longer in Root.Instance.FamilyMembers
+                    // (e.g. one marked to merge) has no switch here and is skipped.
+                    var member = TestToAdd.FirstOrDefault(t => t.Family.PatientID == item.Family.PatientID);
+                    if (member != null)
+                        member.Family.Added = true;
                 }
 
             InitializeComponent();
