@@ -66,6 +66,7 @@ namespace IPatient.ViewModels.Base
                         {
                             Root.Instance.Cart.Add(item);
                         }
+                        CartCount = Root.Instance.Cart.Count;
                     });
                 }
 
