@@ -158,11 +158,14 @@ namespace IPatient.ViewModels
                     // Matches the group by patient and by a test with the same ID; if that group
                     // has no such test, FirstOrDefault gives null and reading .Test throws.
                     var value = GroupedData?.FirstOrDefault(t => t.Family.PatientID == target.Family.PatientID && t.Carts?.FirstOrDefault(k => k.Test.ID == target.Test.ID).Test.ID == target.Test.ID);
-                    // The group is taken out and added back after its Carts list changes, so the
-                    // collection raises change events; it ends up last in the list.
+                    // The group is taken out and put back at its place after its Carts list
+                    // changes, so the collection raises change events; a group left with no tests
+                    // is not put back.
+                    int index = GroupedData.IndexOf(value);
                     GroupedData.Remove(value);
                     value.Carts.Remove(target);
-                    GroupedData.Add(value);
+                    if (value.Carts.Any())
+                        GroupedData.Insert(index, value);
 
                     // The totals and IsEmpty are computed from Root.Instance.Cart, so raising
                     // these events makes the view re-read them after the removal.
