@@ -24,10 +24,10 @@ namespace IPatient.Controls
                var keyword = (SearchBar)sender;
                 UserDialogs.Instance.ShowLoading();
                 var text = keyword.Text ?? string.Empty;
-                // Contains is ordinal and case-sensitive, so "blood" will not match "Blood"; an
-                // empty text matches every test. At most ten matches are kept, and the list only
-                // serves the no-match toast.
-                var result = Root.Instance.Tests.Where(c => c.Name.Contains(text)).Take(10).ToList();
+                // Both sides are lower-cased, so "blood" matches "Blood"; an empty text matches
+                // every test. At most ten matches are kept, and the list only serves the no-match
+                // toast.
+                var result = Root.Instance.Tests.Where(c => c.Name.ToLower().Contains(text.ToLower())).Take(10).ToList();
                 if (result.Count == 0)
                     UserDialogs.Instance.Toast($"No test found with the name '{text}'");
                 UserDialogs.Instance.HideLoading();
