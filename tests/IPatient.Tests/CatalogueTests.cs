@@ -178,6 +178,29 @@ namespace IPatient.Tests
         }
 
         [Fact]
+        public void FamilyPopupLeavesOutAMemberMergedAwayAfterTheTestWasAdded()
+        {
+            Home(true);
+            AllTests("lipid");
+            Screen.Tap(CartGlyph);
+            AddToCart(3);
+            Screen.Back();
+            Screen.Tap("Reports");
+            Assert.True(Phone.WaitFor(() => Phone.Texts().Contains("Ali Raza") && !UserDialogs.IsLoading));
+            Phone.OpenMerge(1, 2);
+            Screen.Tap("Default", 2);
+            Screen.Tap("Submit");
+            Assert.True(Phone.WaitFor(() => Phone.Texts().Contains("Merge request for Mr./Miss. Ali Raza is submitted")));
+            Screen.Tap("Ok");
+            Assert.True(Phone.WaitFor(() => Screen.Current is UpdatedHomeView));
+
+            AllTests("lipid");
+            Screen.Tap(CartGlyph);
+            Assert.True(Phone.WaitFor(() => Screen.Current is FamilyPopup), "the family popup did not open");
+            Assert.Equal(new[] { "Ali Raza", "[off]", "Sana Ali", "[off]" }, Phone.Texts().Skip(2).Take(4));
+        }
+
+        [Fact]
         public void CartGroupsByMemberWithTotalsAndRemovesOnlyWhenConfirmed()
         {
             Home(true);
@@ -229,11 +252,11 @@ namespace IPatient.Tests
             Screen.Pick("Select time slot", "10:00");
             Screen.Tap("Check out");
 
-            Assert.True(Phone.WaitFor(() => Screen.Current is PromptMessage));
-            var order = _backend.Store.Orders.Last();
+            Assert.True(Phone.WaitFor(() => Phone.Texts().Any(t => t.StartsWith("Dear Ahmed Ali."))), "no order for the second member");
+            var order = _backend.Store.Orders[^2];
             Assert.Equal((1001, tomorrow.AddHours(10), "Emporium Mall, Johar Town, Lahore, Pakistan", 31.4676), (order.Patient.ID, order.Pickup, order.Address.Address, order.Address.Latitude));
-            Assert.Equal(new[] { 1004 }, order.TestCodes);
-            Assert.Contains($"scheduled for {tomorrow.AddHours(10):f} at Emporium Mall, Johar Town, Lahore, Pakistan. Your visit number is {order.Number}", string.Join(" ", Phone.Texts()));
+            Assert.Equal(new[] { (1001L, 1004), (1003L, 1004) }, _backend.Store.Orders.TakeLast(2).Select(o => (o.Patient.ID, o.TestCodes.Single())));
+            Assert.Contains($"scheduled for {tomorrow.AddHours(10):f} at Emporium Mall, Johar Town, Lahore, Pakistan. Your visit number is {_backend.Store.Orders.Last().Number}", string.Join(" ", Phone.Texts()));
             Assert.Equal("Ali Raza", DbClient.GetConnection().Table<RequestTable>().FirstAsync(r => r.RequestID == order.Uuid).Result.PatientName);
             Assert.Empty(Root.Instance.Cart);
         }
