@@ -31,16 +31,16 @@ namespace IPatient.Views
                     switch (arg)
                     {
                         case 0:
-                            CurrentPage = HomeView;
+                            CurrentPage = (Page)HomeView.Parent;
                             break;
                         case 1:
-                            CurrentPage = ServicesView;
+                            CurrentPage = (Page)ServicesView.Parent;
                             break;
                         case 2:
-                            CurrentPage = CallView;
+                            CurrentPage = (Page)CallView.Parent;
                             break;
                         case 3:
-                            CurrentPage = ProfileView;
+                            CurrentPage = (Page)ProfileView.Parent;
                             break;
                     }
                 });

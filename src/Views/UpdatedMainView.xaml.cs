@@ -35,13 +35,13 @@ namespace IPatient.Views
                     switch (arg)
                     {
                         case 0:
-                            CurrentPage = UpdatedHomeView;
+                            CurrentPage = (Page)UpdatedHomeView.Parent;
                             break;
                         case 1:
-                            CurrentPage = CallView;
+                            CurrentPage = (Page)CallView.Parent;
                             break;
                         case 2:
-                            CurrentPage = ProfileView;
+                            CurrentPage = (Page)ProfileView.Parent;
                             break;
                     }
                 });

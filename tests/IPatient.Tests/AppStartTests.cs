@@ -79,6 +79,13 @@ namespace IPatient.Tests
             Screen.Tap("Ok");
 
             Assert.True(Phone.WaitFor(() => Screen.Current is UpdatedHomeView), "Ok did not bring Home to the front");
+            var tabs = (TabbedPage)((NavigationPage)Application.Current.MainPage).RootPage;
+            Assert.Same(tabs.Children[0], tabs.CurrentPage);
+
+            ViewModelLocator.Resolve<Services.Navigation.INavigationService>().NavigateToExternal<UpdatedMainViewModel>(new Models.Navigation.TabParameter { TabIndex = 1 }).Wait();
+            tabs = (TabbedPage)((NavigationPage)Application.Current.MainPage).RootPage;
+            Assert.Same(tabs.Children[1], tabs.CurrentPage);
+            Assert.IsType<CallView>(Screen.Current);
         }
 
         [Fact]

@@ -165,12 +165,12 @@ namespace IPatient.Services.Navigation
         #endregion private methods
 
         /// <summary>
-        /// Replaces the whole navigation root instead of pushing; the parameter is not passed on,
-        /// so InitializeAsync receives null.
+        /// Replaces the whole navigation root instead of pushing; the parameter is passed on to
+        /// the new page's InitializeAsync.
         /// </summary>
         public Task NavigateToExternal<TViewModel>(object parameter) where TViewModel : ViewModelBase
         {
-            return ExternalNavigateToAsync(typeof(TViewModel), null);
+            return ExternalNavigateToAsync(typeof(TViewModel), parameter);
         }
 
         private async Task ExternalNavigateToAsync(Type viewModelType, object parameter)
