@@ -265,34 +265,40 @@ namespace IPatient.ViewModels
 
                 Device.BeginInvokeOnMainThread(() =>
                 {
-                    if (Pins != null && Pins.Any())
+                    try
                     {
-                        Pins.Clear();
-                    }
-                    foreach (var lab in Locations)
-                    {
-                        if (!string.IsNullOrEmpty(lab.Longitude) && !string.IsNullOrEmpty(lab.Latitude))
+                        if (Pins != null && Pins.Any())
                         {
-                            var pin1 = new Xamarin.Forms.GoogleMaps.Pin
+                            Pins.Clear();
+                        }
+                        foreach (var lab in Locations)
+                        {
+                            if (!string.IsNullOrEmpty(lab.Longitude) && !string.IsNullOrEmpty(lab.Latitude))
                             {
-                                Label = "BralefenLab - " + lab.CityName,
-                                Position = new Xamarin.Forms.GoogleMaps.Position(ConvertDegreeAngleToDouble(lab.Latitude), ConvertDegreeAngleToDouble(lab.Longitude)),
-                                Tag = lab.Longitude,
-                                Address = lab.Address1,
-                                Type = PinType.Place
-                            };
-                            Pins.Add(pin1);
+                                var pin1 = new Xamarin.Forms.GoogleMaps.Pin
+                                {
+                                    Label = "BralefenLab - " + lab.CityName,
+                                    Position = new Xamarin.Forms.GoogleMaps.Position(ConvertDegreeAngleToDouble(lab.Latitude), ConvertDegreeAngleToDouble(lab.Longitude)),
+                                    Tag = lab.Longitude,
+                                    Address = lab.Address1,
+                                    Type = PinType.Place
+                                };
+                                Pins.Add(pin1);
+                            }
+                        }
+                        if (Pins.Any())
+                        {
+                            // Centres on the first pin with a 10 km radius.
+                            MoveToPositionCommand.Execute(new MoveToLocation
+                            {
+                                Position = pins.FirstOrDefault().Position,
+                                Radius = 10
+                            });
+                            InitialCameraUpdate = CameraUpdateFactory.NewPositionZoom(positionToMove, Convert.ToDouble(10));
                         }
                     }
-                    if (Pins.Any())
+                    catch (Exception ex)
                     {
-                        // Centres on the first pin with a 10 km radius.
-                        MoveToPositionCommand.Execute(new MoveToLocation
-                        {
-                            Position = pins.FirstOrDefault().Position,
-                            Radius = 10
-                        });
-                        InitialCameraUpdate = CameraUpdateFactory.NewPositionZoom(positionToMove, Convert.ToDouble(10));
                     }
                 });
             }
@@ -411,14 +417,14 @@ namespace IPatient.ViewModels
         {
             double d = 0, min = 0, sec = 0;
             // Every run of characters other than letters, digits and dots becomes one comma, so
-            // any symbols can separate the parts.
-            position = Regex.Replace(position, "[^0-9A-Za-z.]+", ",");
+            // any symbols can separate the parts; a leading minus sign is kept with the degrees.
+            position = Regex.Replace(position, "(?!^-)[^0-9A-Za-z.]+", ",");
             var x = position.Split(',');
             if (x.Length >= 3)
             {
-                d = Convert.ToDouble(x[0]);
-                min = Convert.ToDouble(x[1]);
-                sec = Convert.ToDouble(x[2]);
+                d = Convert.ToDouble(x[0], System.Globalization.CultureInfo.InvariantCulture);
+                min = Convert.ToDouble(x[1], System.Globalization.CultureInfo.InvariantCulture);
+                sec = Convert.ToDouble(x[2], System.Globalization.CultureInfo.InvariantCulture);
                 int sign = d < 0 ? -1 : 1;
                 return (Math.Abs(d) + min / 60 + sec / 3600) * sign;
             }

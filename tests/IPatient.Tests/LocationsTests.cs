@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Linq;
 using IPatient.Host;
 using IPatient.Models.Enums;
@@ -62,6 +63,22 @@ namespace IPatient.Tests
             Screen.Tap("Map View");
             Assert.DoesNotContain("Bralefen Lab - Clifton", Phone.Texts());
             Assert.Equal(AddressesIn("Karachi"), Pins);
+
+            // A phone set to a comma-decimal language, a lab with fractional seconds.
+            var gulberg = Root.Instance.Locations.First(l => l.CityName == "Lahore");
+            var (latitude, culture) = (gulberg.Latitude, CultureInfo.CurrentCulture);
+            gulberg.Latitude = "31°31'13.5\"N";
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                Screen.Pick("Karachi", "Lahore");
+                AssertCentre(31 + 31 / 60d + 13.5 / 3600d, 74 + 21 / 60d + 31 / 3600d, 10);
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture;
+                gulberg.Latitude = latitude;
+            }
         }
 
         [Fact]
