@@ -314,13 +314,16 @@ namespace IPatient.ViewModels
                                     if (IsConnected)
                                     {
                                         // If this stale-cache refresh returns nothing, no alert is
-                                        // shown and the old stored rows are not read back, so the
-                                        // state becomes Error even though the store holds tests.
+                                        // shown and the old stored rows are read back instead.
                                         Tests = await _webService.GetStandardTestsRate("", "");
                                         if (Tests != null && Tests.Any())
                                         {
                                             await _testService.AddTests(Tests);
 
+                                        }
+                                        else
+                                        {
+                                            Tests = await _testService.GetTests();
                                         }
                                     }
                                     else
@@ -337,8 +340,7 @@ namespace IPatient.ViewModels
                             else
                             {
                                 // Reached when rows exist but there is no refresh date; when
-                                // offline, nothing is loaded from the store here, so the state
-                                // ends as Error.
+                                // offline, the stored rows are loaded.
                                 if (IsConnected)
                                 {
                                     Tests = await _webService.GetStandardTestsRate("", "");
@@ -351,6 +353,10 @@ namespace IPatient.ViewModels
                                     {
                                         await Application.Current.MainPage.DisplayAlert("Alert", "Unable to get data", "OK");
                                     }
+                                }
+                                else
+                                {
+                                    Tests = await _testService.GetTests();
                                 }
                             }
 
@@ -423,6 +429,10 @@ namespace IPatient.ViewModels
                                         {
                                             await _locationService.AddLocations(Locations);
                                         }
+                                        else
+                                        {
+                                            Locations = await _locationService.GetLocations();
+                                        }
                                     }
                                     else
                                     {
@@ -448,6 +458,10 @@ namespace IPatient.ViewModels
                                     {
                                         await Application.Current.MainPage.DisplayAlert("Alert", "Unable to get data", "ok");
                                     }
+                                }
+                                else
+                                {
+                                    Locations = await _locationService.GetLocations();
                                 }
                             }
                         }
@@ -487,10 +501,9 @@ namespace IPatient.ViewModels
             }
             catch (Exception)
             {
-                // Unlike the test list, an exception here sets Fetched rather than Error, and the
-                // in-memory check that follows only looks at whether Root.Instance.Locations is
-                // empty.
-                Root.Instance.LocationDataState = DataState.Fetched;
+                // As for the test list, an exception here sets Error, and the in-memory check
+                // that follows only looks at whether Root.Instance.Locations is empty.
+                Root.Instance.LocationDataState = DataState.Error;
             }
         }
 

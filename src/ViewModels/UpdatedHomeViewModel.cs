@@ -450,6 +450,10 @@ namespace IPatient.ViewModels
                                         {
                                             await _testService.AddTests(Tests);
                                         }
+                                        else
+                                        {
+                                            Tests = await _testService.GetTests();
+                                        }
                                     }
                                     else
                                     {
@@ -474,6 +478,10 @@ namespace IPatient.ViewModels
                                     {
                                         await Application.Current.MainPage.DisplayAlert("Alert", "Unable to get data", "OK");
                                     }
+                                }
+                                else
+                                {
+                                    Tests = await _testService.GetTests();
                                 }
                             }
                         }
@@ -546,6 +554,10 @@ namespace IPatient.ViewModels
                                         {
                                             await _locationService.AddLocations(Locations);
                                         }
+                                        else
+                                        {
+                                            Locations = await _locationService.GetLocations();
+                                        }
                                     }
                                     else
                                     {
@@ -570,6 +582,10 @@ namespace IPatient.ViewModels
                                     {
                                         await Application.Current.MainPage.DisplayAlert("Alert", "Unable to get data", "ok");
                                     }
+                                }
+                                else
+                                {
+                                    Locations = await _locationService.GetLocations();
                                 }
                             }
                         }
@@ -607,7 +623,7 @@ namespace IPatient.ViewModels
             }
             catch (Exception ex)
             {
-                Root.Instance.LocationDataState = DataState.Fetched;
+                Root.Instance.LocationDataState = DataState.Error;
             }
         }
 

@@ -24,6 +24,7 @@ namespace IPatient.Views
             base.OnAppearing();
             try
             {
+                MessagingCenter.Unsubscribe<MainViewModel, int>(this, "ChangeTab");
                 MessagingCenter.Subscribe<MainViewModel, int>(this, "ChangeTab", (sender, arg) =>
                 {
                     // Values match the tab order in MainView.xaml: 0 home, 1 reports, 2 locations,

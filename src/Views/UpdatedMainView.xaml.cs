@@ -28,6 +28,7 @@ namespace IPatient.Views
             // the caller; the catch keeps it here.
             try
             {
+                MessagingCenter.Unsubscribe<UpdatedMainViewModel, int>(this, "ChangeTab");
                 // Only messages whose sender is an UpdatedMainViewModel and whose argument is an
                 // int reach this handler; values other than 0, 1 and 2 leave the tab unchanged.
                 MessagingCenter.Subscribe(this, "ChangeTab", (UpdatedMainViewModel sender, int arg) =>

@@ -28,7 +28,7 @@ namespace IPatient.Services.BO
                 var tests = db.Table<TestTable>();
                 if (await TestCount() > 0)
                 {
-                    var tbl = tests.FirstOrDefaultAsync().Result;
+                    var tbl = await tests.FirstOrDefaultAsync();
                     var refDate = tbl.RefreshDate;
                     // Compares dates only, not times, so a refresh at 23:59 counts as stale at
                     // 00:01 the next day (a difference of 1 day).
@@ -119,7 +119,7 @@ namespace IPatient.Services.BO
             try
             {
                 if(await TestCount()>0)
-                    return db.Table<TestTable>().FirstOrDefaultAsync().Result.RefreshDate;
+                    return (await db.Table<TestTable>().FirstOrDefaultAsync()).RefreshDate;
                 else
                     return null;
             }

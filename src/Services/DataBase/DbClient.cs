@@ -23,18 +23,18 @@ namespace IPatient.Services.DataBase
                     // The second argument stores DateTime values as ticks, which the refresh dates
                     // rely on.
                     db = new SQLiteAsyncConnection(DependencyService.Get<IDatabaseService>().GetDatabasePath(), true);
-                    // Table creation is not awaited, so a query made right after the first call
-                    // may run before its table exists.
-                    db.CreateTableAsync<TestTable>();
-                    db.CreateTableAsync<UserTable>();
-                    db.CreateTableAsync<LocationTable>();
-                    db.CreateTableAsync<NotificationTable>();
-                    db.CreateTableAsync<RequestTable>();
+                    // Each table is created before the connection is handed out, so a query made
+                    // right after the first call finds its table.
+                    db.CreateTableAsync<TestTable>().Wait();
+                    db.CreateTableAsync<UserTable>().Wait();
+                    db.CreateTableAsync<LocationTable>().Wait();
+                    db.CreateTableAsync<NotificationTable>().Wait();
+                    db.CreateTableAsync<RequestTable>().Wait();
 
-                    db.CreateTableAsync<TrackBPTable>();
-                    db.CreateTableAsync<TrackMedicinesTable>();
-                    db.CreateTableAsync<TrackSugarTable>();
-                    db.CreateTableAsync<TrackWeightTable>();
+                    db.CreateTableAsync<TrackBPTable>().Wait();
+                    db.CreateTableAsync<TrackMedicinesTable>().Wait();
+                    db.CreateTableAsync<TrackSugarTable>().Wait();
+                    db.CreateTableAsync<TrackWeightTable>().Wait();
                 }
                 return db;
             }
