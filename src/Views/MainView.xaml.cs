@@ -24,6 +24,7 @@ namespace IPatient.Views
             base.OnAppearing();
             try
             {
+                MessagingCenter.Unsubscribe<MainViewModel, int>(this, "ChangeTab");
                 MessagingCenter.Subscribe<MainViewModel, int>(this, "ChangeTab", (sender, arg) =>
                 {
                     // Values match the tab order in MainView.xaml: 0 home, 1 reports, 2 locations,
@@ -31,16 +32,16 @@ namespace IPatient.Views
                     switch (arg)
                     {
                         case 0:
-                            CurrentPage = HomeView;
+                            CurrentPage = (Page)HomeView.Parent;
                             break;
                         case 1:
-                            CurrentPage = ServicesView;
+                            CurrentPage = (Page)ServicesView.Parent;
                             break;
                         case 2:
-                            CurrentPage = CallView;
+                            CurrentPage = (Page)CallView.Parent;
                             break;
                         case 3:
-                            CurrentPage = ProfileView;
+                            CurrentPage = (Page)ProfileView.Parent;
                             break;
                     }
                 });

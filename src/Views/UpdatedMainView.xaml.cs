@@ -28,6 +28,7 @@ namespace IPatient.Views
             // the caller; the catch keeps it here.
             try
             {
+                MessagingCenter.Unsubscribe<UpdatedMainViewModel, int>(this, "ChangeTab");
                 // Only messages whose sender is an UpdatedMainViewModel and whose argument is an
                 // int reach this handler; values other than 0, 1 and 2 leave the tab unchanged.
                 MessagingCenter.Subscribe(this, "ChangeTab", (UpdatedMainViewModel sender, int arg) =>
@@ -35,13 +36,13 @@ namespace IPatient.Views
                     switch (arg)
                     {
                         case 0:
-                            CurrentPage = UpdatedHomeView;
+                            CurrentPage = (Page)UpdatedHomeView.Parent;
                             break;
                         case 1:
-                            CurrentPage = CallView;
+                            CurrentPage = (Page)CallView.Parent;
                             break;
                         case 2:
-                            CurrentPage = ProfileView;
+                            CurrentPage = (Page)ProfileView.Parent;
                             break;
                     }
                 });
