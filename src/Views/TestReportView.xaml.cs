@@ -35,16 +35,16 @@ namespace IPatient.Views
                 HttpClient client = new HttpClient();
                 HttpResponseMessage response = client.GetAsync(url).Result;
 
-                // A 302 reply is followed by hand with a second GET to its Location. Any other
-                // status, error codes included, has its body read as the report.
+                // A 302 reply is followed by hand with a second GET to its Location. The body of a
+                // success status is read as the report; any other status throws.
                 if (response.StatusCode == HttpStatusCode.Found)
                 {
                     HttpResponseMessage finalResponse = client.GetAsync(response.Headers.Location.AbsoluteUri).Result;
-                    fileStream = finalResponse.Content.ReadAsStreamAsync().Result;
+                    fileStream = finalResponse.EnsureSuccessStatusCode().Content.ReadAsStreamAsync().Result;
                 }
                 else
                 {
-                    fileStream = response.Content.ReadAsStreamAsync().Result;
+                    fileStream = response.EnsureSuccessStatusCode().Content.ReadAsStreamAsync().Result;
                 }
 
                 // Rewind only when a prior read left the stream at its end. An empty stream is
@@ -132,6 +132,7 @@ namespace IPatient.Views
             }
             catch (Exception ex)
             {
+                App.Current.MainPage.DisplayAlert("Exception", ex.Message, "ok");
             }
             finally
             {
@@ -156,6 +157,7 @@ namespace IPatient.Views
             }
             catch (Exception ex)
             {
+                App.Current.MainPage.DisplayAlert("Exception", ex.Message, "ok");
             }
             finally
             {
@@ -202,6 +204,7 @@ namespace IPatient.Views
             }
             catch (Exception ex)
             {
+                App.Current.MainPage.DisplayAlert("Exception", ex.Message, "ok");
             }
             finally
             {

@@ -131,6 +131,26 @@ namespace IPatient.Tests
             var path = WebUtility.UrlDecode(url.Substring(prefix.Length));
             Assert.Equal(Path.Combine(Phone.DataFolder, "Reports"), Path.GetDirectoryName(path));
             Assert.Contains("Case: LHR-24-000501", File.ReadAllText(path));
+
+            Screen.Back();
+            var tests = _backend.Store.Cases.Single(c => c.ID == 501).Tests;
+            lock (_backend.Store)
+            {
+                tests[0] = tests[0] with { Status = "In Process" };
+            }
+            try
+            {
+                Screen.Tap("HbA1c");
+                Assert.True(Settled(() => Screen.Current is TestReportView && FormsPlatform.HeadlessPlatform.Alerts.LastOrDefault()?.Title == "Exception"), "the refused report was not reported");
+                Assert.Null(Screen.Current.FindByName<Controls.CustomWebView>("pdfview").Source);
+            }
+            finally
+            {
+                lock (_backend.Store)
+                {
+                    tests[0] = tests[0] with { Status = "Final" };
+                }
+            }
         }
 
         [Fact]
