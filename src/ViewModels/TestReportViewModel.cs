@@ -67,6 +67,7 @@ namespace IPatient.ViewModels
             }
             catch (Exception ex)
             {
+                Xamarin.Forms.Application.Current.MainPage.DisplayAlert("Exception", ex.Message, "ok");
             }
             finally { UserDialogs.Instance.HideLoading(); }
         }
@@ -76,15 +77,15 @@ namespace IPatient.ViewModels
             HttpClient client = new HttpClient();
             var download = await client.GetAsync($"{URL}");
 
-            // A 302 response is followed by hand for one hop only; a second redirect would hand
-            // back that response's body instead of the PDF.
+            // A 302 response is followed by hand for one hop only; a second redirect, like an
+            // error status, throws instead of handing back that response's body as the PDF.
             if (download.StatusCode == System.Net.HttpStatusCode.Found)
             {
                 var indirdir = await client.GetAsync(download.Headers.Location.AbsoluteUri);
-                return await indirdir.Content.ReadAsStreamAsync();
+                return await indirdir.EnsureSuccessStatusCode().Content.ReadAsStreamAsync();
             }
 
-            return await download.Content.ReadAsStreamAsync();
+            return await download.EnsureSuccessStatusCode().Content.ReadAsStreamAsync();
         }
         #endregion
     }
