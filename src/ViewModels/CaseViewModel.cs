@@ -100,7 +100,7 @@ namespace IPatient.ViewModels
                                 // instead.
                                 if (Device.RuntimePlatform == "iOS")
                                 {
-                                    await navigation.PushAsync(new TestReportView(caseInfo.URL, CreateTinyURL(caseInfo.URL)));
+                                    await navigation.PushAsync(new TestReportView(caseInfo.URL, await CreateTinyURL(caseInfo.URL)));
                                 }
                                 else
                                 {
@@ -129,7 +129,7 @@ namespace IPatient.ViewModels
                             {
                                 if (Device.RuntimePlatform == "iOS")
                                 {
-                                    await navigation.PushAsync(new TestReportView(caseDetail.URL, CreateTinyURL(caseDetail.URL)));
+                                    await navigation.PushAsync(new TestReportView(caseDetail.URL, await CreateTinyURL(caseDetail.URL)));
                                 }
                                 else
                                 {
@@ -162,7 +162,7 @@ namespace IPatient.ViewModels
             }
         }
 
-        public string CreateTinyURL(string url)
+        public async Task<string> CreateTinyURL(string url)
         {
             try
             {
@@ -177,12 +177,12 @@ namespace IPatient.ViewModels
 
                 string TinyUrl;
 
-                // A blocking request to the TinyURL create API; whatever it returns becomes the
+                // An awaited request to the TinyURL create API; whatever it returns becomes the
                 // short link.
                 using (StreamReader reader = new StreamReader(
-                  WebRequest.Create("https://tinyurl.com/api-create.php?url=" + Uri.EscapeDataString(url))
-                  .GetResponse().GetResponseStream()))
-                { TinyUrl = reader.ReadToEnd(); }
+                  (await WebRequest.Create("https://tinyurl.com/api-create.php?url=" + Uri.EscapeDataString(url))
+                  .GetResponseAsync()).GetResponseStream()))
+                { TinyUrl = await reader.ReadToEndAsync(); }
 
                 return TinyUrl;
             }
