@@ -13,6 +13,7 @@ namespace IPatient.ViewModels
         private IWebServices _webService;
         int segmentSelectedIndex;
         PatientHealthTrack patientHealth;
+        long patientID;
         /// <summary>
         /// A new Command is created on every read of this property.
         /// </summary>
@@ -56,11 +57,12 @@ namespace IPatient.ViewModels
         {
             IsBusy = true;
 
-            // If every track is null, or the data is not a PatientHealthTrack,
-            // SegmentSelectedIndex keeps its previous value.
-            if (navigationData is PatientHealthTrack)
+            // If every track is null, or the data is not a patient's ID with its
+            // PatientHealthTrack, SegmentSelectedIndex keeps its previous value.
+            if (navigationData is Tuple<long, PatientHealthTrack> data)
             {
-                PatientHealth = navigationData as PatientHealthTrack;
+                patientID = data.Item1;
+                PatientHealth = data.Item2;
                 // The first non-null track in the order sugar, blood pressure, weight, medicines
                 // picks the tab, as indices 0 to 3.
                 if (PatientHealth.TrackSugar != null)
@@ -92,7 +94,7 @@ namespace IPatient.ViewModels
         {
             try
             {
-                string mobile = string.Empty;
+                string mobile = patientID.ToString();
                 // The whole record is replaced by the web result, so the tab selected in
                 // InitializeAsync is not recomputed afterwards.
                 PatientHealth = await _webService.GetPatientHealth(mobile, type);

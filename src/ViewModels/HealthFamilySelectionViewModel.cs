@@ -88,7 +88,7 @@ namespace IPatient.ViewModels
                 var result = await _webService.GetPatientHealth(patient.ID.ToString(), healthType);
                 // A null result leaves the user on this page.
                 if (result != null)
-                    await NavigationService.NavigateToAsync<HealthDetailViewModel>(result);
+                    await NavigationService.NavigateToAsync<HealthDetailViewModel>(Tuple.Create(patient.ID, result));
             }
             catch (Exception)
             {
