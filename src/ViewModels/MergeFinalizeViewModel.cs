@@ -153,7 +153,7 @@ namespace IPatient.ViewModels
                 UserDialogs.Instance.ShowLoading();
                 string message = string.Empty;
                 // Takes the mobile of the first cached patient for the audit names; it throws if
-                // the user or the patient list is missing, which the catch absorbs.
+                // the user or the patient list is missing, which the catch reports.
                 string parentNumber = Root.Instance.Currentuser.Patients.FirstOrDefault().Mobile;
                 if (IsConnected)
                 {
@@ -196,7 +196,7 @@ namespace IPatient.ViewModels
                             await _userService.AddUser(Root.Instance.Currentuser);
                             this.OnPropertyChanged(nameof(Root.Instance.Currentuser));
                             message = $"Merge request for Mr./Miss. {defaultUser.FullName} is submitted";
-                            await PopupNavigation.Instance.PushAsync(new PromptMessage(message, PropmptType.Error) { BindingContext = this });
+                            await PopupNavigation.Instance.PushAsync(new PromptMessage(message, PropmptType.Sucess) { BindingContext = this });
                         }
                         else
                         {
@@ -221,6 +221,7 @@ namespace IPatient.ViewModels
             catch (Exception)
             {
                 UserDialogs.Instance.HideLoading();
+                await PopupNavigation.Instance.PushAsync(new PromptMessage("Something went wrong please try again later.", PropmptType.Error) { BindingContext = this });
             }
             finally
             {
