@@ -263,6 +263,11 @@ namespace IPatient.ViewModels
                         await PopupNavigation.Instance.PushAsync(new PromptMessage(message, Models.Enums.PropmptType.Prompt) { BindingContext = this });
                     }
                 }
+                else
+                {
+                    var message = "Please make sure you are connected to Internet.";
+                    await PopupNavigation.Instance.PushAsync(new PromptMessage(message, Models.Enums.PropmptType.Prompt) { BindingContext = this });
+                }
 
 
             }
