@@ -148,6 +148,7 @@ namespace IPatient.ViewModels
             }
             else
             {
+                UserDialogs.Instance.HideLoading();
                 message = "Please make sure you are connected to Internet.";
                 await PopupNavigation.Instance.PushAsync(new PromptMessage(message, PropmptType.Error) { BindingContext = this });
             }

@@ -115,7 +115,7 @@ namespace IPatient.Tests
         }
 
         [Fact]
-        public void TravelWithoutThePnrIsRefusedAndNothingSent()
+        public void TravelWithoutThePnrOrOfflineIsRefusedAndNothingSent()
         {
             SignIn(FamilyMobile);
             Screen.Tap("Travel");
@@ -127,6 +127,18 @@ namespace IPatient.Tests
 
             Assert.True(Phone.WaitFor(() => Screen.Current is PromptMessage), "no answer was shown");
             Assert.Contains("please fill all required fields", Phone.Texts());
+            Phone.ClosePopups();
+            Screen.Type("Booking Ref/PNR*", "PNR78");
+            Environment.SetEnvironmentVariable("IPATIENT_NETWORK", "none");
+            try
+            {
+                Screen.Tap("Submit");
+                Assert.True(Phone.WaitFor(() => Phone.Texts().Contains("Please make sure you are connected to Internet.") && !Acr.UserDialogs.UserDialogs.IsLoading), "the loading stayed up");
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("IPATIENT_NETWORK", null);
+            }
             Assert.Equal(sent, _backend.Store.TravelRequests.Count);
         }
 
