@@ -139,14 +139,21 @@ namespace IPatient.ViewModels
         }
 
         /// <summary>
-        /// When the service returns null, nothing happens and no message is shown.
+        /// When the service returns null or throws, nothing happens and no message is shown.
         /// </summary>
         private async void ViewStatus(Request request)
         {
-            var orderStatus = await _webServices.GetOrderStatus(request.RequestID);
-            if (orderStatus != null)
+            try
             {
-                await NavigationService.NavigateToAsync<RequestTrackingViewModel>(orderStatus);
+                var orderStatus = await _webServices.GetOrderStatus(request.RequestID);
+                if (orderStatus != null)
+                {
+                    await NavigationService.NavigateToAsync<RequestTrackingViewModel>(orderStatus);
+                }
+            }
+            catch
+            {
+
             }
         }
         #endregion
