@@ -47,7 +47,6 @@ namespace IPatient.ViewModels
         public override Task InitializeAsync(object navigationData)
         {
             IsBusy = true;
-            IsBusy = false;
             GetCardInfo();
             return base.InitializeAsync(navigationData);
         }
@@ -101,8 +100,9 @@ namespace IPatient.ViewModels
             finally
             {
                 // HideLoading runs again here, so the indicator is dismissed whichever branch
-                // returned.
+                // returned, and IsBusy is cleared once the load has finished.
                 UserDialogs.Instance.HideLoading();
+                IsBusy = false;
             }
         }
 

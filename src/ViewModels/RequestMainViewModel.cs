@@ -94,7 +94,6 @@ namespace IPatient.ViewModels
             // GetRequests is async void and is not awaited. It returns at its first await and
             // handles its own errors.
             GetRequests();
-            IsBusy = false;
             return base.InitializeAsync(navigationData);
         }
 
@@ -112,6 +111,7 @@ namespace IPatient.ViewModels
         #region Methods
         /// <summary>
         /// Any exception is swallowed, and the list and IsEmpty then keep their previous values.
+        /// IsBusy is cleared once the load has finished either way.
         /// </summary>
         private async void GetRequests()
         {
@@ -136,6 +136,7 @@ namespace IPatient.ViewModels
             {
 
             }
+            IsBusy = false;
         }
 
         /// <summary>
