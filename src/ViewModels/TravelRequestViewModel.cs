@@ -36,15 +36,14 @@ namespace IPatient.ViewModels
             MailArgument = new PatientTravelRequest();
             MailArgument.FlightDate = DateTime.Now;
             IsFamilyAvailble = true;
-            // The first list skips patients marked IsToMerge. The refresh after "UserAdded" does
-            // not filter them, so such patients can show up once a user is added.
+            // The first list and the refresh after "UserAdded" both skip patients marked IsToMerge.
             FamilMembers = Root.Instance.Currentuser.Patients.Where(t => t.IsToMerge == false).ToList();
             OnPropertyChanged(nameof(MailArgument));
 
             // A new subscription is added on every initialize with no matching unsubscribe, so the
             // handler can run more than once per message.
             MessagingCenter.Subscribe<ViewModelBase>(this, "UserAdded", (sender) => {
-                FamilMembers = Root.Instance.Currentuser.Patients.ToList();
+                FamilMembers = Root.Instance.Currentuser.Patients.Where(t => t.IsToMerge == false).ToList();
                 OnPropertyChanged(nameof(familMembers));
             }); 
             IsBusy = false;
@@ -114,11 +113,9 @@ namespace IPatient.ViewModels
                         if (patient != null)
                         {
                             UserDialogs.Instance.HideLoading();
-                            // The mobile shown is the first patient's on the current user, not the
-                            // selected member's. If there are no patients this line throws and the
-                            // generic error is shown instead.
-                            message = $"Dear {mailArgument.PatientName}, Thank you for registering with Bralefen Lab.Your registration number is {patient.Id} and Mobile No {Root.Instance.Currentuser?.Patients?.FirstOrDefault().Mobile}.Please show this number when you will visit Bralefen Lab.";
-                            await PopupNavigation.Instance.PushAsync(new PromptMessage(message, PropmptType.Error) { BindingContext = this });
+                            // The mobile shown is that of the member the request was posted for.
+                            message = $"Dear {mailArgument.PatientName}, Thank you for registering with Bralefen Lab.Your registration number is {patient.Id} and Mobile No {Root.Instance.Currentuser?.Patients?.FirstOrDefault(t => t.ID == mailArgument.PatientId)?.Mobile}.Please show this number when you will visit Bralefen Lab.";
+                            await PopupNavigation.Instance.PushAsync(new PromptMessage(message, PropmptType.Sucess) { BindingContext = this });
                         }
                         else
                         {
