@@ -27,13 +27,13 @@ namespace IPatient.Models.Arguments
         /// notification.
         /// </summary>
         public long PatientID { get; set; }
-        public String MobileNo { get => mobileNo; set { mobileNo = value; SetProperty(ref mobileNo, value); } }
-        public String PatienName { get => patienName; set { patienName = value; SetProperty(ref patienName, value); } }
-        public String PatienNumber { get => patienNumber; set { patienNumber = value; SetProperty(ref patienNumber, value); } }
-        public String Address { get => address; set { address = value; SetProperty(ref address, value); } }
-        public Position Location { get => location; set { location = value; SetProperty(ref location, value); } }
+        public String MobileNo { get => mobileNo; set { SetProperty(ref mobileNo, value); } }
+        public String PatienName { get => patienName; set { SetProperty(ref patienName, value); } }
+        public String PatienNumber { get => patienNumber; set { SetProperty(ref patienNumber, value); } }
+        public String Address { get => address; set { SetProperty(ref address, value); } }
+        public Position Location { get => location; set { SetProperty(ref location, value); } }
         public TimeSlots TimeSlot { get; set; }
-        public int Template { get => template; set { template = value; SetProperty(ref template, value); } }
+        public int Template { get => template; set { SetProperty(ref template, value); } }
 
         /// <summary>
         /// Nullable so a date that was never picked stays null instead of becoming
@@ -41,9 +41,9 @@ namespace IPatient.Models.Arguments
         /// </summary>
         public DateTime? DateTime { get; set; }
 
-        public bool IsAttachemtAvailble { get => isAttachemtAvailble; set { isAttachemtAvailble = value; SetProperty(ref isAttachemtAvailble, value); } }
-        public byte[] Attachment { get => attachment; set { attachment = value; SetProperty(ref attachment, value); } }
-        public string AttachementName { get => attachementName; set { attachementName = value; SetProperty(ref attachementName, value); } }
+        public bool IsAttachemtAvailble { get => isAttachemtAvailble; set { SetProperty(ref isAttachemtAvailble, value); } }
+        public byte[] Attachment { get => attachment; set { SetProperty(ref attachment, value); } }
+        public string AttachementName { get => attachementName; set { SetProperty(ref attachementName, value); } }
 
 
         public List<LookUp> TestList { get; set; }
