@@ -287,7 +287,7 @@ namespace IPatient.ViewModels
                 OnPropertyChanged("TimeSlots");
             }
         }
-        private TimeSlots selectedTimeSlot = new TimeSlots();
+        private TimeSlots selectedTimeSlot;
         public TimeSlots SelectedTimeSlot
         {
             get { return selectedTimeSlot; }
@@ -678,9 +678,8 @@ namespace IPatient.ViewModels
                                     orderArgument.Order.TestCodes.Add(Convert.ToInt32(test.Code));
                                 }
                             }
-                            // SelectedTimeSlot starts as a fresh TimeSlots object rather than
-                            // null, so the null check above passes even when the user never chose
-                            // a slot, and that object's Id is sent.
+                            // SelectedTimeSlot stays null until the user chooses a slot, so the
+                            // null check above asks for one before any Id is sent.
                             orderArgument.Order.TimeSlot = SelectedTimeSlot.Id;
                             orderArgument.AttachementName = mailArgument.AttachementName;
                             orderArgument.Attachment = mailArgument.Attachment;

@@ -1,6 +1,8 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
 using Acr.UserDialogs;
 using FormsPlatform;
 using IPatient.Host;
@@ -182,6 +184,31 @@ namespace IPatient.Tests
             Assert.Contains("please select time slot.", Submit());
 
             Assert.IsType<HomeServiceRequestView>(((Xamarin.Forms.NavigationPage)Xamarin.Forms.Application.Current.MainPage).CurrentPage);
+            Assert.Equal(orders, _backend.Store.Orders.Count);
+        }
+
+        [Fact]
+        public void OpenedWhileTheServerIsUnreachableTheOrderStillAsksForATimeSlot()
+        {
+            Phone.SignIn(_backend, Mobile);
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            App.BackendUrl = $"http://127.0.0.1:{((IPEndPoint)listener.LocalEndpoint).Port}/";
+            listener.Stop();
+            try
+            {
+                Screen.Tab("Home");
+                Screen.Tap("Book");
+                Assert.True(Phone.WaitFor(() => Screen.Current.BindingContext is HomeServiceRequestViewModel vm && vm.MailArgument != null && !vm.IsBusy && !UserDialogs.IsLoading));
+            }
+            finally
+            {
+                App.BackendUrl = _backend.Url;
+            }
+            Screen.Pick("Select patient", "Ali");
+            var orders = _backend.Store.Orders.Count;
+
+            Assert.Contains("please select time slot.", Submit());
             Assert.Equal(orders, _backend.Store.Orders.Count);
         }
 
