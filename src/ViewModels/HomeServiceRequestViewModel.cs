@@ -503,26 +503,33 @@ namespace IPatient.ViewModels
         }
 
         /// <summary>
-        /// Unlike TakePhoto, this path has no permission check or try/catch, so a failure escapes
-        /// to the command.
+        /// Unlike TakePhoto, this path has no permission check; a failure, such as a file that
+        /// cannot be read, is shown in an alert as in TakePhoto.
         /// </summary>
         private async Task PickPhoto()
         {
-            await CrossMedia.Current.Initialize();
-
-            var file = await CrossMedia.Current.PickPhotoAsync(new PickMediaOptions
+            try
             {
-                PhotoSize = PhotoSize.Small,
-                CompressionQuality = 75,
-                CustomPhotoSize = 50,
-            });
+                await CrossMedia.Current.Initialize();
 
-            if (file == null)
-                return;
-            MailArgument.Attachment = File.ReadAllBytes(file.Path);
-            MailArgument.IsAttachemtAvailble = MailArgument.Attachment.Length > 0 ? true : false;
-            SetImageTitle();
-            OnPropertyChanged("MailArgument");
+                var file = await CrossMedia.Current.PickPhotoAsync(new PickMediaOptions
+                {
+                    PhotoSize = PhotoSize.Small,
+                    CompressionQuality = 75,
+                    CustomPhotoSize = 50,
+                });
+
+                if (file == null)
+                    return;
+                MailArgument.Attachment = File.ReadAllBytes(file.Path);
+                MailArgument.IsAttachemtAvailble = MailArgument.Attachment.Length > 0 ? true : false;
+                SetImageTitle();
+                OnPropertyChanged("MailArgument");
+            }
+            catch (Exception ex)
+            {
+                await Xamarin.Forms.Application.Current.MainPage.DisplayAlert("Alert", ex.Message, "OK");
+            }
         }
 
         private async Task PostServiceRequest()

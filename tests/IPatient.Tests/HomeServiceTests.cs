@@ -133,6 +133,14 @@ namespace IPatient.Tests
             Screen.Tap("Choose Photo");
             Assert.True(Phone.WaitFor(() => Phone.Texts().Contains("Remove")));
             Assert.Equal(new byte[] { 1, 2, 3 }, vm.MailArgument.Attachment);
+
+            // A photo that cannot be read (held by another app) is reported and the attachment kept.
+            using (File.Open(photo, FileMode.Open, FileAccess.Read, FileShare.None))
+            {
+                Screen.Tap("Choose Photo");
+                Assert.True(Phone.WaitFor(() => HeadlessPlatform.Alerts.LastOrDefault()?.Title == "Alert"), "the unreadable photo was not reported");
+            }
+            Assert.Equal(new byte[] { 1, 2, 3 }, vm.MailArgument.Attachment);
         }
 
         [Fact]
