@@ -123,12 +123,12 @@ namespace IPatient.ViewModels
             SetPageTitle((string)navigationData);
             // FamilMembers excludes patients marked for merge, and the default mobile number comes
             // from the first remaining one. If every patient is marked, FirstOrDefault returns
-            // null and reading Mobile throws.
+            // null and the mobile number stays empty.
             if (Root.Instance.Currentuser != null && Root.Instance.Currentuser.Patients.Any())
             {
                 IsFamilyAvailble = true;
                 FamilMembers = Root.Instance.Currentuser.Patients.Where(t => !t.IsToMerge).ToList();
-                MailArgument.MobileNo = FamilMembers.FirstOrDefault().Mobile;
+                MailArgument.MobileNo = FamilMembers.FirstOrDefault()?.Mobile;
                 OnPropertyChanged("MailArgument");
             }
             else
