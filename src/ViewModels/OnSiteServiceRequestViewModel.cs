@@ -50,7 +50,7 @@ namespace IPatient.ViewModels
         ObservableCollection<Test> testToRequest;
         PatientInfo selectedFamilyMember;
         string searchTestText;
-        PreVisitRequest mailArgument;
+        PreVisitRequest mailArgument = new PreVisitRequest();
         public OnSiteServiceRequestViewModel(IWebServices webServices)
         {
             _webService = webServices;
