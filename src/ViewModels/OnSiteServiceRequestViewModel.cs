@@ -59,9 +59,9 @@ namespace IPatient.ViewModels
         {
             IsBusy = true;
             IsFamilyAvailble = true;
-            // The first load keeps every patient, while the refresh on UserAdded filters out those
-            // with IsToMerge set, so the two lists can differ.
-            FamilMembers = Root.Instance.Currentuser.Patients.ToList();
+            // Both the first load and the refresh on UserAdded filter out patients with IsToMerge
+            // set.
+            FamilMembers = Root.Instance.Currentuser.Patients.Where(t => !t.IsToMerge).ToList();
             OnPropertyChanged(nameof(MailArgument));
             AllTests = Root.Instance.Tests;
             TestList = new List<Test>();
