@@ -151,8 +151,8 @@ namespace IPatient.ViewModels
         }
         public void DrawPins(GooglePlace place)
         {
-            // This stays at its default 0,0, so the InitialCameraUpdate set below points at 0,0
-            // with zoom 10 rather than at the pin.
+            // Set to the new pin's position, so the InitialCameraUpdate set below points at the
+            // pin with zoom 10.
             Xamarin.Forms.GoogleMaps.Position positionToMove = new Xamarin.Forms.GoogleMaps.Position();
             try
             {
@@ -180,6 +180,7 @@ namespace IPatient.ViewModels
                            IsDraggable = true,
                        };
                        Pins.Add(marker);
+                       positionToMove = marker.Position;
                    }
 
                    if (Pins.Any())
