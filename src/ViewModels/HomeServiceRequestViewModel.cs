@@ -123,12 +123,12 @@ namespace IPatient.ViewModels
             SetPageTitle((string)navigationData);
             // FamilMembers excludes patients marked for merge, and the default mobile number comes
             // from the first remaining one. If every patient is marked, FirstOrDefault returns
-            // null and reading Mobile throws.
+            // null and the mobile number stays empty.
             if (Root.Instance.Currentuser != null && Root.Instance.Currentuser.Patients.Any())
             {
                 IsFamilyAvailble = true;
                 FamilMembers = Root.Instance.Currentuser.Patients.Where(t => !t.IsToMerge).ToList();
-                MailArgument.MobileNo = FamilMembers.FirstOrDefault().Mobile;
+                MailArgument.MobileNo = FamilMembers.FirstOrDefault()?.Mobile;
                 OnPropertyChanged("MailArgument");
             }
             else
@@ -287,7 +287,7 @@ namespace IPatient.ViewModels
                 OnPropertyChanged("TimeSlots");
             }
         }
-        private TimeSlots selectedTimeSlot = new TimeSlots();
+        private TimeSlots selectedTimeSlot;
         public TimeSlots SelectedTimeSlot
         {
             get { return selectedTimeSlot; }
@@ -503,26 +503,33 @@ namespace IPatient.ViewModels
         }
 
         /// <summary>
-        /// Unlike TakePhoto, this path has no permission check or try/catch, so a failure escapes
-        /// to the command.
+        /// Unlike TakePhoto, this path has no permission check; a failure, such as a file that
+        /// cannot be read, is shown in an alert as in TakePhoto.
         /// </summary>
         private async Task PickPhoto()
         {
-            await CrossMedia.Current.Initialize();
-
-            var file = await CrossMedia.Current.PickPhotoAsync(new PickMediaOptions
+            try
             {
-                PhotoSize = PhotoSize.Small,
-                CompressionQuality = 75,
-                CustomPhotoSize = 50,
-            });
+                await CrossMedia.Current.Initialize();
 
-            if (file == null)
-                return;
-            MailArgument.Attachment = File.ReadAllBytes(file.Path);
-            MailArgument.IsAttachemtAvailble = MailArgument.Attachment.Length > 0 ? true : false;
-            SetImageTitle();
-            OnPropertyChanged("MailArgument");
+                var file = await CrossMedia.Current.PickPhotoAsync(new PickMediaOptions
+                {
+                    PhotoSize = PhotoSize.Small,
+                    CompressionQuality = 75,
+                    CustomPhotoSize = 50,
+                });
+
+                if (file == null)
+                    return;
+                MailArgument.Attachment = File.ReadAllBytes(file.Path);
+                MailArgument.IsAttachemtAvailble = MailArgument.Attachment.Length > 0 ? true : false;
+                SetImageTitle();
+                OnPropertyChanged("MailArgument");
+            }
+            catch (Exception ex)
+            {
+                await Xamarin.Forms.Application.Current.MainPage.DisplayAlert("Alert", ex.Message, "OK");
+            }
         }
 
         private async Task PostServiceRequest()
@@ -678,9 +685,8 @@ namespace IPatient.ViewModels
                                     orderArgument.Order.TestCodes.Add(Convert.ToInt32(test.Code));
                                 }
                             }
-                            // SelectedTimeSlot starts as a fresh TimeSlots object rather than
-                            // null, so the null check above passes even when the user never chose
-                            // a slot, and that object's Id is sent.
+                            // SelectedTimeSlot stays null until the user chooses a slot, so the
+                            // null check above asks for one before any Id is sent.
                             orderArgument.Order.TimeSlot = SelectedTimeSlot.Id;
                             orderArgument.AttachementName = mailArgument.AttachementName;
                             orderArgument.Attachment = mailArgument.Attachment;
