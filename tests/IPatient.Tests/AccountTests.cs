@@ -1,7 +1,5 @@
 using System;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
 using IPatient.Host;
 using IPatient.Services.BO;
 using IPatient.ViewModels.Base;
@@ -203,10 +201,7 @@ namespace IPatient.Tests
         public void WithTheServerUnreachableALoginFindsNoPatientsAndOffersTheSignUp()
         {
             Phone.Launch(_backend);
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            App.BackendUrl = $"http://127.0.0.1:{((IPEndPoint)listener.LocalEndpoint).Port}/";
-            listener.Stop();
+            Phone.Unreachable();
             try
             {
                 OpenLogin(Ali);

@@ -1,8 +1,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
 using Acr.UserDialogs;
 using FormsPlatform;
 using IPatient.Host;
@@ -199,10 +197,7 @@ namespace IPatient.Tests
         public void OpenedWhileTheServerIsUnreachableTheOrderStillAsksForATimeSlot()
         {
             Phone.SignIn(_backend, Mobile);
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            App.BackendUrl = $"http://127.0.0.1:{((IPEndPoint)listener.LocalEndpoint).Port}/";
-            listener.Stop();
+            Phone.Unreachable();
             try
             {
                 Screen.Tab("Home");

@@ -2,6 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
 using System.Threading;
 using IPatient.Host;
 using IPatient.Services.BO;
@@ -210,6 +212,18 @@ namespace IPatient.Tests
             Root.Instance.Currentuser = null;
             Root.Instance.FamilyMembers = null;
             Root.Instance.Cart.Clear();
+        }
+
+        /// <summary>
+        /// Points the app at a loopback port that nothing listens on; the test puts the backend's
+        /// URL back.
+        /// </summary>
+        public static void Unreachable()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            App.BackendUrl = $"http://127.0.0.1:{((IPEndPoint)listener.LocalEndpoint).Port}/";
+            listener.Stop();
         }
     }
 }
