@@ -62,6 +62,19 @@ namespace IPatient.Tests
         static int Slots() => Screen.Elements(Screen.Current).OfType<Picker>().Single(p => p.Title == "Select time slot").Items.Count;
 
         /// <summary>
+        /// Sets the checkout's date once the slots asked for before have come, and waits for that
+        /// day's 13 slots: before the first slot, today has as many.
+        /// </summary>
+        static void PickDate(DateTime day)
+        {
+            var vm = (ViewModels.ConfirmCheckoutViewModel)Screen.Current.BindingContext;
+            Assert.True(Phone.WaitFor(() => !UserDialogs.IsLoading && vm.TimeSlots != null), "today's slots did not come");
+            var before = vm.TimeSlots;
+            Screen.Pick(Phone.Texts().First(t => t.Contains('/')), day.ToString("yyyy-MM-dd"));
+            Assert.True(Phone.WaitFor(() => !UserDialogs.IsLoading && vm.TimeSlots != before && Slots() == 13), "the day's slots did not come");
+        }
+
+        /// <summary>
         /// Switches the given family members (1 = first) in the open family popup and adds.
         /// </summary>
         static void AddToCart(params int[] members)
@@ -247,8 +260,7 @@ namespace IPatient.Tests
             Screen.Tap("Confirm Address");
             Assert.True(Phone.WaitFor(() => !UserDialogs.IsLoading));
             var tomorrow = DateTime.Today.AddDays(1);
-            Screen.Pick(Phone.Texts().First(t => t.Contains('/')), tomorrow.ToString("yyyy-MM-dd"));
-            Assert.True(Phone.WaitFor(() => !UserDialogs.IsLoading && Slots() == 13));
+            PickDate(tomorrow);
             Screen.Pick("Select time slot", "10:00");
             Screen.Tap("Check out");
 
@@ -281,8 +293,7 @@ namespace IPatient.Tests
             Assert.True(Phone.WaitFor(() => Phone.Texts().Contains("please select time slot.")));
             Assert.Equal(orders, _backend.Store.Orders.Count);
             Screen.Tap("Ok");
-            Screen.Pick(Phone.Texts().First(t => t.Contains('/')), DateTime.Today.AddDays(2).ToString("yyyy-MM-dd"));
-            Assert.True(Phone.WaitFor(() => !UserDialogs.IsLoading && Slots() == 13));
+            PickDate(DateTime.Today.AddDays(2));
             Screen.Pick("Select time slot", "07:00");
             Screen.Tap("Check out");
 

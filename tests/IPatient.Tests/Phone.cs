@@ -181,6 +181,10 @@ namespace IPatient.Tests
                 catch (InvalidOperationException)
                 {
                 }
+                catch (ArgumentOutOfRangeException)
+                {
+                    // A list on the screen shrank while it was read.
+                }
                 Thread.Sleep(50);
             }
             return false;
