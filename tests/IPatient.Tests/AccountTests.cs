@@ -174,7 +174,7 @@ namespace IPatient.Tests
             try
             {
                 OpenLogin("03009990000");
-                Assert.True(Phone.WaitFor(() => Screen.Current is Signup));
+                Assert.True(Phone.WaitFor(() => Screen.Current is Signup && pushed.LastOrDefault() == "Signup"));
             }
             finally
             {
