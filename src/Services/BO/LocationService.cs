@@ -27,7 +27,6 @@ namespace IPatient.Services.BO
             try
             {
 
-                var locations = db.Table<LocationTable>();
                 // Old rows are cleared before the insert, so a failed insert leaves the table
                 // empty.
                 if (await LocationsCount() > 0)

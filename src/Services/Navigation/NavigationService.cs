@@ -126,7 +126,6 @@ namespace IPatient.Services.Navigation
             }
             else
             {
-                var appinfo = Root.Instance.AppInfoDetail;
                 Application.Current.MainPage = new CustomNavigationView(page);
             }
 
