@@ -90,7 +90,7 @@ namespace IPatient.Services.BO
                     // Any error, such as a user with no patients, lands in the catch and returns
                     // an empty list.
                     var family = Root.Instance.Currentuser.Patients.FirstOrDefault();
-                    if (Convert.ToString(data.PatientMobile) == Convert.ToString(family.Mobile))
+                    if (data.PatientMobile == family.Mobile)
                     {
                         var req = new Request()
                         {
