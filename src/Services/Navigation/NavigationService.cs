@@ -56,7 +56,7 @@ namespace IPatient.Services.Navigation
             {
                 // On first launch the flag is stored as false, so later launches take the keyed
                 // branch instead of adding it again.
-                Application.Current.Properties.Add("onboardingcompleted", false); ;
+                Application.Current.Properties.Add("onboardingcompleted", false);
                 // The save is not awaited, so navigation goes ahead without waiting for the
                 // properties to be written.
                 Application.Current.SavePropertiesAsync();
