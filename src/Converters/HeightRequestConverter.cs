@@ -22,10 +22,10 @@ namespace IPatient.Converters
             {
                 if (value is List<Cart>)
                 {
-                    var checkout = value as List<Cart>;
-                    if(checkout != null && checkout.Any())
+                    var carts = value as List<Cart>;
+                    if(carts != null && carts.Any())
                     {
-                        return 50 * checkout.Count;
+                        return 50 * carts.Count;
                     }
                 }
                 return 100;
@@ -47,10 +47,10 @@ namespace IPatient.Converters
                 if (value is IEnumerable<CheckoutGrouping>)
                 {
                     // Any() and Count() each enumerate, so a lazy sequence is walked twice.
-                    IEnumerable<CheckoutGrouping> tests = value as IEnumerable<CheckoutGrouping>;
-                    if (tests != null && tests.Any())
+                    IEnumerable<CheckoutGrouping> groups = value as IEnumerable<CheckoutGrouping>;
+                    if (groups != null && groups.Any())
                     {
-                        return 25 * tests.Count() + 80;
+                        return 25 * groups.Count() + 80;
                     }
                 }
                 return 0;
