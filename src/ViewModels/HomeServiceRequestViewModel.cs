@@ -69,7 +69,6 @@ namespace IPatient.ViewModels
                 }
                 catch (FeatureNotEnabledException fne)
                 {
-                    _ = fne;
                     await Xamarin.Forms.Application.Current.MainPage.DisplayAlert("Location", "Please make sure location service is enabled.", "OK");
                 }
                 catch (Exception)
@@ -592,7 +591,6 @@ namespace IPatient.ViewModels
                 }
                 catch (Exception ex)
                 {
-                    _ = ex;
                     UserDialogs.Instance.HideLoading();
                     promptMessage = "Something went wrong please try again later.";
                     var popupPage = new PromptMessage(promptMessage, PropmptType.Error);
@@ -746,7 +744,6 @@ namespace IPatient.ViewModels
                 }
                 catch (Exception ex)
                 {
-                    _ = ex;
                     UserDialogs.Instance.HideLoading();
                     promptMessage = "Something went wrong please try again later.";
                     var popupPage = new PromptMessage(promptMessage, PropmptType.Error);
@@ -849,7 +846,6 @@ namespace IPatient.ViewModels
             }
             catch (FeatureNotEnabledException fne)
             {
-                _ = fne;
                 await Xamarin.Forms.Application.Current.MainPage.DisplayAlert("Location", "Please make sure location service is enabled.", "OK");
             }
             catch (Exception)
@@ -878,7 +874,6 @@ namespace IPatient.ViewModels
             }
             catch (FeatureNotEnabledException fne)
             {
-                _ = fne;
                 await Xamarin.Forms.Application.Current.MainPage.DisplayAlert("Location", "Please make sure location service is enabled.", "OK");
             }
             catch (Exception)
