@@ -277,9 +277,9 @@ namespace IPatient.ViewModels
         {
             try
             {
-                // Slides load only when the state's underlying value is not 0; the state is set to
+                // Slides load only when the state is not Fetching; the state is set to
                 // Fetching before any other step.
-                if ((int)Root.Instance.SliderDataState != 0)
+                if (Root.Instance.SliderDataState != DataState.Fetching)
                 {
                     Root.Instance.SliderDataState = DataState.Fetching;
                     // On Android with a major version of 11 or lower, the built-in slides are
@@ -414,9 +414,9 @@ namespace IPatient.ViewModels
         {
             try
             {
-                // The whole load runs only when the state's underlying value is not 0; setting
+                // The whole load runs only when the state is not Fetching; setting
                 // Fetching first marks the load as in progress in the shared Root state.
-                if ((int)Root.Instance.TetsDataState != 0)
+                if (Root.Instance.TetsDataState != DataState.Fetching)
                 {
                     Root.Instance.TetsDataState = DataState.Fetching;
                     // Tests already held in Root are reused without touching the local store or
@@ -531,7 +531,7 @@ namespace IPatient.ViewModels
             {
                 // Same flow as the test list: Root cache first, then the local store if refreshed
                 // on an earlier day, then the server.
-                if ((int)Root.Instance.LocationDataState != 0)
+                if (Root.Instance.LocationDataState != DataState.Fetching)
                 {
                     Root.Instance.LocationDataState = DataState.Fetching;
                     if (Root.Instance.Locations == null || !Root.Instance.Locations.Any())
