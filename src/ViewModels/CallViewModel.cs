@@ -361,9 +361,9 @@ namespace IPatient.ViewModels
                         // Lab coordinates are parsed from degree, minute and second strings. A
                         // value that cannot be parsed becomes 0, which places that lab far from
                         // the device.
-                        var mylocation = new Xamarin.Essentials.Location(ConvertDegreeAngleToDouble(loc.Latitude), ConvertDegreeAngleToDouble(loc.Longitude));
+                        var labLocation = new Xamarin.Essentials.Location(ConvertDegreeAngleToDouble(loc.Latitude), ConvertDegreeAngleToDouble(loc.Longitude));
                
-                        var distance = Xamarin.Essentials.Location.CalculateDistance(CurrentLocation, mylocation, DistanceUnits.Kilometers);
+                        var distance = Xamarin.Essentials.Location.CalculateDistance(CurrentLocation, labLocation, DistanceUnits.Kilometers);
                         if(distance<= 5)
                         {
                             var pin1 = new Xamarin.Forms.GoogleMaps.Pin

@@ -1046,10 +1046,10 @@ namespace IPatient.ViewModels
         public async Task GetPlacesByName(string placeText)
         {
            
-            var rootObjectArray = await _webService.GetPlaces(placeText);
+            var placesResult = await _webService.GetPlaces(placeText);
             // A null response throws here. An empty result keeps the previous suggestions rather
             // than clearing them.
-            var places = rootObjectArray.AutoCompletePlaces;
+            var places = placesResult.AutoCompletePlaces;
             if (places != null && places.Count > 0)
             {
                 if (Places.Any())

@@ -143,25 +143,25 @@ namespace IPatient.ViewModels
                                 // saved; assumes the member is in Patients, otherwise this throws
                                 // and the catch shows the update error.
                                 Root.Instance.Currentuser.Patients.FirstOrDefault(t => t.ID == patient.ID).RelationDescription = string.Empty;
-                                string ab = "you can mark one member of your family as self."; await PopupNavigation.Instance.PushAsync(new PromptMessage(ab, PropmptType.Prompt) { BindingContext = this });
+                                string message = "you can mark one member of your family as self."; await PopupNavigation.Instance.PushAsync(new PromptMessage(message, PropmptType.Prompt) { BindingContext = this });
                                 return;
                             }
                         }
 
                         // Throws for an empty or unknown description, including the one just
                         // cleared above; the catch shows the update error.
-                        var noun = (Relations)Enum.Parse(typeof(Relations), patient.RelationDescription);
+                        var relation = (Relations)Enum.Parse(typeof(Relations), patient.RelationDescription);
                         // Only a "Self" member sends FamilyID, set to its own ID; other relations
                         // send just ID and the numeric relation.
                         var arg = patient.RelationDescription == Relations.Self.ToString() ? new PatientInfoArgument
                         {
                             ID = patient.ID,
-                            FamilyRelation = $"{(int)noun}",
+                            FamilyRelation = $"{(int)relation}",
                             FamilyID = patient.ID
                         } : new PatientInfoArgument
                         {
                             ID = patient.ID,
-                            FamilyRelation = $"{(int)noun}"
+                            FamilyRelation = $"{(int)relation}"
                         };
                         if (await this._webService.RelationShipStatus(arg))
                         {
@@ -170,7 +170,7 @@ namespace IPatient.ViewModels
                             // the end; the list rebuild below reapplies the name order.
                             Root.Instance.Currentuser.Patients.Remove(selected);
 
-                            patient.FamilyRelation = $"{(int)noun}";
+                            patient.FamilyRelation = $"{(int)relation}";
                             Root.Instance.Currentuser.Patients.Add(patient);
 
                             await _userService.AddUser(Root.Instance.Currentuser);
@@ -191,21 +191,21 @@ namespace IPatient.ViewModels
                         }
                         else
                         {
-                            string ab = "Unable to update relation. Please try again later.";
-                            await PopupNavigation.Instance.PushAsync(new PromptMessage(ab, PropmptType.Prompt) { BindingContext = this });
+                            string message = "Unable to update relation. Please try again later.";
+                            await PopupNavigation.Instance.PushAsync(new PromptMessage(message, PropmptType.Prompt) { BindingContext = this });
                         }
                     }
                 }
                 else
                 {
-                    string ab = "Please make sure you are connected to Internet."; await PopupNavigation.Instance.PushAsync(new PromptMessage(ab, PropmptType.Prompt) { BindingContext = this });
+                    string message = "Please make sure you are connected to Internet."; await PopupNavigation.Instance.PushAsync(new PromptMessage(message, PropmptType.Prompt) { BindingContext = this });
                 }
             }
             catch (Exception)
             {
                 UserDialogs.Instance.HideLoading();
-                string ab = "Unable to update relation. Please try again later.";
-                await PopupNavigation.Instance.PushAsync(new PromptMessage(ab, PropmptType.Prompt) { BindingContext = this });
+                string message = "Unable to update relation. Please try again later.";
+                await PopupNavigation.Instance.PushAsync(new PromptMessage(message, PropmptType.Prompt) { BindingContext = this });
             }
             finally
             {

@@ -50,7 +50,7 @@ namespace IPatient.ViewModels
                         // Copies each record rather than adding it directly, and always starts
                         // IsToMerge at false, so ticking here never changes the user's stored
                         // records.
-                        var ff = new PatientInformation
+                        var copy = new PatientInformation
                         {
                             AgeSex = current.AgeSex,
                             BloodGroup = current.BloodGroup,
@@ -78,7 +78,7 @@ namespace IPatient.ViewModels
                             IsDefault =current.IsDefault,
                             IsToMergePatients = current.IsToMergePatients
                         };
-                        Currentpatients.Add(ff);
+                        Currentpatients.Add(copy);
                     }
                 }
             
@@ -96,7 +96,7 @@ namespace IPatient.ViewModels
                     foreach (var current in Root.Instance.Currentuser.Patients.Where(t => t.IsToMerge == false
                     && t.IsDefault == false).OrderBy(x => x.GetType().GetProperty("FullName").GetValue(x, null)).ToList())
                     {
-                        var ff = new PatientInformation
+                        var copy = new PatientInformation
                         {
                             AgeSex = current.AgeSex,
                             BloodGroup = current.BloodGroup,
@@ -124,7 +124,7 @@ namespace IPatient.ViewModels
                             IsDefault = current.IsDefault,
                             IsToMergePatients=current.IsToMergePatients
                         };
-                        Currentpatients.Add(ff);
+                        Currentpatients.Add(copy);
                     }
                 }
 

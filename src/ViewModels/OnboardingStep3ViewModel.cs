@@ -39,10 +39,10 @@ namespace IPatient.ViewModels
         {
             try
             {
-                var status3 = await Permissions.CheckStatusAsync<Permissions.LocationWhenInUse>();
+                var status = await Permissions.CheckStatusAsync<Permissions.LocationWhenInUse>();
                 // Only asks when the permission is not granted and has not been asked for yet on
                 // this screen.
-                if (status3 != PermissionStatus.Granted && permissionAsked==false)
+                if (status != PermissionStatus.Granted && permissionAsked==false)
                 {
                     permissionAsked = true;
                     await Permissions.RequestAsync<Permissions.LocationWhenInUse>();

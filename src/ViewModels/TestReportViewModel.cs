@@ -81,8 +81,8 @@ namespace IPatient.ViewModels
             // error status, throws instead of handing back that response's body as the PDF.
             if (download.StatusCode == System.Net.HttpStatusCode.Found)
             {
-                var indirdir = await client.GetAsync(download.Headers.Location.AbsoluteUri);
-                return await indirdir.EnsureSuccessStatusCode().Content.ReadAsStreamAsync();
+                var redirected = await client.GetAsync(download.Headers.Location.AbsoluteUri);
+                return await redirected.EnsureSuccessStatusCode().Content.ReadAsStreamAsync();
             }
 
             return await download.EnsureSuccessStatusCode().Content.ReadAsStreamAsync();

@@ -375,8 +375,8 @@ namespace IPatient.ViewModels.Base
                 Root.Instance.Currentuser = login;
                 this.OnPropertyChanged("SignInUserName");
                 App.IsLogin = "True";
-                var IwebService = ViewModelLocator.Resolve<IWebServices>();
-                IwebService.RegisterDevice();
+                var webService = ViewModelLocator.Resolve<IWebServices>();
+                webService.RegisterDevice();
             }
             else
             {
