@@ -64,8 +64,7 @@ namespace IPatient.ViewModels
                     UserDialogs.Instance.ShowLoading();
                     // The card is looked up by the mobile number of the first patient on the
                     // current user's account.
-                    var c = await _webServices.GetBlueCardDetails(new DeviceRegisterationArgument { MobileNo = Root.Instance.Currentuser.Patients.FirstOrDefault().Mobile });
-                    CardDetail = c;
+                    CardDetail = await _webServices.GetBlueCardDetails(new DeviceRegisterationArgument { MobileNo = Root.Instance.Currentuser.Patients.FirstOrDefault().Mobile });
                     if (CardDetail != null)
                     {
                         UserDialogs.Instance.HideLoading();

@@ -622,9 +622,7 @@ namespace IPatient.ViewModels
                              }
                              // Only the last cached fix is used; it may be null, in which case no
                              // pin is drawn.
-                             var location = await Geolocation.GetLastKnownLocationAsync();
-
-                             CurrentLocation = location;
+                             CurrentLocation = await Geolocation.GetLastKnownLocationAsync();
                          }
                          catch (FeatureNotEnabledException)
                          {

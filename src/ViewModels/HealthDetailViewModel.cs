@@ -94,10 +94,9 @@ namespace IPatient.ViewModels
         {
             try
             {
-                string mobile = patientID.ToString();
                 // The whole record is replaced by the web result, so the tab selected in
                 // InitializeAsync is not recomputed afterwards.
-                PatientHealth = await _webService.GetPatientHealth(mobile, type);
+                PatientHealth = await _webService.GetPatientHealth(patientID.ToString(), type);
             }
             catch (Exception)
             {

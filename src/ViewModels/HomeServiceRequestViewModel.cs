@@ -308,14 +308,12 @@ namespace IPatient.ViewModels
                 if (selectedDate != null && selectedDate.HasValue && selectedDate != DateTime.MinValue && SelectedPosition != null)
                 {
                     string selectedDateStr = selectedDate.HasValue ? selectedDate.Value.ToString("MM-dd-yyyy"):null;
-                    var timeSlot = await _webService.GetTimeSlots(selectedPosition.Latitude, selectedPosition.Longitude, selectedDateStr);
-                    TimeSlots = timeSlot;
+                    TimeSlots = await _webService.GetTimeSlots(selectedPosition.Latitude, selectedPosition.Longitude, selectedDateStr);
                     if (TimeSlots != null && TimeSlots.Any())
                     {
                         // Slots are shown in ascending Time order; an empty or null result is left
                         // as returned.
-                        var test = TimeSlots.OrderBy(t => t.Time).ToList();
-                        TimeSlots = test;
+                        TimeSlots = TimeSlots.OrderBy(t => t.Time).ToList();
                     }
                 }
             

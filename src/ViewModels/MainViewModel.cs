@@ -29,8 +29,7 @@ namespace IPatient.ViewModels
                 // under "ChangeTab" so the subscribed page can change the selected tab.
                 if (navigationData is TabParameter tab)
                 {
-                    int index = tab.TabIndex;
-                    MessagingCenter.Send(this, "ChangeTab", index);
+                    MessagingCenter.Send(this, "ChangeTab", tab.TabIndex);
                 }
                 return base.InitializeAsync(navigationData);
             }

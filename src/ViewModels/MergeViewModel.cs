@@ -161,8 +161,7 @@ namespace IPatient.ViewModels
         {
             get
             {
-                var allNames = Enum.GetValues(typeof(Relations)).Cast<Relations>().Select(t => t.ToString()).ToList();
-                return allNames;
+                return Enum.GetValues(typeof(Relations)).Cast<Relations>().Select(t => t.ToString()).ToList();
             }
         }
 

@@ -678,7 +678,7 @@ namespace IPatient.ViewModels
         {
             try
             {
-                var rate = await _webService.GetStandardTestsRate();
+                await _webService.GetStandardTestsRate();
             }
             catch (Exception ex)
             {

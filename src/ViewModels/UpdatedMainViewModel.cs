@@ -45,10 +45,9 @@ namespace IPatient.ViewModels
                 // data, including null, leaves the current tab unchanged.
                 if (navigationData is TabParameter && navigationData != null)
                 {
-                    int _index = (navigationData as TabParameter).TabIndex;
                     // Subscribers listening for ChangeTab from this view model receive the index
                     // and select that tab.
-                    MessagingCenter.Send(this, MessageKeys.ChangeTab, _index);
+                    MessagingCenter.Send(this, MessageKeys.ChangeTab, (navigationData as TabParameter).TabIndex);
                 }
                 return base.InitializeAsync(navigationData);
             }
