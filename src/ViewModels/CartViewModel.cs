@@ -146,13 +146,12 @@ namespace IPatient.ViewModels
 
         private async void UpdateCart(object a)
         {
-            if (a is Cart cart)
+            if (a is Cart target)
             {
                 // Nothing is removed unless the user answers Yes.
                 bool yes = await UserDialogs.Instance.ConfirmAsync("Are you sure you want to remove this test.", null, "Yes", "Cancel");
                 if (yes)
                 {
-                    Cart target = a as Cart;
                     Root.Instance.Cart.Remove(target);
 
                     // Matches the group by patient and by a test with the same ID; if that group

@@ -111,7 +111,7 @@ namespace IPatient.ViewModels.Base
                    Cart item = a as Cart;
                    if (Root.Instance.Cart.FirstOrDefault(t => t.Test.ID == item.Test.ID && t.Family.PatientID == item.Family.PatientID) != null)
                    {
-                       Root.Instance.Cart.Remove(a as Cart);
+                       Root.Instance.Cart.Remove(item);
                    }
                }
 
