@@ -69,7 +69,6 @@ namespace IPatient.ViewModels
                 }
                 catch (FeatureNotEnabledException fne)
                 {
-                    _ = fne;
                     await Xamarin.Forms.Application.Current.MainPage.DisplayAlert("Location", "Please make sure location service is enabled.", "OK");
                 }
                 catch (Exception)
@@ -309,14 +308,12 @@ namespace IPatient.ViewModels
                 if (selectedDate != null && selectedDate.HasValue && selectedDate != DateTime.MinValue && SelectedPosition != null)
                 {
                     string selectedDateStr = selectedDate.HasValue ? selectedDate.Value.ToString("MM-dd-yyyy"):null;
-                    var timeSlot = await _webService.GetTimeSlots(selectedPosition.Latitude, selectedPosition.Longitude, selectedDateStr);
-                    TimeSlots = timeSlot;
+                    TimeSlots = await _webService.GetTimeSlots(selectedPosition.Latitude, selectedPosition.Longitude, selectedDateStr);
                     if (TimeSlots != null && TimeSlots.Any())
                     {
                         // Slots are shown in ascending Time order; an empty or null result is left
                         // as returned.
-                        var test = TimeSlots.OrderBy(t => t.Time).ToList();
-                        TimeSlots = test;
+                        TimeSlots = TimeSlots.OrderBy(t => t.Time).ToList();
                     }
                 }
             
@@ -592,7 +589,6 @@ namespace IPatient.ViewModels
                 }
                 catch (Exception ex)
                 {
-                    _ = ex;
                     UserDialogs.Instance.HideLoading();
                     promptMessage = "Something went wrong please try again later.";
                     var popupPage = new PromptMessage(promptMessage, PropmptType.Error);
@@ -639,10 +635,10 @@ namespace IPatient.ViewModels
                                     FirstName = string.IsNullOrEmpty(SelectedFamilyMember.FirstName) ? "" : SelectedFamilyMember.FirstName,
                                     LastName = string.IsNullOrEmpty(SelectedFamilyMember.LastName) ? "" : SelectedFamilyMember.LastName,
                                     FullName = string.IsNullOrEmpty(SelectedFamilyMember.FullName) ? "" : SelectedFamilyMember.FullName,
-                                    MaritalStatus = SelectedFamilyMember.MaritalStatus == 0 ? 1 : SelectedFamilyMember.MaritalStatus,
+                                    MaritalStatus = SelectedFamilyMember.MaritalStatus == 0 ? (int)MaritalStatus.UNKNOWN : SelectedFamilyMember.MaritalStatus,
                                     MaritalStatusDescription = SelectedFamilyMember.MaritalStatusDescription,
                                     NexusId = Convert.ToInt32(SelectedFamilyMember.ID),
-                                    Sex = SelectedFamilyMember.Sex == 0 ? 3 : SelectedFamilyMember.Sex,
+                                    Sex = SelectedFamilyMember.Sex == 0 ? (int)Models.Enums.Gender.UNKNOWN : SelectedFamilyMember.Sex,
                                     Phone = SelectedFamilyMember.Mobile,
                                     Mobile = "",
                                     Email = "",
@@ -746,7 +742,6 @@ namespace IPatient.ViewModels
                 }
                 catch (Exception ex)
                 {
-                    _ = ex;
                     UserDialogs.Instance.HideLoading();
                     promptMessage = "Something went wrong please try again later.";
                     var popupPage = new PromptMessage(promptMessage, PropmptType.Error);
@@ -849,7 +844,6 @@ namespace IPatient.ViewModels
             }
             catch (FeatureNotEnabledException fne)
             {
-                _ = fne;
                 await Xamarin.Forms.Application.Current.MainPage.DisplayAlert("Location", "Please make sure location service is enabled.", "OK");
             }
             catch (Exception)
@@ -878,7 +872,6 @@ namespace IPatient.ViewModels
             }
             catch (FeatureNotEnabledException fne)
             {
-                _ = fne;
                 await Xamarin.Forms.Application.Current.MainPage.DisplayAlert("Location", "Please make sure location service is enabled.", "OK");
             }
             catch (Exception)
@@ -1051,10 +1044,10 @@ namespace IPatient.ViewModels
         public async Task GetPlacesByName(string placeText)
         {
            
-            var rootObjectArray = await _webService.GetPlaces(placeText);
+            var placesResult = await _webService.GetPlaces(placeText);
             // A null response throws here. An empty result keeps the previous suggestions rather
             // than clearing them.
-            var places = rootObjectArray.AutoCompletePlaces;
+            var places = placesResult.AutoCompletePlaces;
             if (places != null && places.Count > 0)
             {
                 if (Places.Any())
