@@ -11,7 +11,7 @@ namespace IPatient.Views {
 
     public partial class CallView {
 
-        private sealed partial class aj
+        private sealed partial class LocationCardTemplate
         {
 
             internal object LoadDataTemplate()
@@ -200,7 +200,7 @@ namespace IPatient.Views {
                 namespaces.Add("viewModelBase", "clr-namespace:IPatient.ViewModels.Base");
                 // Types without an assembly in their namespace resolve against the assembly that
                 // holds this view.
-                services.Add(typeof(IXamlTypeResolver), new XamlTypeResolver(namespaces, typeof(CallView.aj).GetTypeInfo().Assembly));
+                services.Add(typeof(IXamlTypeResolver), new XamlTypeResolver(namespaces, typeof(CallView.LocationCardTemplate).GetTypeInfo().Assembly));
                 // Line info is used only in error messages from the extension. The column is fixed
                 // at 37, and the line is passed in by the caller.
                 services.Add(typeof(IXmlLineInfoProvider), new XmlLineInfoProvider(new XmlLineInfo(line, 37)));

@@ -14,7 +14,7 @@ namespace IPatient.Views
         public CallView()
         {            
             InitializeComponent();
-            listView.ItemTemplate = new DataTemplate(new aj { root = this, parentValues = new object[] { listView, this } }.LoadDataTemplate);
+            listView.ItemTemplate = new DataTemplate(new LocationCardTemplate { root = this, parentValues = new object[] { listView, this } }.LoadDataTemplate);
         }
 
         protected override void OnAppearing()
@@ -67,7 +67,7 @@ namespace IPatient.Views
 
         }
 
-        private sealed partial class aj
+        private sealed partial class LocationCardTemplate
         {
             internal object[] parentValues;
             internal CallView root;
