@@ -251,7 +251,7 @@ namespace IPatient.Views
                 HorizontalScrollBarVisibility = ScrollBarVisibility.Never,
                 VerticalOptions = LayoutOptions.FillAndExpand,
                 ItemsLayout = new LinearItemsLayout(ItemsLayoutOrientation.Horizontal) { ItemSpacing = 2 },
-                ItemTemplate = new DataTemplate(new az { parentValues = new object[] { this } }.LoadDataTemplate)
+                ItemTemplate = new DataTemplate(new CategoryTileTemplate { parentValues = new object[] { this } }.LoadDataTemplate)
             };
             categories.SetBinding(ItemsView.ItemsSourceProperty, "PopularCategories");
             Grid.SetRow(categories, 1);

@@ -9,7 +9,7 @@ namespace IPatient.Views
 {
     public partial class HomeView : ContentPage
     {
-        private sealed partial class az
+        private sealed partial class CategoryTileTemplate
         {
             /// <summary>
             /// Builds one category tile for the item template; each call returns a new view tree.

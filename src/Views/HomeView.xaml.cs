@@ -29,7 +29,7 @@ namespace IPatient.Views
             base.OnAppearing();
         }
 
-        private sealed partial class az
+        private sealed partial class CategoryTileTemplate
         {
             internal object[] parentValues;
         }
