@@ -9,7 +9,7 @@ namespace IPatient.Views
         /// Builds the row template for address search results: a pin icon on the left, and two
         /// stacked lines of text on the right.
         /// </summary>
-        private DataTemplate LoadDataTemplate()
+        private DataTemplate CreatePlaceSuggestionTemplate()
         => new  DataTemplate(
                 () =>
                 {

@@ -23,7 +23,7 @@ namespace IPatient.Views
         {
             InitializeComponent();
             testList.ItemTemplate = new DataTemplate(new TestRowTemplate().LoadDataTemplate);
-            placesList.ItemTemplate = LoadDataTemplate();
+            placesList.ItemTemplate = CreatePlaceSuggestionTemplate();
             Context = BindingContext as HomeServiceRequestViewModel;
         }
 
