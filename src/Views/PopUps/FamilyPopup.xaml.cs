@@ -61,12 +61,12 @@ namespace IPatient.Views.PopUps
                 var vm = VM as ViewModelBase;
 
                 var familyAdded = TestToAdd.Where(t => t.Family.Added).ToList();
-                var allMembers = TestToAdd.Where(t => !t.Family.Added).ToList();
+                var familyRemoved = TestToAdd.Where(t => !t.Family.Added).ToList();
 
                 // Every member row goes to exactly one command: switched-on rows are added, the
                 // rest removed, so unchecking a member drops this test for them.
                 vm.AddToCartCommand.Execute(familyAdded);
-                vm.RemoveCartCommand.Execute(allMembers);
+                vm.RemoveCartCommand.Execute(familyRemoved);
 
                 OnPropertyChanged("CartCount");
                 // The popup is closed before the confirmation is pushed, so the message is not
