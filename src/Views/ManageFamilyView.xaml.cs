@@ -35,12 +35,12 @@ namespace IPatient.Views
             // PatientInfo, then hands that record to the view model's EditCommand to save. A
             // cleared selection (index -1) has no item to copy and saves nothing.
             Device.BeginInvokeOnMainThread(() => {
-                var rb = sender as Picker;
-                if (rb.SelectedItem == null) return;
-                PatientInfo pinfo = rb.BindingContext as PatientInfo;
+                var picker = sender as Picker;
+                if (picker.SelectedItem == null) return;
+                PatientInfo pinfo = picker.BindingContext as PatientInfo;
 
                 var vm = (this.BindingContext as ManageFamilyViewModel);
-                pinfo.RelationDescription = rb.SelectedItem.ToString();
+                pinfo.RelationDescription = picker.SelectedItem.ToString();
                 vm.EditCommand.Execute(pinfo);
             });
         }
