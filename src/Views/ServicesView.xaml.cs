@@ -20,8 +20,8 @@ namespace IPatient.Views
         /// </summary>
         protected override void OnAppearing()
         {
-            var binding = BindingContext as ServicesViewModel;
-            binding?.UpdateUI();
+            var viewModel = BindingContext as ServicesViewModel;
+            viewModel?.UpdateUI();
             base.OnAppearing();
         }
     }
