@@ -188,16 +188,16 @@ namespace IPatient.Views
                 if (fileStream != null && fileStream.Length > 0 && fileStream.Position == fileStream.Length)
                     fileStream.Position = 0;
 
-                string imagepath = DependencyService.Get<IPatient.Services.File.ISave>().SaveFileToDisk(fileStream, "NORSARIXPatientReport" + DateTime.Now.ToString("MM-dd-yyyy HH:mm:ss") + ".pdf").Result;
+                string reportPath = DependencyService.Get<IPatient.Services.File.ISave>().SaveFileToDisk(fileStream, "NORSARIXPatientReport" + DateTime.Now.ToString("MM-dd-yyyy HH:mm:ss") + ".pdf").Result;
 
                 UserDialogs.Instance.HideLoading();
                 // The share sheet opens only when the save returned a path.
-                if (!string.IsNullOrWhiteSpace(imagepath))
+                if (!string.IsNullOrWhiteSpace(reportPath))
                 {
                     ShareFileRequest result = new ShareFileRequest
                     {
                         Title = Title,
-                        File = new ShareFile(imagepath)
+                        File = new ShareFile(reportPath)
                     };
                     await Share.RequestAsync(result);
                 }
