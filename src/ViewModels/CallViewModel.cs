@@ -32,7 +32,7 @@ namespace IPatient.ViewModels
         /// <summary>
         /// Placeholder camera at 0,0 used until pins are drawn.
         /// </summary>
-        CameraUpdate initialCameraUpdate = CameraUpdateFactory.NewPositionZoom(new Xamarin.Forms.GoogleMaps.Position(0, 0), System.Convert.ToDouble(20));
+        CameraUpdate initialCameraUpdate = CameraUpdateFactory.NewPositionZoom(new Xamarin.Forms.GoogleMaps.Position(0, 0), 20);
 
 
         public MoveToRegionRequest MoveToRegionRequest { get; } = new MoveToRegionRequest();
@@ -294,7 +294,7 @@ namespace IPatient.ViewModels
                                 Position = pins.FirstOrDefault().Position,
                                 Radius = 10
                             });
-                            InitialCameraUpdate = CameraUpdateFactory.NewPositionZoom(positionToMove, Convert.ToDouble(10));
+                            InitialCameraUpdate = CameraUpdateFactory.NewPositionZoom(positionToMove, 10);
                         }
                     }
                     catch (Exception ex)

@@ -387,7 +387,7 @@ namespace IPatient.ViewModels
                                     MaritalStatus = currentPatient.MaritalStatus == 0 ? (int)MaritalStatus.UNKNOWN : currentPatient.MaritalStatus,
                                     MaritalStatusDescription = currentPatient.MaritalStatusDescription,
                                     NexusId = Convert.ToInt32(currentPatient.ID),
-                                    Sex = currentPatient.Sex == 0 ? (int)Models.Enums.Gender.UNKNOWN : (int)currentPatient.Sex,
+                                    Sex = currentPatient.Sex == 0 ? (int)Models.Enums.Gender.UNKNOWN : currentPatient.Sex,
                                     Phone = currentPatient.Mobile,
                                     Mobile = "",
                                     Email = "",
@@ -763,7 +763,7 @@ namespace IPatient.ViewModels
         /// <summary>
         /// Zoom 20 at 0,0 is only the camera before any pin; DrawPins replaces it.
         /// </summary>
-        CameraUpdate initialCameraUpdate = CameraUpdateFactory.NewPositionZoom(new Position(0, 0), Convert.ToDouble(20));
+        CameraUpdate initialCameraUpdate = CameraUpdateFactory.NewPositionZoom(new Position(0, 0), 20);
 
         public CameraUpdate InitialCameraUpdate
         {
@@ -811,7 +811,7 @@ namespace IPatient.ViewModels
                     // Centres the map on the pin with a 1 km radius.
                     MoveToPositionCommand.Execute(new MoveToLocation()
                     {Position = new Position(place.Latitude, place.Longitude),Radius = 1 });
-                    InitialCameraUpdate = CameraUpdateFactory.NewPositionZoom(searchPoint, Convert.ToDouble(10));
+                    InitialCameraUpdate = CameraUpdateFactory.NewPositionZoom(searchPoint, 10);
                 }
                 OnPropertyChanged(nameof(Pins));
             }

@@ -984,7 +984,7 @@ namespace IPatient.ViewModels
         /// <summary>
         /// Before any pin is drawn, the camera starts at 0,0 with zoom 20.
         /// </summary>
-        private CameraUpdate initialCameraUpdate = CameraUpdateFactory.NewPositionZoom(new Position(0, 0), Convert.ToDouble(20));
+        private CameraUpdate initialCameraUpdate = CameraUpdateFactory.NewPositionZoom(new Position(0, 0), 20);
         public CameraUpdate InitialCameraUpdate
         {
             get => initialCameraUpdate;
@@ -1032,7 +1032,7 @@ namespace IPatient.ViewModels
                               Position = pos,
                               Radius = 1,
                           });
-                    InitialCameraUpdate = CameraUpdateFactory.NewPositionZoom(pos, Convert.ToDouble(10));
+                    InitialCameraUpdate = CameraUpdateFactory.NewPositionZoom(pos, 10);
                 }
                 OnPropertyChanged("Pins");
             }

@@ -105,7 +105,7 @@ namespace IPatient.ViewModels
         /// <summary>
         /// The starting camera is at 0,0 with zoom 20 until a place is pinned.
         /// </summary>
-        CameraUpdate initialCameraUpdate = CameraUpdateFactory.NewPositionZoom(new Xamarin.Forms.GoogleMaps.Position(0, 0), Convert.ToDouble(20));
+        CameraUpdate initialCameraUpdate = CameraUpdateFactory.NewPositionZoom(new Xamarin.Forms.GoogleMaps.Position(0, 0), 20);
 
         public PlacesSearchViewModel(IWebServices webServices)
         {
@@ -190,7 +190,7 @@ namespace IPatient.ViewModels
                            Position = pins.FirstOrDefault().Position,
                            Radius = 1
                        });
-                       InitialCameraUpdate = CameraUpdateFactory.NewPositionZoom(positionToMove, Convert.ToDouble(10));
+                       InitialCameraUpdate = CameraUpdateFactory.NewPositionZoom(positionToMove, 10);
                    }
 
                });
